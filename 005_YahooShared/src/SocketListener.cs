@@ -1,0 +1,294 @@
+using System;
+using System.Collections.Generic;
+using System.Net;
+using System.Net.Sockets;
+using System.Runtime.CompilerServices;
+using System.Threading;
+using System.Windows;
+using System.Windows.Threading;
+
+namespace Yahoo.Shared
+{
+	/// <summary>
+	/// Provides a threaded TCP socket server
+	/// </summary>
+	public class SocketListener
+	{
+		#region Members
+		/// <summary>
+		/// This is the size of each client's receive buffer. Only one read is ever made per
+		/// connection, so data beyond this many bytes is never delivered.
+		/// </summary>
+		private const Int32 MAX_BYTES = 1024;
+
+		private int _port;
+		private TcpListener _listener;
+
+		// The thread signalling Listen to attempt to accept a connection
+		private static ManualResetEvent _acceptEvent = new ManualResetEvent(false);
+		// Signalling Listen will stop waiting for connections.
+		private static ManualResetEvent _allDoneEvent = new ManualResetEvent(false);
+		// Stores TcpClient and extra information about them
+		private static Dictionary<TcpClient, ClientData> _clientDataMap = null;
+
+		private string _address = string.Empty;
+		private bool _isRunning;
+		#endregion
+
+		/// <summary>
+		/// Creates a new <see cref="SocketListener"/> object
+		/// </summary>
+		/// <param name="ipAddr">address to bind listener socket to</param>
+		/// <param name="port">port to bind listener socket to</param>
+		public SocketListener(string ipAddr, int port)
+		{
+			if (string.IsNullOrEmpty(ipAddr)) { throw new ArgumentException("value must be a valid IP address", "ipAddr"); }
+			if (port <= 0) { throw new ArgumentException("value must be > 0", "port"); }
+			this.Address = ipAddr;
+			this.Port = port;
+		}
+
+		#region Properties
+		/// <summary>
+		/// Address of socket to listen too
+		/// </summary>
+		protected string Address
+		{
+			get { return _address; }
+			private set { _address = value; }
+		}
+		/// <summary>
+		/// Port of socket to listen too
+		/// </summary>
+		protected int Port
+		{
+			get { return _port; }
+			private set { _port = value; }
+		}
+		/// <summary>
+		/// Socket Listener
+		/// </summary>
+		protected TcpListener Listener
+		{
+			get { return _listener; }
+			private set { _listener = value; }
+		}
+		#endregion
+
+		#region Start/Stop Methods
+		/// <summary>
+		/// Starts the processing of messages over the socket
+		/// </summary>
+		public void Start()
+		{
+			// The listener socket is created on the pool thread, so a bad address or a busy port
+			// surfaces there and not as an exception from Start.
+			IsRunning = true;
+			// start a thread to listen on.
+			ThreadPool.QueueUserWorkItem(new WaitCallback(ListenThread), this);
+		}
+		/// <summary>
+		/// Is socket listener running
+		/// </summary>
+		public Boolean IsRunning
+		{
+			get { return _isRunning; }
+			protected set { _isRunning = value; }
+		}
+		/// <summary>
+		/// Stops the listener (Thread-Safe)
+		/// </summary>
+		public void Stop()
+		{
+			IsRunning = false;
+
+			// This wakes the WaitAny in ListenThread, which then leaves the loop and closes the
+			// sockets.
+			_allDoneEvent.Set();
+		}
+		#endregion
+
+		#region Event Handling
+		public event EventHandler<NewDataEventArgs> NewDataAvailable;
+
+		protected void RaiseNewDataAvailable(Byte[] data)
+		{
+			if (NewDataAvailable != null) { NewDataAvailable(this, new NewDataEventArgs(data)); }
+		}
+		#endregion
+
+		#region Listen methods
+		/// <summary>
+		/// Use to listen for client connections.
+		/// </summary>
+		private static void ListenThread(Object state)
+		{
+			SocketListener port = (SocketListener)state;
+			// Cleared first so the finally block can tell whether a socket was ever created.
+			port.Listener = null;
+
+			try {
+
+				// create a listener socket.
+				port.Listener = new TcpListener(IPAddress.Parse(port.Address), port.Port);
+				port.Listener.Start();
+
+				// Set the event to non-signaled state.
+				_allDoneEvent.Reset();
+
+				// Loop for each new connection.
+				do {
+					// Set the event to non-signaled state.
+					_acceptEvent.Reset();
+					// Only one accept is outstanding at a time. The next one is queued only after
+					// AcceptCallback sets _acceptEvent.
+					port.Listener.BeginAcceptTcpClient(new AsyncCallback(AcceptCallback), port);
+
+					// Wait until a connection is made or completion signal is received (Stop method)
+					int i = WaitHandle.WaitAny(new WaitHandle[] { _allDoneEvent, _acceptEvent });
+					// check to see if we are done
+					if (i == 0) {
+						// Done, exit
+						break;
+					}
+				}
+				while (true);
+			}
+			catch (SocketException) {
+				// We're done here.
+			}
+			finally {
+				// Keys are gathered first because removing entries from a Dictionary while
+				// enumerating it throws.
+				List<TcpClient> keysToRemove = new List<TcpClient>();
+
+				// Close client sockets.
+				foreach (TcpClient client in ClientDataMap.Keys) {
+					ClientData cd = ClientDataMap[client];
+					// Only clients belonging to this instance are closed, because the map is
+					// shared by all instances.
+					if (cd.Listener == port) {
+						// clean up dictionary and close.
+						cd.Listener = null;
+						cd.Buffer = null;
+						keysToRemove.Add(client);
+					}
+				}
+
+				// after enumerating then remove items
+				foreach (TcpClient client in keysToRemove) {
+					client.Close();
+					ClientDataMap.Remove(client);
+				}
+				keysToRemove = null;
+
+				// Close server socket.
+				if (port.Listener != null) {
+					port.Listener.Stop();
+				}
+			}
+		}
+		/// <summary>
+		/// The map is created lazily, and it is read and changed from several pool threads without
+		/// a lock.
+		/// </summary>
+		protected static Dictionary<TcpClient, ClientData> ClientDataMap
+		{
+			get
+			{
+				if (_clientDataMap == null) {
+					_clientDataMap = new Dictionary<TcpClient, ClientData>(1);
+				}
+				return _clientDataMap;
+			}
+		}
+		private static void AcceptCallback(IAsyncResult ar)
+		{
+			// Get the socket that handles the client request.
+			SocketListener port = (SocketListener)ar.AsyncState;
+			TcpClient client = null;
+			try {
+				// This runs on a pool thread. If it throws, AcceptCallback still sets _acceptEvent
+				// so the accept loop does not stall.
+				client = port.Listener.EndAcceptTcpClient(ar);
+				if (client.GetStream().CanRead) {
+					// create a buffer that maps to this client
+					Byte[] buff = new Byte[MAX_BYTES];
+					ClientDataMap[client] = new ClientData(port, buff);
+					NetworkStream strm = client.GetStream();
+					// start waiting for input
+					strm.BeginRead(buff, 0, buff.Length, new AsyncCallback(ReadCallback), client);
+				}
+			}
+			catch (Exception) {
+				// we're done here.
+				if (client != null) {
+					client.Close();
+				}
+			}
+			// Signal the main thread to continue.
+			_acceptEvent.Set();
+		}
+		/// <summary>
+		/// Each connection gets exactly one read. Whatever that read returns is dispatched, and
+		/// then the client is removed and closed.
+		/// </summary>
+		private static void ReadCallback(IAsyncResult ar)
+		{
+			TcpClient client = (TcpClient)ar.AsyncState;
+			try {
+				NetworkStream ns = client.GetStream();
+				Int32 read = ns.EndRead(ar);
+				if (ClientDataMap.ContainsKey(client)) {
+					// The whole buffer is cloned, not just the bytes that were read, so
+					// subscribers always receive MAX_BYTES bytes, with zeros after the data. The
+					// clone lets the UI thread keep its copy after the client entry is removed
+					// below.
+					Byte[] buff = (Byte[])ClientDataMap[client].Buffer.Clone();
+					ClientData cd = new ClientData(ClientDataMap[client].Listener, buff);
+					// Data is available, raise an event to inform subscribers.
+					Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Background, new OneArgDelegate(OnDataReceived), cd);
+					// ClientData is a struct, so clearing this local copy does not touch the copy
+					// already queued to the dispatcher.
+					cd.Buffer = null;
+					buff = null;
+				}
+			}
+			catch (Exception) {
+				// we don't care
+			}
+
+			// clean up this client.
+			if (ClientDataMap.ContainsKey(client)) {
+				// let it go
+				ClientDataMap.Remove(client);
+			}
+			client.Close();
+		}
+		private static void OnDataReceived(object obj)
+		{
+			ClientData cd = (ClientData)obj;
+			// let'er rip.
+			cd.Listener.RaiseNewDataAvailable(cd.Buffer);
+		}
+		#endregion
+	} // class
+
+	#region Helpers
+	/// <summary>
+	/// This is a value type, so updating a copy taken from ClientDataMap does not change the stored
+	/// entry.
+	/// </summary>
+	public struct ClientData
+	{
+		public SocketListener Listener;
+		public Byte[] Buffer;
+
+		public ClientData(SocketListener listener, Byte[] buff)
+		{
+			Listener = listener;
+			Buffer = buff;
+		}
+	}
+	#endregion
+}

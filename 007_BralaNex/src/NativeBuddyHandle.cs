@@ -1,0 +1,40 @@
+using System;
+
+namespace BralaNex
+{
+	#region Unmanaged destructor caller handles
+
+	/// <summary>
+	/// Owns one native contact list and frees it once, either on Dispose or from the finalizer.
+	/// </summary>
+	internal unsafe class NativeBuddyHandle : System.IDisposable
+	{
+		~NativeBuddyHandle() { Dispose(false); }
+		public void Dispose() { Dispose(true); System.GC.SuppressFinalize(this); }
+
+		protected virtual void Dispose(bool fDisposing)
+		{
+			// Both branches free the native object, because it is unmanaged memory that no one
+			// else frees.
+			if (fDisposing) deleteNative(); else deleteNative();
+		}
+
+		private unsafe NativeBuddyList* native;
+
+		private unsafe void deleteNative()
+		{
+			NativeBuddyList* tmp;
+			if ((tmp = native) != null)
+			{
+				NativeBuddyList* pp = tmp;
+				Module1.com(pp);
+				Module1.delete(pp);
+				// Clearing the pointer makes a second Dispose, or a later finalizer run, do
+				// nothing.
+				native = null;
+			}
+		}
+	}
+
+	#endregion
+}

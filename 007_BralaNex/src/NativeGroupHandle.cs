@@ -1,0 +1,39 @@
+using System;
+
+namespace BralaNex
+{
+	#region Unmanaged destructor caller handles
+
+	/// <summary>
+	/// Owns one native group list and frees it once, either on Dispose or from the finalizer.
+	/// </summary>
+	internal unsafe class NativeGroupHandle : System.IDisposable
+	{
+		~NativeGroupHandle() { Dispose(false); }
+		public void Dispose() { Dispose(true); System.GC.SuppressFinalize(this); }
+
+		protected virtual void Dispose(bool fDisposing)
+		{
+			// Both branches free the native object, because it is unmanaged memory that no one
+			// else frees.
+			if (fDisposing) deleteNative(); else deleteNative();
+		}
+
+		private unsafe NativeGroupList* native;
+
+		private unsafe void deleteNative()
+		{
+			NativeGroupList* tmp;
+			if ((tmp = native) != null)
+			{
+				NativeGroupList* pp = tmp;
+				Module1.coq(pp);
+				Module1.delete(pp);
+				// Clearing the pointer makes a second Dispose, or a later finalizer run, do
+				// nothing.
+				native = null;
+			}
+		}
+	}
+	#endregion
+}

@@ -1,0 +1,71 @@
+namespace BralaNex {
+    using System;
+    using System.Runtime.CompilerServices;
+    using System.Runtime.InteropServices;
+    using Microsoft.VisualC;
+    
+    
+    public class PhoneUser : IUser, System.IDisposable {
+        private System.ComponentModel.PropertyChangedEventHandler _PropertyChanged;
+
+        private readonly EventConnection m_PropertyChangedConnection;
+
+        internal readonly ResourceHandle m_embeddedp;
+
+        private void InstantiateMembers() {
+        }
+
+        public virtual event System.ComponentModel.PropertyChangedEventHandler PropertyChanged {
+            add {
+                this._PropertyChanged = ((System.ComponentModel.PropertyChangedEventHandler)(System.Delegate.Combine(this._PropertyChanged, value)));
+            }
+            remove {
+                EventConnection g;
+                System.ComponentModel.PropertyChangedEventHandler a = ((System.ComponentModel.PropertyChangedEventHandler)(System.Delegate.Remove(this._PropertyChanged, value)));
+                this._PropertyChanged = a;
+                // Only when the last handler is removed is the native property-change link
+                // unbound, and only if the connection was set.
+                if ((a == null)) {
+                    g = this.m_PropertyChangedConnection;
+                    if (((bool)(g.IsSet()))) {
+                        Module1.UnbindPropertyChanged(EventConnection.op_MemberSelection(g));
+                    }
+                }
+            }
+        }
+        
+        [System.Runtime.CompilerServices.SpecialName()]
+        public virtual void raise_PropertyChanged(object o, System.ComponentModel.PropertyChangedEventArgs h) {
+            // Copying the field first means a handler removed between the null check and the call
+            // cannot leave a null delegate to invoke.
+            System.ComponentModel.PropertyChangedEventHandler a = this._PropertyChanged;
+            if ((a != null)) {
+                a(o, h);
+            }
+        }
+        
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing) {
+            if (disposing) {
+                {
+                    try {
+                    }
+                    finally {
+                        // The nested finally still disposes the event connection if disposing the
+                        // embedded resource throws.
+                        try {
+                            this.m_embeddedp.Dispose();
+                        }
+                        finally {
+                            this.m_PropertyChangedConnection.Dispose();
+                        }
+                    }
+                }
+            }
+        }
+        
+        public void Dispose() {
+            this.Dispose(true);
+            System.GC.SuppressFinalize(this);
+        }
+    }
+}

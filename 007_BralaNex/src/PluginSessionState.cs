@@ -1,0 +1,9 @@
+namespace BralaNex
+{
+	public enum PluginSessionState
+	{
+		PSS_LOADED,
+		PSS_UNLOADED,
+		PSS_FAILED
+	}
+}

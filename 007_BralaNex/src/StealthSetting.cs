@@ -1,0 +1,12 @@
+namespace BralaNex
+{
+	/// <summary>
+	/// Per-contact visibility choice; None means no override is set.
+	/// </summary>
+	public enum StealthSetting
+	{
+		VisibleTo,
+		InvisibleTo,
+		None
+	}
+}

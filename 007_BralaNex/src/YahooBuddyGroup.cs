@@ -1,0 +1,64 @@
+using System;
+using System.ComponentModel;
+using System.Runtime.CompilerServices;
+namespace BralaNex
+{
+public class YahooBuddyGroup : IBuddyGroup, IDisposable
+{
+    private PropertyChangedEventHandler _PropertyChanged;
+    private readonly EventConnection m_PropertyChangedConnection;
+    internal readonly NativeParticipantHandle m_embeddedp;
+    public virtual event PropertyChangedEventHandler PropertyChanged
+    {
+        add
+        {
+            _PropertyChanged += value;
+        }
+        remove
+        {
+            _PropertyChanged -= value;
+            // The last subscriber leaving drops the native event link, provided the connection is
+            // set.
+            if (_PropertyChanged == null)
+            {
+                EventConnection connection = m_PropertyChangedConnection;
+                if (connection.IsSet())
+                {
+                    connection.Disconnect();
+                }
+            }
+        }
+    }
+    [SpecialName]
+    public virtual void raise_PropertyChanged(object o, PropertyChangedEventArgs h)
+    {
+        // The local copy guards against a remove on another thread emptying the delegate before
+        // the call.
+        PropertyChangedEventHandler handler = _PropertyChanged;
+        if (handler != null)
+        {
+            handler(o, h);
+        }
+    }
+    protected virtual void Dispose(bool disposing)
+    {
+        if (disposing)
+        {
+            // The finally disposes the connection even if releasing the native handle throws.
+            try
+            {
+                m_embeddedp.Dispose();
+            }
+            finally
+            {
+                m_PropertyChangedConnection.Dispose();
+            }
+        }
+    }
+    public void Dispose()
+    {
+        Dispose(true);
+        GC.SuppressFinalize(this);
+    }
+}
+}

@@ -1,0 +1,1116 @@
+namespace BralaNex
+{
+    using System;
+    using System.Runtime.InteropServices;
+    using System.Security;
+
+    /// <summary>
+    /// Exposes native buddy-network notifications as .NET events. Each event keeps its subscribers
+    /// in a private delegate field, alongside a readonly EventConnection for the native side. The
+    /// remove accessor unadvises that connection once the last subscriber leaves, and Dispose
+    /// releases every connection.
+    /// </summary>
+    public class YahooBuddyNetwork : IBuddyNetwork, IDisposable
+    {
+        /// <summary>
+        /// Each event pairs a delegate field, which is null while nobody is subscribed, with its
+        /// EventConnection. Both are named after the event, and the remove accessors and Dispose
+        /// rely on that pairing.
+        /// </summary>
+        private EventHandler<UserPropertyChangedArgs> _UserPropertyChanged;
+        private readonly EventConnection m_UserPropertyChangedConnection;
+        private EventHandler<BuddyAddedArgs> _BuddyAdded;
+        private readonly EventConnection m_BuddyAddedConnection;
+        private EventHandler<BuddyAddErrorArgs> _BuddyAddError;
+        private readonly EventConnection m_BuddyAddErrorConnection;
+        private EventHandler<BuddyRemovedArgs> _BuddyRemoved;
+        private readonly EventConnection m_BuddyRemovedConnection;
+        private EventHandler<BuddyRemoveErrorArgs> _BuddyRemoveError;
+        private readonly EventConnection m_BuddyRemoveErrorConnection;
+        private EventHandler<BuddyMovedArgs> _BuddyMoved;
+        private readonly EventConnection m_BuddyMovedConnection;
+        private EventHandler<AddedToIgnoreListArgs> _AddedToIgnoreList;
+        private readonly EventConnection m_AddedToIgnoreListConnection;
+        private EventHandler<RemovedFromIgnoreListArgs> _RemovedFromIgnoreList;
+        private readonly EventConnection m_RemovedFromIgnoreListConnection;
+        private EventHandler<LoggedInArgs> _LoggedIn;
+        private readonly EventConnection m_LoggedInConnection;
+        private EventHandler<LoggedOffArgs> _LoggedOff;
+        private readonly EventConnection m_LoggedOffConnection;
+        private EventHandler<LoginFailedArgs> _LoginFailed;
+        private readonly EventConnection m_LoginFailedConnection;
+        private EventHandler<LogoffFailedArgs> _LogoffFailed;
+        private readonly EventConnection m_LogoffFailedConnection;
+        private EventHandler<LoggedInArgs> _BeforeLoggedIn;
+        private readonly EventConnection m_BeforeLoggedInConnection;
+        private EventHandler<IMReceivedArgs> _IMReceived;
+        private readonly EventConnection m_IMReceivedConnection;
+        private EventHandler<OfflineIMReceivedArgs> _OfflineIMReceived;
+        private readonly EventConnection m_OfflineIMReceivedConnection;
+        private EventHandler<BuddyAddRequestedArgs> _BuddyAddRequested;
+        private readonly EventConnection m_BuddyAddRequestedConnection;
+        private EventHandler<BuddyAddDeniedArgs> _BuddyAddDenied;
+        private readonly EventConnection m_BuddyAddDeniedConnection;
+        private EventHandler<BuddyAddAcceptedArgs> _BuddyAddAccepted;
+        private readonly EventConnection m_BuddyAddAcceptedConnection;
+        private EventHandler<MingleDataArgs> _MingleData;
+        private readonly EventConnection m_MingleDataConnection;
+        private EventHandler<MingleDataArgs> _MingleUpdate;
+        private readonly EventConnection m_MingleUpdateConnection;
+        private EventHandler<GenericAlertArgs> _GenericAlert;
+        private readonly EventConnection m_GenericAlertConnection;
+        private EventHandler<MailAlertArgs> _MailAlert;
+        private readonly EventConnection m_MailAlertConnection;
+        private EventHandler<AddressBookChangedArgs> _AddressBookChanged;
+        private readonly EventConnection m_AddressBookChangedConnection;
+        /// <summary>
+        /// Released before any connection in Dispose.
+        /// </summary>
+        internal readonly NativeAlertHandle m_embeddedp;
+
+        /// <summary>
+        /// Empty hook for derived classes. raise_AddedToIgnoreList calls it before any subscriber,
+        /// passing only the args and not the sender.
+        /// </summary>
+        protected virtual void OnAddedToIgnoreList(AddedToIgnoreListArgs a)
+        {
+        }
+
+        /// <summary>
+        /// Virtual: an override of these accessors in a derived class replaces the last-handler
+        /// unadvise below.
+        /// </summary>
+        public virtual unsafe event EventHandler<AddedToIgnoreListArgs> AddedToIgnoreList
+        {
+            add
+            {
+                // Adding only changes the managed list. This accessor does not touch
+                // m_AddedToIgnoreListConnection. Combining with a null list yields just value, and
+                // adding null leaves the list as it was.
+                this._AddedToIgnoreList = (EventHandler<AddedToIgnoreListArgs>) Delegate.Combine(this._AddedToIgnoreList, value);
+            }
+            // Delegate.Remove yields null once the last handler is gone, and also when the list
+            // was already empty. Removing a handler that was never added leaves a non-null list
+            // unchanged, so nothing is unadvised.
+            remove
+            {
+                EventConnection m_AddedToIgnoreListConnection;
+                EventHandler<AddedToIgnoreListArgs> handler = (EventHandler<AddedToIgnoreListArgs>) Delegate.Remove(this._AddedToIgnoreList, value);
+                this._AddedToIgnoreList = handler;
+                // Null means no managed subscriber remains, so the native sink has no one to
+                // deliver to.
+                if (handler == null)
+                {
+                    m_AddedToIgnoreListConnection = this.m_AddedToIgnoreListConnection;
+                    // Unadvise is attempted only on a connection that IsSet reports as set.
+                    if (m_AddedToIgnoreListConnection.IsSet())
+                    {
+                        NativeMethods.Unadvise(EventConnection.op_MemberSelection(m_AddedToIgnoreListConnection));
+                    }
+                }
+            }
+        }
+
+        protected virtual void OnAddressBookChanged(AddressBookChangedArgs a)
+        {
+        }
+
+        public virtual unsafe event EventHandler<AddressBookChangedArgs> AddressBookChanged
+        {
+            add
+            {
+                this._AddressBookChanged = (EventHandler<AddressBookChangedArgs>) Delegate.Combine(this._AddressBookChanged, value);
+            }
+            // Same last-handler rule: m_AddressBookChangedConnection is unadvised when
+            // _AddressBookChanged becomes null.
+            remove
+            {
+                EventConnection m_AddressBookChangedConnection;
+                EventHandler<AddressBookChangedArgs> handler = (EventHandler<AddressBookChangedArgs>) Delegate.Remove(this._AddressBookChanged, value);
+                this._AddressBookChanged = handler;
+                if (handler == null)
+                {
+                    m_AddressBookChangedConnection = this.m_AddressBookChangedConnection;
+                    if (m_AddressBookChangedConnection.IsSet())
+                    {
+                        NativeMethods.Unadvise(EventConnection.op_MemberSelection(m_AddressBookChangedConnection));
+                    }
+                }
+            }
+        }
+
+        protected virtual void OnBeforeLoggedIn(LoggedInArgs a)
+        {
+        }
+
+        /// <summary>
+        /// Shares LoggedInArgs with LoggedIn, so one handler method can subscribe to both.
+        /// </summary>
+        public virtual unsafe event EventHandler<LoggedInArgs> BeforeLoggedIn
+        {
+            add
+            {
+                this._BeforeLoggedIn = (EventHandler<LoggedInArgs>) Delegate.Combine(this._BeforeLoggedIn, value);
+            }
+            // Unadvises m_BeforeLoggedInConnection when the last BeforeLoggedIn handler is
+            // removed.
+            remove
+            {
+                EventConnection m_BeforeLoggedInConnection;
+                EventHandler<LoggedInArgs> handler = (EventHandler<LoggedInArgs>) Delegate.Remove(this._BeforeLoggedIn, value);
+                this._BeforeLoggedIn = handler;
+                if (handler == null)
+                {
+                    m_BeforeLoggedInConnection = this.m_BeforeLoggedInConnection;
+                    if (m_BeforeLoggedInConnection.IsSet())
+                    {
+                        NativeMethods.Unadvise(EventConnection.op_MemberSelection(m_BeforeLoggedInConnection));
+                    }
+                }
+            }
+        }
+
+        protected virtual void OnBuddyAdded(BuddyAddedArgs a)
+        {
+        }
+
+        public virtual unsafe event EventHandler<BuddyAddedArgs> BuddyAdded
+        {
+            add
+            {
+                this._BuddyAdded = (EventHandler<BuddyAddedArgs>) Delegate.Combine(this._BuddyAdded, value);
+            }
+            // Unadvises m_BuddyAddedConnection when _BuddyAdded becomes null.
+            remove
+            {
+                EventConnection m_BuddyAddedConnection;
+                EventHandler<BuddyAddedArgs> handler = (EventHandler<BuddyAddedArgs>) Delegate.Remove(this._BuddyAdded, value);
+                this._BuddyAdded = handler;
+                if (handler == null)
+                {
+                    m_BuddyAddedConnection = this.m_BuddyAddedConnection;
+                    if (m_BuddyAddedConnection.IsSet())
+                    {
+                        NativeMethods.Unadvise(EventConnection.op_MemberSelection(m_BuddyAddedConnection));
+                    }
+                }
+            }
+        }
+
+        protected virtual void OnBuddyAddAccepted(BuddyAddAcceptedArgs a)
+        {
+        }
+
+        public virtual unsafe event EventHandler<BuddyAddAcceptedArgs> BuddyAddAccepted
+        {
+            add
+            {
+                this._BuddyAddAccepted = (EventHandler<BuddyAddAcceptedArgs>) Delegate.Combine(this._BuddyAddAccepted, value);
+            }
+            // Unadvises m_BuddyAddAcceptedConnection when _BuddyAddAccepted becomes null.
+            remove
+            {
+                EventConnection m_BuddyAddAcceptedConnection;
+                EventHandler<BuddyAddAcceptedArgs> handler = (EventHandler<BuddyAddAcceptedArgs>) Delegate.Remove(this._BuddyAddAccepted, value);
+                this._BuddyAddAccepted = handler;
+                if (handler == null)
+                {
+                    m_BuddyAddAcceptedConnection = this.m_BuddyAddAcceptedConnection;
+                    if (m_BuddyAddAcceptedConnection.IsSet())
+                    {
+                        NativeMethods.Unadvise(EventConnection.op_MemberSelection(m_BuddyAddAcceptedConnection));
+                    }
+                }
+            }
+        }
+
+        protected virtual void OnBuddyAddDenied(BuddyAddDeniedArgs a)
+        {
+        }
+
+        public virtual unsafe event EventHandler<BuddyAddDeniedArgs> BuddyAddDenied
+        {
+            add
+            {
+                this._BuddyAddDenied = (EventHandler<BuddyAddDeniedArgs>) Delegate.Combine(this._BuddyAddDenied, value);
+            }
+            // Unadvises m_BuddyAddDeniedConnection when _BuddyAddDenied becomes null.
+            remove
+            {
+                EventConnection m_BuddyAddDeniedConnection;
+                EventHandler<BuddyAddDeniedArgs> handler = (EventHandler<BuddyAddDeniedArgs>) Delegate.Remove(this._BuddyAddDenied, value);
+                this._BuddyAddDenied = handler;
+                if (handler == null)
+                {
+                    m_BuddyAddDeniedConnection = this.m_BuddyAddDeniedConnection;
+                    if (m_BuddyAddDeniedConnection.IsSet())
+                    {
+                        NativeMethods.Unadvise(EventConnection.op_MemberSelection(m_BuddyAddDeniedConnection));
+                    }
+                }
+            }
+        }
+
+        protected virtual void OnBuddyAddError(BuddyAddErrorArgs a)
+        {
+        }
+
+        public virtual unsafe event EventHandler<BuddyAddErrorArgs> BuddyAddError
+        {
+            add
+            {
+                this._BuddyAddError = (EventHandler<BuddyAddErrorArgs>) Delegate.Combine(this._BuddyAddError, value);
+            }
+            // Unadvises m_BuddyAddErrorConnection when _BuddyAddError becomes null.
+            remove
+            {
+                EventConnection m_BuddyAddErrorConnection;
+                EventHandler<BuddyAddErrorArgs> handler = (EventHandler<BuddyAddErrorArgs>) Delegate.Remove(this._BuddyAddError, value);
+                this._BuddyAddError = handler;
+                if (handler == null)
+                {
+                    m_BuddyAddErrorConnection = this.m_BuddyAddErrorConnection;
+                    if (m_BuddyAddErrorConnection.IsSet())
+                    {
+                        NativeMethods.Unadvise(EventConnection.op_MemberSelection(m_BuddyAddErrorConnection));
+                    }
+                }
+            }
+        }
+
+        protected virtual void OnBuddyAddRequested(BuddyAddRequestedArgs a)
+        {
+        }
+
+        public virtual unsafe event EventHandler<BuddyAddRequestedArgs> BuddyAddRequested
+        {
+            add
+            {
+                this._BuddyAddRequested = (EventHandler<BuddyAddRequestedArgs>) Delegate.Combine(this._BuddyAddRequested, value);
+            }
+            // Unadvises m_BuddyAddRequestedConnection when _BuddyAddRequested becomes null.
+            remove
+            {
+                EventConnection m_BuddyAddRequestedConnection;
+                EventHandler<BuddyAddRequestedArgs> handler = (EventHandler<BuddyAddRequestedArgs>) Delegate.Remove(this._BuddyAddRequested, value);
+                this._BuddyAddRequested = handler;
+                if (handler == null)
+                {
+                    m_BuddyAddRequestedConnection = this.m_BuddyAddRequestedConnection;
+                    if (m_BuddyAddRequestedConnection.IsSet())
+                    {
+                        NativeMethods.Unadvise(EventConnection.op_MemberSelection(m_BuddyAddRequestedConnection));
+                    }
+                }
+            }
+        }
+
+        protected virtual void OnBuddyMoved(BuddyMovedArgs a)
+        {
+        }
+
+        public virtual unsafe event EventHandler<BuddyMovedArgs> BuddyMoved
+        {
+            add
+            {
+                this._BuddyMoved = (EventHandler<BuddyMovedArgs>) Delegate.Combine(this._BuddyMoved, value);
+            }
+            // Unadvises m_BuddyMovedConnection when _BuddyMoved becomes null.
+            remove
+            {
+                EventConnection m_BuddyMovedConnection;
+                EventHandler<BuddyMovedArgs> handler = (EventHandler<BuddyMovedArgs>) Delegate.Remove(this._BuddyMoved, value);
+                this._BuddyMoved = handler;
+                if (handler == null)
+                {
+                    m_BuddyMovedConnection = this.m_BuddyMovedConnection;
+                    if (m_BuddyMovedConnection.IsSet())
+                    {
+                        NativeMethods.Unadvise(EventConnection.op_MemberSelection(m_BuddyMovedConnection));
+                    }
+                }
+            }
+        }
+
+        protected virtual void OnBuddyRemoved(BuddyRemovedArgs a)
+        {
+        }
+
+        public virtual unsafe event EventHandler<BuddyRemovedArgs> BuddyRemoved
+        {
+            add
+            {
+                this._BuddyRemoved = (EventHandler<BuddyRemovedArgs>) Delegate.Combine(this._BuddyRemoved, value);
+            }
+            // Unadvises m_BuddyRemovedConnection when _BuddyRemoved becomes null.
+            remove
+            {
+                EventConnection m_BuddyRemovedConnection;
+                EventHandler<BuddyRemovedArgs> handler = (EventHandler<BuddyRemovedArgs>) Delegate.Remove(this._BuddyRemoved, value);
+                this._BuddyRemoved = handler;
+                if (handler == null)
+                {
+                    m_BuddyRemovedConnection = this.m_BuddyRemovedConnection;
+                    if (m_BuddyRemovedConnection.IsSet())
+                    {
+                        NativeMethods.Unadvise(EventConnection.op_MemberSelection(m_BuddyRemovedConnection));
+                    }
+                }
+            }
+        }
+
+        protected virtual void OnBuddyRemoveError(BuddyRemoveErrorArgs a)
+        {
+        }
+
+        public virtual unsafe event EventHandler<BuddyRemoveErrorArgs> BuddyRemoveError
+        {
+            add
+            {
+                this._BuddyRemoveError = (EventHandler<BuddyRemoveErrorArgs>) Delegate.Combine(this._BuddyRemoveError, value);
+            }
+            // Unadvises m_BuddyRemoveErrorConnection when _BuddyRemoveError becomes null.
+            remove
+            {
+                EventConnection m_BuddyRemoveErrorConnection;
+                EventHandler<BuddyRemoveErrorArgs> handler = (EventHandler<BuddyRemoveErrorArgs>) Delegate.Remove(this._BuddyRemoveError, value);
+                this._BuddyRemoveError = handler;
+                if (handler == null)
+                {
+                    m_BuddyRemoveErrorConnection = this.m_BuddyRemoveErrorConnection;
+                    if (m_BuddyRemoveErrorConnection.IsSet())
+                    {
+                        NativeMethods.Unadvise(EventConnection.op_MemberSelection(m_BuddyRemoveErrorConnection));
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Releases the native handle and all 23 event connections, but only when called with true,
+        /// as Dispose() does. With false nothing is touched. The U1 marking declares the flag as a
+        /// one-byte bool, the size of a C++ bool, instead of the four-byte default.
+        /// </summary>
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool a)
+        {
+            if (a)
+            {
+                // The entries are in the exact reverse of field declaration order. m_embeddedp is
+                // declared last, so it is released first, and m_UserPropertyChangedConnection,
+                // declared first, is released last. Keep this when adding an event: declare its
+                // fields after the others and insert its connection right after m_embeddedp.
+                IDisposable[] parts = new IDisposable[]
+                {
+                    (IDisposable) this.m_embeddedp,
+                    (IDisposable) this.m_AddressBookChangedConnection,
+                    (IDisposable) this.m_MailAlertConnection,
+                    (IDisposable) this.m_GenericAlertConnection,
+                    (IDisposable) this.m_MingleUpdateConnection,
+                    (IDisposable) this.m_MingleDataConnection,
+                    (IDisposable) this.m_BuddyAddAcceptedConnection,
+                    (IDisposable) this.m_BuddyAddDeniedConnection,
+                    (IDisposable) this.m_BuddyAddRequestedConnection,
+                    (IDisposable) this.m_OfflineIMReceivedConnection,
+                    (IDisposable) this.m_IMReceivedConnection,
+                    (IDisposable) this.m_BeforeLoggedInConnection,
+                    (IDisposable) this.m_LogoffFailedConnection,
+                    (IDisposable) this.m_LoginFailedConnection,
+                    (IDisposable) this.m_LoggedOffConnection,
+                    (IDisposable) this.m_LoggedInConnection,
+                    (IDisposable) this.m_RemovedFromIgnoreListConnection,
+                    (IDisposable) this.m_AddedToIgnoreListConnection,
+                    (IDisposable) this.m_BuddyMovedConnection,
+                    (IDisposable) this.m_BuddyRemoveErrorConnection,
+                    (IDisposable) this.m_BuddyRemovedConnection,
+                    (IDisposable) this.m_BuddyAddErrorConnection,
+                    (IDisposable) this.m_BuddyAddedConnection,
+                    (IDisposable) this.m_UserPropertyChangedConnection
+                };
+                // Starting at 0 walks all 24 entries, even if some of them throw.
+                DisposeInOrder(parts, 0);
+            }
+        }
+
+        /// <summary>
+        /// Disposes parts[index] and then, from the finally block, every later entry, so one
+        /// failing Dispose never stops the rest. When several throw, the exception thrown last
+        /// replaces the earlier ones. If entries 3 and 10 of the 24 fail, all 24 calls still run
+        /// and the caller sees the exception from entry 10. Recursion depth is parts.Length + 1
+        /// frames, which is 25 for the array built in Dispose.
+        /// </summary>
+        private static void DisposeInOrder(IDisposable[] parts, int index)
+        {
+            // Passing the end of the array is the only exit. An index already past the end returns
+            // without disposing anything.
+            if (index < parts.Length)
+            {
+                try
+                {
+                    // A null entry throws NullReferenceException here, and the finally block still
+                    // moves on to the next entry.
+                    parts[index].Dispose();
+                }
+                finally
+                {
+                    // This runs whether or not the Dispose above threw, which is what keeps later
+                    // entries from being skipped.
+                    DisposeInOrder(parts, index + 1);
+                }
+            }
+        }
+
+        internal void HookEvents()
+        {
+        }
+
+        protected virtual void OnGenericAlert(GenericAlertArgs a)
+        {
+        }
+
+        public virtual unsafe event EventHandler<GenericAlertArgs> GenericAlert
+        {
+            add
+            {
+                this._GenericAlert = (EventHandler<GenericAlertArgs>) Delegate.Combine(this._GenericAlert, value);
+            }
+            // Unadvises m_GenericAlertConnection when _GenericAlert becomes null.
+            remove
+            {
+                EventConnection m_GenericAlertConnection;
+                EventHandler<GenericAlertArgs> handler = (EventHandler<GenericAlertArgs>) Delegate.Remove(this._GenericAlert, value);
+                this._GenericAlert = handler;
+                if (handler == null)
+                {
+                    m_GenericAlertConnection = this.m_GenericAlertConnection;
+                    if (m_GenericAlertConnection.IsSet())
+                    {
+                        NativeMethods.Unadvise(EventConnection.op_MemberSelection(m_GenericAlertConnection));
+                    }
+                }
+            }
+        }
+
+        protected virtual void OnIMReceived(IMReceivedArgs a)
+        {
+        }
+
+        public virtual unsafe event EventHandler<IMReceivedArgs> IMReceived
+        {
+            add
+            {
+                this._IMReceived = (EventHandler<IMReceivedArgs>) Delegate.Combine(this._IMReceived, value);
+            }
+            // Unadvises m_IMReceivedConnection when _IMReceived becomes null.
+            remove
+            {
+                EventConnection m_IMReceivedConnection;
+                EventHandler<IMReceivedArgs> handler = (EventHandler<IMReceivedArgs>) Delegate.Remove(this._IMReceived, value);
+                this._IMReceived = handler;
+                if (handler == null)
+                {
+                    m_IMReceivedConnection = this.m_IMReceivedConnection;
+                    if (m_IMReceivedConnection.IsSet())
+                    {
+                        NativeMethods.Unadvise(EventConnection.op_MemberSelection(m_IMReceivedConnection));
+                    }
+                }
+            }
+        }
+
+        protected virtual void OnLoggedIn(LoggedInArgs a)
+        {
+        }
+
+        public virtual unsafe event EventHandler<LoggedInArgs> LoggedIn
+        {
+            add
+            {
+                this._LoggedIn = (EventHandler<LoggedInArgs>) Delegate.Combine(this._LoggedIn, value);
+            }
+            // Unadvises m_LoggedInConnection when _LoggedIn becomes null. BeforeLoggedIn has its
+            // own connection and is unaffected.
+            remove
+            {
+                EventConnection m_LoggedInConnection;
+                EventHandler<LoggedInArgs> handler = (EventHandler<LoggedInArgs>) Delegate.Remove(this._LoggedIn, value);
+                this._LoggedIn = handler;
+                if (handler == null)
+                {
+                    m_LoggedInConnection = this.m_LoggedInConnection;
+                    if (m_LoggedInConnection.IsSet())
+                    {
+                        NativeMethods.Unadvise(EventConnection.op_MemberSelection(m_LoggedInConnection));
+                    }
+                }
+            }
+        }
+
+        protected virtual void OnLoggedOff(LoggedOffArgs a)
+        {
+        }
+
+        public virtual unsafe event EventHandler<LoggedOffArgs> LoggedOff
+        {
+            add
+            {
+                this._LoggedOff = (EventHandler<LoggedOffArgs>) Delegate.Combine(this._LoggedOff, value);
+            }
+            // Unadvises m_LoggedOffConnection when _LoggedOff becomes null.
+            remove
+            {
+                EventConnection m_LoggedOffConnection;
+                EventHandler<LoggedOffArgs> handler = (EventHandler<LoggedOffArgs>) Delegate.Remove(this._LoggedOff, value);
+                this._LoggedOff = handler;
+                if (handler == null)
+                {
+                    m_LoggedOffConnection = this.m_LoggedOffConnection;
+                    if (m_LoggedOffConnection.IsSet())
+                    {
+                        NativeMethods.Unadvise(EventConnection.op_MemberSelection(m_LoggedOffConnection));
+                    }
+                }
+            }
+        }
+
+        protected virtual void OnLoginFailed(LoginFailedArgs a)
+        {
+        }
+
+        public virtual unsafe event EventHandler<LoginFailedArgs> LoginFailed
+        {
+            add
+            {
+                this._LoginFailed = (EventHandler<LoginFailedArgs>) Delegate.Combine(this._LoginFailed, value);
+            }
+            // Unadvises m_LoginFailedConnection when _LoginFailed becomes null.
+            remove
+            {
+                EventConnection m_LoginFailedConnection;
+                EventHandler<LoginFailedArgs> handler = (EventHandler<LoginFailedArgs>) Delegate.Remove(this._LoginFailed, value);
+                this._LoginFailed = handler;
+                if (handler == null)
+                {
+                    m_LoginFailedConnection = this.m_LoginFailedConnection;
+                    if (m_LoginFailedConnection.IsSet())
+                    {
+                        NativeMethods.Unadvise(EventConnection.op_MemberSelection(m_LoginFailedConnection));
+                    }
+                }
+            }
+        }
+
+        protected virtual void OnLogoffFailed(LogoffFailedArgs a)
+        {
+        }
+
+        public virtual unsafe event EventHandler<LogoffFailedArgs> LogoffFailed
+        {
+            add
+            {
+                this._LogoffFailed = (EventHandler<LogoffFailedArgs>) Delegate.Combine(this._LogoffFailed, value);
+            }
+            // Unadvises m_LogoffFailedConnection when _LogoffFailed becomes null.
+            remove
+            {
+                EventConnection m_LogoffFailedConnection;
+                EventHandler<LogoffFailedArgs> handler = (EventHandler<LogoffFailedArgs>) Delegate.Remove(this._LogoffFailed, value);
+                this._LogoffFailed = handler;
+                if (handler == null)
+                {
+                    m_LogoffFailedConnection = this.m_LogoffFailedConnection;
+                    if (m_LogoffFailedConnection.IsSet())
+                    {
+                        NativeMethods.Unadvise(EventConnection.op_MemberSelection(m_LogoffFailedConnection));
+                    }
+                }
+            }
+        }
+
+        protected virtual void OnMailAlert(MailAlertArgs a)
+        {
+        }
+
+        public virtual unsafe event EventHandler<MailAlertArgs> MailAlert
+        {
+            add
+            {
+                this._MailAlert = (EventHandler<MailAlertArgs>) Delegate.Combine(this._MailAlert, value);
+            }
+            // Unadvises m_MailAlertConnection when _MailAlert becomes null.
+            remove
+            {
+                EventConnection m_MailAlertConnection;
+                EventHandler<MailAlertArgs> handler = (EventHandler<MailAlertArgs>) Delegate.Remove(this._MailAlert, value);
+                this._MailAlert = handler;
+                if (handler == null)
+                {
+                    m_MailAlertConnection = this.m_MailAlertConnection;
+                    if (m_MailAlertConnection.IsSet())
+                    {
+                        NativeMethods.Unadvise(EventConnection.op_MemberSelection(m_MailAlertConnection));
+                    }
+                }
+            }
+        }
+
+        protected virtual void OnMingleData(MingleDataArgs a)
+        {
+        }
+
+        public virtual unsafe event EventHandler<MingleDataArgs> MingleData
+        {
+            add
+            {
+                this._MingleData = (EventHandler<MingleDataArgs>) Delegate.Combine(this._MingleData, value);
+            }
+            // Unadvises m_MingleDataConnection when _MingleData becomes null. MingleUpdate keeps
+            // its own connection.
+            remove
+            {
+                EventConnection m_MingleDataConnection;
+                EventHandler<MingleDataArgs> handler = (EventHandler<MingleDataArgs>) Delegate.Remove(this._MingleData, value);
+                this._MingleData = handler;
+                if (handler == null)
+                {
+                    m_MingleDataConnection = this.m_MingleDataConnection;
+                    if (m_MingleDataConnection.IsSet())
+                    {
+                        NativeMethods.Unadvise(EventConnection.op_MemberSelection(m_MingleDataConnection));
+                    }
+                }
+            }
+        }
+
+        protected virtual void OnMingleUpdate(MingleDataArgs a)
+        {
+        }
+
+        /// <summary>
+        /// Shares MingleDataArgs with MingleData, but has a separate delegate field and connection.
+        /// </summary>
+        public virtual unsafe event EventHandler<MingleDataArgs> MingleUpdate
+        {
+            add
+            {
+                this._MingleUpdate = (EventHandler<MingleDataArgs>) Delegate.Combine(this._MingleUpdate, value);
+            }
+            // Unadvises m_MingleUpdateConnection when _MingleUpdate becomes null.
+            remove
+            {
+                EventConnection m_MingleUpdateConnection;
+                EventHandler<MingleDataArgs> handler = (EventHandler<MingleDataArgs>) Delegate.Remove(this._MingleUpdate, value);
+                this._MingleUpdate = handler;
+                if (handler == null)
+                {
+                    m_MingleUpdateConnection = this.m_MingleUpdateConnection;
+                    if (m_MingleUpdateConnection.IsSet())
+                    {
+                        NativeMethods.Unadvise(EventConnection.op_MemberSelection(m_MingleUpdateConnection));
+                    }
+                }
+            }
+        }
+
+        protected virtual void OnOfflineIMReceived(OfflineIMReceivedArgs a)
+        {
+        }
+
+        public virtual unsafe event EventHandler<OfflineIMReceivedArgs> OfflineIMReceived
+        {
+            add
+            {
+                this._OfflineIMReceived = (EventHandler<OfflineIMReceivedArgs>) Delegate.Combine(this._OfflineIMReceived, value);
+            }
+            // Unadvises m_OfflineIMReceivedConnection when _OfflineIMReceived becomes null.
+            remove
+            {
+                EventConnection m_OfflineIMReceivedConnection;
+                EventHandler<OfflineIMReceivedArgs> handler = (EventHandler<OfflineIMReceivedArgs>) Delegate.Remove(this._OfflineIMReceived, value);
+                this._OfflineIMReceived = handler;
+                if (handler == null)
+                {
+                    m_OfflineIMReceivedConnection = this.m_OfflineIMReceivedConnection;
+                    if (m_OfflineIMReceivedConnection.IsSet())
+                    {
+                        NativeMethods.Unadvise(EventConnection.op_MemberSelection(m_OfflineIMReceivedConnection));
+                    }
+                }
+            }
+        }
+
+        protected virtual void OnRemovedFromIgnoreList(RemovedFromIgnoreListArgs a)
+        {
+        }
+
+        public virtual unsafe event EventHandler<RemovedFromIgnoreListArgs> RemovedFromIgnoreList
+        {
+            add
+            {
+                this._RemovedFromIgnoreList = (EventHandler<RemovedFromIgnoreListArgs>) Delegate.Combine(this._RemovedFromIgnoreList, value);
+            }
+            // Unadvises m_RemovedFromIgnoreListConnection when _RemovedFromIgnoreList becomes
+            // null.
+            remove
+            {
+                EventConnection m_RemovedFromIgnoreListConnection;
+                EventHandler<RemovedFromIgnoreListArgs> handler = (EventHandler<RemovedFromIgnoreListArgs>) Delegate.Remove(this._RemovedFromIgnoreList, value);
+                this._RemovedFromIgnoreList = handler;
+                if (handler == null)
+                {
+                    m_RemovedFromIgnoreListConnection = this.m_RemovedFromIgnoreListConnection;
+                    if (m_RemovedFromIgnoreListConnection.IsSet())
+                    {
+                        NativeMethods.Unadvise(EventConnection.op_MemberSelection(m_RemovedFromIgnoreListConnection));
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// The override hook runs first, then the subscribers, with o passed as the sender. If
+        /// OnAddedToIgnoreList throws, no subscriber is called.
+        /// </summary>
+        public virtual void raise_AddedToIgnoreList(object o, AddedToIgnoreListArgs args)
+        {
+            this.OnAddedToIgnoreList(args);
+            // Reading the field once into a local keeps the null check and the call on the same
+            // list, even if a handler is removed in between.
+            EventHandler<AddedToIgnoreListArgs> handler = this._AddedToIgnoreList;
+            if (handler != null)
+            {
+                // Handlers run in the order they were added. An exception from one stops those
+                // after it.
+                handler(o, args);
+            }
+        }
+
+        /// <summary>
+        /// OnAddressBookChanged runs before the subscribers.
+        /// </summary>
+        public virtual void raise_AddressBookChanged(object o, AddressBookChangedArgs args)
+        {
+            this.OnAddressBookChanged(args);
+            EventHandler<AddressBookChangedArgs> handler = this._AddressBookChanged;
+            if (handler != null)
+            {
+                handler(o, args);
+            }
+        }
+
+        /// <summary>
+        /// OnBeforeLoggedIn runs before the subscribers. It is raised separately from LoggedIn,
+        /// though both use LoggedInArgs.
+        /// </summary>
+        public virtual void raise_BeforeLoggedIn(object o, LoggedInArgs argss)
+        {
+            this.OnBeforeLoggedIn(argss);
+            EventHandler<LoggedInArgs> handler = this._BeforeLoggedIn;
+            if (handler != null)
+            {
+                handler(o, argss);
+            }
+        }
+
+        /// <summary>
+        /// OnBuddyAdded runs before the subscribers.
+        /// </summary>
+        public virtual void raise_BuddyAdded(object o, BuddyAddedArgs args)
+        {
+            this.OnBuddyAdded(args);
+            EventHandler<BuddyAddedArgs> handler = this._BuddyAdded;
+            if (handler != null)
+            {
+                handler(o, args);
+            }
+        }
+
+        /// <summary>
+        /// OnBuddyAddAccepted runs before the subscribers.
+        /// </summary>
+        public virtual void raise_BuddyAddAccepted(object o, BuddyAddAcceptedArgs args)
+        {
+            this.OnBuddyAddAccepted(args);
+            EventHandler<BuddyAddAcceptedArgs> handler = this._BuddyAddAccepted;
+            if (handler != null)
+            {
+                handler(o, args);
+            }
+        }
+
+        /// <summary>
+        /// OnBuddyAddDenied runs before the subscribers.
+        /// </summary>
+        public virtual void raise_BuddyAddDenied(object o, BuddyAddDeniedArgs args)
+        {
+            this.OnBuddyAddDenied(args);
+            EventHandler<BuddyAddDeniedArgs> handler = this._BuddyAddDenied;
+            if (handler != null)
+            {
+                handler(o, args);
+            }
+        }
+
+        /// <summary>
+        /// OnBuddyAddError runs before the subscribers.
+        /// </summary>
+        public virtual void raise_BuddyAddError(object o, BuddyAddErrorArgs args)
+        {
+            this.OnBuddyAddError(args);
+            EventHandler<BuddyAddErrorArgs> handler = this._BuddyAddError;
+            if (handler != null)
+            {
+                handler(o, args);
+            }
+        }
+
+        /// <summary>
+        /// OnBuddyAddRequested runs before the subscribers.
+        /// </summary>
+        public virtual void raise_BuddyAddRequested(object o, BuddyAddRequestedArgs args)
+        {
+            this.OnBuddyAddRequested(args);
+            EventHandler<BuddyAddRequestedArgs> handler = this._BuddyAddRequested;
+            if (handler != null)
+            {
+                handler(o, args);
+            }
+        }
+
+        /// <summary>
+        /// OnBuddyMoved runs before the subscribers.
+        /// </summary>
+        public virtual void raise_BuddyMoved(object o, BuddyMovedArgs args)
+        {
+            this.OnBuddyMoved(args);
+            EventHandler<BuddyMovedArgs> handler = this._BuddyMoved;
+            if (handler != null)
+            {
+                handler(o, args);
+            }
+        }
+
+        /// <summary>
+        /// OnBuddyRemoved runs before the subscribers.
+        /// </summary>
+        public virtual void raise_BuddyRemoved(object o, BuddyRemovedArgs args)
+        {
+            this.OnBuddyRemoved(args);
+            EventHandler<BuddyRemovedArgs> handler = this._BuddyRemoved;
+            if (handler != null)
+            {
+                handler(o, args);
+            }
+        }
+
+        /// <summary>
+        /// OnBuddyRemoveError runs before the subscribers.
+        /// </summary>
+        public virtual void raise_BuddyRemoveError(object o, BuddyRemoveErrorArgs args)
+        {
+            this.OnBuddyRemoveError(args);
+            EventHandler<BuddyRemoveErrorArgs> handler = this._BuddyRemoveError;
+            if (handler != null)
+            {
+                handler(o, args);
+            }
+        }
+
+        /// <summary>
+        /// OnGenericAlert runs before the subscribers.
+        /// </summary>
+        public virtual void raise_GenericAlert(object o, GenericAlertArgs args)
+        {
+            this.OnGenericAlert(args);
+            EventHandler<GenericAlertArgs> handler = this._GenericAlert;
+            if (handler != null)
+            {
+                handler(o, args);
+            }
+        }
+
+        /// <summary>
+        /// OnIMReceived runs before the subscribers.
+        /// </summary>
+        public virtual void raise_IMReceived(object o, IMReceivedArgs args)
+        {
+            this.OnIMReceived(args);
+            EventHandler<IMReceivedArgs> handler = this._IMReceived;
+            if (handler != null)
+            {
+                handler(o, args);
+            }
+        }
+
+        /// <summary>
+        /// OnLoggedIn runs before the subscribers.
+        /// </summary>
+        public virtual void raise_LoggedIn(object o, LoggedInArgs args)
+        {
+            this.OnLoggedIn(args);
+            EventHandler<LoggedInArgs> handler = this._LoggedIn;
+            if (handler != null)
+            {
+                handler(o, args);
+            }
+        }
+
+        /// <summary>
+        /// OnLoggedOff runs before the subscribers.
+        /// </summary>
+        public virtual void raise_LoggedOff(object o, LoggedOffArgs args)
+        {
+            this.OnLoggedOff(args);
+            EventHandler<LoggedOffArgs> handler = this._LoggedOff;
+            if (handler != null)
+            {
+                handler(o, args);
+            }
+        }
+
+        /// <summary>
+        /// OnLoginFailed runs before the subscribers.
+        /// </summary>
+        public virtual void raise_LoginFailed(object o, LoginFailedArgs args)
+        {
+            this.OnLoginFailed(args);
+            EventHandler<LoginFailedArgs> handler = this._LoginFailed;
+            if (handler != null)
+            {
+                handler(o, args);
+            }
+        }
+
+        /// <summary>
+        /// OnLogoffFailed runs before the subscribers.
+        /// </summary>
+        public virtual void raise_LogoffFailed(object o, LogoffFailedArgs args)
+        {
+            this.OnLogoffFailed(args);
+            EventHandler<LogoffFailedArgs> handler = this._LogoffFailed;
+            if (handler != null)
+            {
+                handler(o, args);
+            }
+        }
+
+        /// <summary>
+        /// OnMailAlert runs before the subscribers.
+        /// </summary>
+        public virtual void raise_MailAlert(object o, MailAlertArgs args)
+        {
+            this.OnMailAlert(args);
+            EventHandler<MailAlertArgs> handler = this._MailAlert;
+            if (handler != null)
+            {
+                handler(o, args);
+            }
+        }
+
+        /// <summary>
+        /// OnMingleData runs before the subscribers.
+        /// </summary>
+        public virtual void raise_MingleData(object o, MingleDataArgs args)
+        {
+            this.OnMingleData(args);
+            EventHandler<MingleDataArgs> handler = this._MingleData;
+            if (handler != null)
+            {
+                handler(o, args);
+            }
+        }
+
+        /// <summary>
+        /// OnMingleUpdate runs before the subscribers. Only _MingleUpdate handlers are called, not
+        /// those of MingleData.
+        /// </summary>
+        public virtual void raise_MingleUpdate(object o, MingleDataArgs argss)
+        {
+            this.OnMingleUpdate(argss);
+            EventHandler<MingleDataArgs> handler = this._MingleUpdate;
+            if (handler != null)
+            {
+                handler(o, argss);
+            }
+        }
+
+        /// <summary>
+        /// OnOfflineIMReceived runs before the subscribers.
+        /// </summary>
+        public virtual void raise_OfflineIMReceived(object o, OfflineIMReceivedArgs args)
+        {
+            this.OnOfflineIMReceived(args);
+            EventHandler<OfflineIMReceivedArgs> handler = this._OfflineIMReceived;
+            if (handler != null)
+            {
+                handler(o, args);
+            }
+        }
+
+        /// <summary>
+        /// OnRemovedFromIgnoreList runs before the subscribers.
+        /// </summary>
+        public virtual void raise_RemovedFromIgnoreList(object o, RemovedFromIgnoreListArgs args)
+        {
+            this.OnRemovedFromIgnoreList(args);
+            EventHandler<RemovedFromIgnoreListArgs> handler = this._RemovedFromIgnoreList;
+            if (handler != null)
+            {
+                handler(o, args);
+            }
+        }
+
+        /// <summary>
+        /// OnUserPropertyChanged runs before the subscribers.
+        /// </summary>
+        public virtual void raise_UserPropertyChanged(object o, UserPropertyChangedArgs args)
+        {
+            this.OnUserPropertyChanged(args);
+            EventHandler<UserPropertyChangedArgs> handler = this._UserPropertyChanged;
+            if (handler != null)
+            {
+                handler(o, args);
+            }
+        }
+
+        protected virtual void OnUserPropertyChanged(UserPropertyChangedArgs a)
+        {
+        }
+
+        public virtual unsafe event EventHandler<UserPropertyChangedArgs> UserPropertyChanged
+        {
+            add
+            {
+                this._UserPropertyChanged = (EventHandler<UserPropertyChangedArgs>) Delegate.Combine(this._UserPropertyChanged, value);
+            }
+            // Unadvises m_UserPropertyChangedConnection when _UserPropertyChanged becomes null.
+            remove
+            {
+                EventConnection m_UserPropertyChangedConnection;
+                EventHandler<UserPropertyChangedArgs> handler = (EventHandler<UserPropertyChangedArgs>) Delegate.Remove(this._UserPropertyChanged, value);
+                this._UserPropertyChanged = handler;
+                if (handler == null)
+                {
+                    m_UserPropertyChangedConnection = this.m_UserPropertyChangedConnection;
+                    if (m_UserPropertyChangedConnection.IsSet())
+                    {
+                        NativeMethods.Unadvise(EventConnection.op_MemberSelection(m_UserPropertyChangedConnection));
+                    }
+                }
+            }
+        }
+
+        internal void UnhookEvents()
+        {
+        }
+
+        /// <summary>
+        /// If Dispose(true) throws, GC.SuppressFinalize is not reached and the instance stays
+        /// registered for finalization.
+        /// </summary>
+        public void Dispose()
+        {
+            this.Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+    }
+}

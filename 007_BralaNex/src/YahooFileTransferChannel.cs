@@ -1,0 +1,340 @@
+namespace BralaNex
+{
+	/// <summary>
+	/// Wraps a native file-transfer object and keeps one EventConnection per event. Handlers live
+	/// in managed delegate fields, and disposing releases the native object and every connection.
+	/// </summary>
+	public class YahooFileTransferChannel : IFileTransferChannel, System.IDisposable
+	{
+		private System.ComponentModel.PropertyChangedEventHandler _PropertyChanged;
+		private readonly EventConnection m_PropertyChangedConnection;
+		private System.EventHandler<MessageReceivedArgs> _MessageReceived;
+		private readonly EventConnection m_MessageReceivedConnection;
+		private System.EventHandler<MessageSentErrorArgs> _MessageSentError;
+		private readonly EventConnection m_MessageSentErrorConnection;
+		private System.EventHandler<MessageReceivedArgs> _MessageSent;
+		private readonly EventConnection m_MessageSentConnection;
+		private System.EventHandler<ParticipantChangedArgs> _ParticipantAdded;
+		private readonly EventConnection m_ParticipantAddedConnection;
+		private System.EventHandler<ParticipantChangedArgs> _ParticipantRemoved;
+		private readonly EventConnection m_ParticipantRemovedConnection;
+		/// <summary>
+		/// Disposed first in Dispose, before any of the event connections.
+		/// </summary>
+		internal readonly NativeFileTransfer m_embeddedp;
+
+		public virtual event System.ComponentModel.PropertyChangedEventHandler PropertyChanged
+		{
+			add
+			{
+				_PropertyChanged = ((System.ComponentModel.PropertyChangedEventHandler)(System.Delegate.Combine(_PropertyChanged, value)));
+			}
+			remove
+			{
+				EventConnection connection;
+				// When the last handler goes, the delegate becomes null. Only then, and only if
+				// the connection is set, is it passed to Module1.hge. Removing from an empty list
+				// yields null again, so repeat removals reach the IsSet check each time.
+				System.ComponentModel.PropertyChangedEventHandler delegateRemove = ((System.ComponentModel.PropertyChangedEventHandler)(System.Delegate.Remove(_PropertyChanged, value)));
+				_PropertyChanged = delegateRemove;
+				if ((delegateRemove == ((System.ComponentModel.PropertyChangedEventHandler)(null))))
+				{
+					connection = m_PropertyChangedConnection;
+					if (connection.IsSet())
+					{
+						Module1.hge(EventConnection.op_MemberSelection(connection));
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// SpecialName with the raise_ prefix marks this as the event's raise method under CLI
+		/// naming.
+		/// </summary>
+		[System.Runtime.CompilerServices.SpecialName]
+		public virtual void raise_PropertyChanged(object o, System.ComponentModel.PropertyChangedEventArgs h)
+		{
+			// Copying to a local means a handler removed on another thread between the null check
+			// and the call cannot cause a NullReferenceException.
+			System.ComponentModel.PropertyChangedEventHandler handler = _PropertyChanged;
+			if ((handler != null))
+			{
+				handler(o, h);
+			}
+		}
+
+		/// <summary>
+		/// Does nothing here. Overrides see every received message, because raise_MessageReceived
+		/// calls this even when no handler is attached.
+		/// </summary>
+		protected virtual void OnMessageReceived(MessageReceivedArgs args)
+		{
+			return;
+		}
+
+		public virtual event System.EventHandler<MessageReceivedArgs> MessageReceived
+		{
+			add
+			{
+				_MessageReceived = ((System.EventHandler<MessageReceivedArgs>)(System.Delegate.Combine(_MessageReceived, value)));
+			}
+			remove
+			{
+				EventConnection connection;
+				System.EventHandler<MessageReceivedArgs> delegateRemove = ((System.EventHandler<MessageReceivedArgs>)(System.Delegate.Remove(_MessageReceived, value)));
+				_MessageReceived = delegateRemove;
+				// Same rule as PropertyChanged: the connection is passed on only when the last
+				// handler is removed.
+				if ((delegateRemove == ((System.EventHandler<MessageReceivedArgs>)(null))))
+				{
+					connection = m_MessageReceivedConnection;
+					if (connection.IsSet())
+					{
+						Module1.hge(EventConnection.op_MemberSelection(connection));
+					}
+				}
+			}
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		public virtual void raise_MessageReceived(object o, MessageReceivedArgs args)
+		{
+			// The hook runs before subscribers, so an override sees the args first. An exception
+			// from it stops the handlers from running.
+			OnMessageReceived(args);
+			System.EventHandler<MessageReceivedArgs> handler = _MessageReceived;
+			if ((handler != null))
+			{
+				handler(o, args);
+			}
+		}
+
+		protected virtual void OnMessageSentError(MessageSentErrorArgs args)
+		{
+			return;
+		}
+
+		public virtual event System.EventHandler<MessageSentErrorArgs> MessageSentError
+		{
+			add
+			{
+				_MessageSentError = ((System.EventHandler<MessageSentErrorArgs>)(System.Delegate.Combine(_MessageSentError, value)));
+			}
+			remove
+			{
+				EventConnection connection;
+				System.EventHandler<MessageSentErrorArgs> delegateRemove = ((System.EventHandler<MessageSentErrorArgs>)(System.Delegate.Remove(_MessageSentError, value)));
+				_MessageSentError = delegateRemove;
+				if ((delegateRemove == ((System.EventHandler<MessageSentErrorArgs>)(null))))
+				{
+					connection = m_MessageSentErrorConnection;
+					if (connection.IsSet())
+					{
+						Module1.hge(EventConnection.op_MemberSelection(connection));
+					}
+				}
+			}
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		public virtual void raise_MessageSentError(object o, MessageSentErrorArgs argss)
+		{
+			OnMessageSentError(argss);
+			System.EventHandler<MessageSentErrorArgs> handler = _MessageSentError;
+			if ((handler != null))
+			{
+				handler(o, argss);
+			}
+		}
+
+		protected virtual void OnMessageSent(MessageReceivedArgs args)
+		{
+			return;
+		}
+
+		public virtual event System.EventHandler<MessageReceivedArgs> MessageSent
+		{
+			add
+			{
+				_MessageSent = ((System.EventHandler<MessageReceivedArgs>)(System.Delegate.Combine(_MessageSent, value)));
+			}
+			remove
+			{
+				EventConnection connection;
+				System.EventHandler<MessageReceivedArgs> delegateRemove = ((System.EventHandler<MessageReceivedArgs>)(System.Delegate.Remove(_MessageSent, value)));
+				_MessageSent = delegateRemove;
+				if ((delegateRemove == ((System.EventHandler<MessageReceivedArgs>)(null))))
+				{
+					connection = m_MessageSentConnection;
+					if (connection.IsSet())
+					{
+						Module1.hge(EventConnection.op_MemberSelection(connection));
+					}
+				}
+			}
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		public virtual void raise_MessageSent(object o, MessageReceivedArgs argss)
+		{
+			OnMessageSent(argss);
+			System.EventHandler<MessageReceivedArgs> handler = _MessageSent;
+			if ((handler != null))
+			{
+				handler(o, argss);
+			}
+		}
+
+		protected virtual void OnParticipantAdded(ParticipantChangedArgs args)
+		{
+			return;
+		}
+
+		public virtual event System.EventHandler<ParticipantChangedArgs> ParticipantAdded
+		{
+			add
+			{
+				_ParticipantAdded = ((System.EventHandler<ParticipantChangedArgs>)(System.Delegate.Combine(_ParticipantAdded, value)));
+			}
+			remove
+			{
+				EventConnection connection;
+				System.EventHandler<ParticipantChangedArgs> delegateRemove = ((System.EventHandler<ParticipantChangedArgs>)(System.Delegate.Remove(_ParticipantAdded, value)));
+				_ParticipantAdded = delegateRemove;
+				if ((delegateRemove == ((System.EventHandler<ParticipantChangedArgs>)(null))))
+				{
+					connection = m_ParticipantAddedConnection;
+					if (connection.IsSet())
+					{
+						Module1.hge(EventConnection.op_MemberSelection(connection));
+					}
+				}
+			}
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		public virtual void raise_ParticipantAdded(object o, ParticipantChangedArgs argss)
+		{
+			OnParticipantAdded(argss);
+			System.EventHandler<ParticipantChangedArgs> handler = _ParticipantAdded;
+			if ((handler != null))
+			{
+				handler(o, argss);
+			}
+		}
+
+		protected virtual void OnParticipantRemoved(ParticipantChangedArgs args)
+		{
+			return;
+		}
+
+		public virtual event System.EventHandler<ParticipantChangedArgs> ParticipantRemoved
+		{
+			add
+			{
+				_ParticipantRemoved = ((System.EventHandler<ParticipantChangedArgs>)(System.Delegate.Combine(_ParticipantRemoved, value)));
+			}
+			remove
+			{
+				EventConnection connection;
+				System.EventHandler<ParticipantChangedArgs> delegateRemove = ((System.EventHandler<ParticipantChangedArgs>)(System.Delegate.Remove(_ParticipantRemoved, value)));
+				_ParticipantRemoved = delegateRemove;
+				if ((delegateRemove == ((System.EventHandler<ParticipantChangedArgs>)(null))))
+				{
+					connection = m_ParticipantRemovedConnection;
+					if (connection.IsSet())
+					{
+						Module1.hge(EventConnection.op_MemberSelection(connection));
+					}
+				}
+			}
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		public virtual void raise_ParticipantRemoved(object o, ParticipantChangedArgs argss)
+		{
+			OnParticipantRemoved(argss);
+			System.EventHandler<ParticipantChangedArgs> handler = _ParticipantRemoved;
+			if ((handler != null))
+			{
+				handler(o, argss);
+			}
+		}
+
+		/// <summary>
+		/// The flag is marshalled as a one-byte value. With disposing false nothing is released.
+		/// Each nested finally makes the later disposals run even if an earlier one throws. If
+		/// several throw, the last exception replaces the earlier ones.
+		/// </summary>
+		protected virtual void Dispose(
+				[System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing)
+		{
+			if (disposing)
+			{
+				// Doing the work in finally blocks keeps a thread abort on .NET Framework from
+				// interrupting it part way.
+				try
+				{
+				}
+				finally
+				{
+					// The native object is released first, then the connections from
+					// ParticipantRemoved back to PropertyChanged, the reverse of their declaration
+					// order.
+					try
+					{
+						((System.IDisposable)(m_embeddedp)).Dispose();
+					}
+					finally
+					{
+						try
+						{
+							((System.IDisposable)(m_ParticipantRemovedConnection)).Dispose();
+						}
+						finally
+						{
+							try
+							{
+								((System.IDisposable)(m_ParticipantAddedConnection)).Dispose();
+							}
+							finally
+							{
+								try
+								{
+									((System.IDisposable)(m_MessageSentConnection)).Dispose();
+								}
+								finally
+								{
+									try
+									{
+										((System.IDisposable)(m_MessageSentErrorConnection)).Dispose();
+									}
+									finally
+									{
+										try
+										{
+											((System.IDisposable)(m_MessageReceivedConnection)).Dispose();
+										}
+										finally
+										{
+											((System.IDisposable)(m_PropertyChangedConnection)).Dispose();
+										}
+									}
+								}
+							}
+						}
+					}
+				}
+			}
+		}
+
+		public void Dispose()
+		{
+			// Finalization is suppressed only after Dispose(true) has completed, so an exception
+			// above leaves the object queued for finalization.
+			Dispose(true);
+			System.GC.SuppressFinalize(this);
+		}
+	}
+}

@@ -1,0 +1,335 @@
+using System;
+using System.ComponentModel;
+
+namespace BralaNex{   
+    /// <summary>
+    /// Channel that raises message and participant events to managed listeners. When the last
+    /// listener of an event unsubscribes, that event's connection is disconnected. Dispose releases
+    /// the embedded channel and every connection.
+    /// </summary>
+    public class YahooIMChannel : IChannel , System.IDisposable
+    {
+        /// <summary>
+        /// Disposed first in Dispose, before any event connection.
+        /// </summary>
+        internal readonly EmbeddedChannel m_embeddedp;
+
+        #region Events
+        private PropertyChangedEventHandler _PropertyChanged;
+        /// <summary>
+        /// Readonly, so this is the same connection object for the channel's whole lifetime. It is
+        /// disconnected when the last PropertyChanged listener leaves and disposed last in Dispose.
+        /// </summary>
+        private readonly EventConnection m_PropertyChangedConnection;
+        /// <summary>
+        /// Event triggered when a property has changed
+        /// </summary>
+        public virtual event PropertyChangedEventHandler PropertyChanged
+        {
+            add
+            {
+                // Only extends the invocation list. The connection is not reconnected, even after
+                // an earlier remove disconnected it.
+                _PropertyChanged = (PropertyChangedEventHandler)Delegate.Combine(_PropertyChanged, value);
+            }
+            remove
+            {
+                PropertyChangedEventHandler obj = (PropertyChangedEventHandler)Delegate.Remove(_PropertyChanged, value);
+                _PropertyChanged = obj;
+                // Removing a handler that is not attached leaves the list unchanged. If the list
+                // was already empty, obj is still null and the disconnect check runs again,
+                // guarded only by IsSet.
+                if (obj == null)
+                {
+                    EventConnection yS = m_PropertyChangedConnection;
+                    if (yS.IsSet())
+                    {
+                        // Runs only when the invocation list has just become empty, so listeners
+                        // that remain keep receiving the event. Adding a listener never touches
+                        // the connection.
+                        Module1.Disconnect(EventConnection.op_MemberSelection(yS));
+                    }
+                }
+            }
+        }
+
+        public virtual void raise_PropertyChanged(object o, PropertyChangedEventArgs e)
+        {
+            // Local copy so a concurrent unsubscribe between the check and the call cannot make
+            // the invocation hit null. Unlike the other raise methods, there is no overridable
+            // hook here.
+            PropertyChangedEventHandler propertyChanged = _PropertyChanged;
+            if (propertyChanged != null)
+            {
+                propertyChanged(o, e);
+            }
+        }
+
+        private EventHandler<MessageReceivedArgs> _MessageReceived;
+        private readonly EventConnection m_MessageReceivedConnection;
+        /// <summary>
+        /// Event triggered when a message was received
+        /// </summary>
+        protected virtual void OnMessageReceived(MessageReceivedArgs e)
+        {
+        }
+
+        public virtual event EventHandler<MessageReceivedArgs> MessageReceived
+        {
+            add
+            {
+                _MessageReceived = (EventHandler<MessageReceivedArgs>)Delegate.Combine(_MessageReceived, value);
+            }
+            remove
+            {
+                EventHandler<MessageReceivedArgs> obj = (EventHandler<MessageReceivedArgs>)Delegate.Remove(_MessageReceived, value);
+                _MessageReceived = obj;
+                if (obj == null)
+                {
+                    EventConnection yS = m_MessageReceivedConnection;
+                    if (yS.IsSet())
+                    {
+                        Module1.Disconnect(EventConnection.op_MemberSelection(yS));
+                    }
+                }
+            }
+        }
+        public virtual void raise_MessageReceived(object o, MessageReceivedArgs args)
+        {
+            // The overridable hook runs before any listener and runs even when no listener is
+            // attached.
+            OnMessageReceived(args);
+            // Copying the field to a local means a remove on another thread between the null check
+            // and the call cannot leave a null delegate to invoke, because delegates are
+            // immutable.
+            EventHandler<MessageReceivedArgs> messageReceived = _MessageReceived;
+            if (messageReceived != null)
+            {
+                messageReceived(o, args);
+            }
+        }
+
+        private EventHandler<MessageSentErrorArgs> _MessageSentError;
+        private readonly EventConnection m_MessageSentErrorConnection;
+        /// <summary>
+        /// Event triggered when message sending was failed
+        /// </summary>
+        protected virtual void OnMessageSentError(MessageSentErrorArgs e)
+        {
+        }
+
+        public virtual event EventHandler<MessageSentErrorArgs> MessageSentError
+        {
+            add
+            {
+                _MessageSentError = (EventHandler<MessageSentErrorArgs>)Delegate.Combine(_MessageSentError, value);
+            }
+            remove
+            {
+                EventHandler<MessageSentErrorArgs> obj = (EventHandler<MessageSentErrorArgs>)Delegate.Remove(_MessageSentError, value);
+                _MessageSentError = obj;
+                if (obj == null)
+                {
+                    EventConnection yS = m_MessageSentErrorConnection;
+                    if (yS.IsSet())
+                    {
+                        Module1.Disconnect(EventConnection.op_MemberSelection(yS));
+                    }
+                }
+            }
+        }
+        public virtual void raise_MessageSentError(object o, MessageSentErrorArgs argss)
+        {
+            OnMessageSentError(argss);
+            EventHandler<MessageSentErrorArgs> messageSentError = _MessageSentError;
+            if (messageSentError != null)
+            {
+                messageSentError(o, argss);
+            }
+        }
+
+        /// <summary>
+        /// Uses MessageReceivedArgs, the same argument type as MessageReceived.
+        /// </summary>
+        private EventHandler<MessageReceivedArgs> _MessageSent;
+        private readonly EventConnection m_MessageSentConnection;
+        /// <summary>
+        /// Event triggered when message sending was successful
+        /// </summary>
+        protected virtual void OnMessageSent(MessageReceivedArgs e)
+        {
+        }
+
+        public virtual event EventHandler<MessageReceivedArgs> MessageSent
+        {
+            add
+            {
+                _MessageSent = (EventHandler<MessageReceivedArgs>)Delegate.Combine(_MessageSent, value);
+            }
+            remove
+            {
+                EventHandler<MessageReceivedArgs> obj = (EventHandler<MessageReceivedArgs>)Delegate.Remove(_MessageSent, value);
+                _MessageSent = obj;
+                if (obj == null)
+                {
+                    EventConnection yS = m_MessageSentConnection;
+                    if (yS.IsSet())
+                    {
+                        Module1.Disconnect(EventConnection.op_MemberSelection(yS));
+                    }
+                }
+            }
+        }
+        public virtual void raise_MessageSent(object o, MessageReceivedArgs argss)
+        {
+            OnMessageSent(argss);
+            EventHandler<MessageReceivedArgs> eventHandler = _MessageSent;
+            if (eventHandler != null)
+            {
+                eventHandler(o, argss);
+            }
+        }
+
+        private EventHandler<ParticipantChangedArgs> _ParticipantAdded;
+        private readonly EventConnection m_ParticipantAddedConnection;
+
+        protected virtual void OnParticipantAdded(ParticipantChangedArgs e)
+        {
+        }
+
+        public virtual event EventHandler<ParticipantChangedArgs> ParticipantAdded
+        {
+            add
+            {
+                _ParticipantAdded = (EventHandler<ParticipantChangedArgs>)Delegate.Combine(_ParticipantAdded, value);
+            }
+            remove
+            {
+                EventHandler<ParticipantChangedArgs> obj = (EventHandler<ParticipantChangedArgs>)Delegate.Remove(_ParticipantAdded, value);
+                _ParticipantAdded = obj;
+                if (obj == null)
+                {
+                    EventConnection yS = m_ParticipantAddedConnection;
+                    if (yS.IsSet())
+                    {
+                        Module1.Disconnect(EventConnection.op_MemberSelection(yS));
+                    }
+                }
+            }
+        }
+        public virtual void raise_ParticipantAdded(object o, ParticipantChangedArgs argss)
+        {
+            OnParticipantAdded(argss);
+            EventHandler<ParticipantChangedArgs> participantAdded = _ParticipantAdded;
+            if (participantAdded != null)
+            {
+                participantAdded(o, argss);
+            }
+        }
+
+        private EventHandler<ParticipantChangedArgs> _ParticipantRemoved;
+        private readonly EventConnection m_ParticipantRemovedConnection;
+
+        protected virtual void OnParticipantRemoved(ParticipantChangedArgs e)
+        {
+        }
+
+        public virtual event EventHandler<ParticipantChangedArgs> ParticipantRemoved
+        {
+            add
+            {
+                _ParticipantRemoved = (EventHandler<ParticipantChangedArgs>)Delegate.Combine(_ParticipantRemoved, value);
+            }
+            remove
+            {
+                EventHandler<ParticipantChangedArgs> obj = (EventHandler<ParticipantChangedArgs>)Delegate.Remove(_ParticipantRemoved, value);
+                _ParticipantRemoved = obj;
+                if (obj == null)
+                {
+                    EventConnection yS = m_ParticipantRemovedConnection;
+                    if (yS.IsSet())
+                    {
+                        Module1.Disconnect(EventConnection.op_MemberSelection(yS));
+                    }
+                }
+            }
+        }
+        public virtual void raise_ParticipantRemoved(object o, ParticipantChangedArgs argss)
+        {
+            OnParticipantRemoved(argss);
+            EventHandler<ParticipantChangedArgs> participantRemoved = _ParticipantRemoved;
+            if (participantRemoved != null)
+            {
+                participantRemoved(o, argss);
+            }
+        }
+        #endregion
+
+        /// <summary>
+		/// Clean up any resources being used.
+		/// </summary>
+		protected virtual void Dispose(bool disposing)
+		{
+			// With disposing false nothing is released here. The embedded channel and the
+			// connections are only freed through the public Dispose.
+			if (disposing)
+			{
+				// Each nested finally makes the next Dispose run even if an earlier one throws. If
+				// several throw, only the last exception reaches the caller.
+				try
+				{
+					((IDisposable)m_embeddedp).Dispose();
+				}
+				finally
+				{
+					try
+					{
+						((IDisposable)m_ParticipantRemovedConnection).Dispose();
+					}
+					finally
+					{
+						try
+						{
+							((IDisposable)m_ParticipantAddedConnection).Dispose();
+						}
+						finally
+						{
+							try
+							{
+								((IDisposable)m_MessageSentConnection).Dispose();
+							}
+							finally
+							{
+								try
+								{
+									((IDisposable)m_MessageSentErrorConnection).Dispose();
+								}
+								finally
+								{
+									try
+									{
+										((IDisposable)m_MessageReceivedConnection).Dispose();
+									}
+									finally
+									{
+										((IDisposable)m_PropertyChangedConnection).Dispose();
+									}
+								}
+							}
+						}
+					}
+				}
+			}
+		}
+
+        /// <summary>
+        /// Releases everything now and suppresses finalization, so the object is not queued for a
+        /// finalizer afterwards.
+        /// </summary>
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+	}
+}
