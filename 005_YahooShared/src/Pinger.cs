@@ -16,7 +16,7 @@ namespace Yahoo.Shared
         private byte[] _buffer;
         private int _timeout = 5000;
         private int _rate = 5;
-        private int _ttl = Int32.MaxValue;
+        private int _ttl = 64;
         private bool _failImmediately = true;
         private int _maxAttempts = 3;
         private string _server;
@@ -38,6 +38,21 @@ namespace Yahoo.Shared
         {
             get
             {
+                return _rate;
+            }
+            set
+            {
+                _rate = value;
+            }
+        }
+
+        /// <summary>
+        /// Rate with jitter, taken once per Start.
+        /// </summary>
+        private int JitteredRate
+        {
+            get
+            {
                 // A new Random on every read, so reads made close together can return the same
                 // value.
                 Random random = new Random();
@@ -51,10 +66,6 @@ namespace Yahoo.Shared
                 Console.WriteLine("Pinger: rate={0}s", rate);
 
                 return rate;
-            }
-            set
-            {
-                _rate = value;
             }
         }
 
@@ -104,7 +115,7 @@ namespace Yahoo.Shared
             _dispatcherTimer.Tick += new EventHandler(QueryDestinationAvailable);
             // Jitter is picked once per Start, and the first ping goes out only after one
             // interval.
-            _dispatcherTimer.Interval = new TimeSpan(0, 0, Rate);
+            _dispatcherTimer.Interval = new TimeSpan(0, 0, JitteredRate);
             _dispatcherTimer.Start();
 
             Console.WriteLine("Pinger started.");

@@ -91,6 +91,8 @@ namespace Yahoo.Shared
 
 				reader.ReadEndElement();
 			}
+			// the dictionary's own end tag
+			reader.ReadEndElement();
 		}
 
 		public XmlSchema GetSchema()

@@ -222,7 +222,14 @@ namespace Yahoo.Messenger.YmGadgetWPF
         {
             if (Client != null)
             {
-                Client.ExecuteCommand("ShowUI", true);
+                try
+                {
+                    Client.ExecuteCommand("ShowUI", true);
+                }
+                catch
+                {
+                    ReconnectClient();
+                }
             }
             else
             {
@@ -756,7 +763,11 @@ namespace Yahoo.Messenger.YmGadgetWPF
         }
         public void SetBuddy(BuddyDataObject data)
         {
-            // Null data throws here before anything is queued. OnDrop's catch absorbs that.
+            // Null data is ignored, so a drop without a buddy leaves the contact as it was.
+            if (data == null)
+            {
+                return;
+            }
             Trace.WriteLine(string.Format("SetBuddy called with data = {0}", data.UniqueUserId));
             this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal,
                                         new OneArgDelegate(SetBuddyInfo),

@@ -18,6 +18,14 @@ namespace Yahoo.Messenger.YmGadgetWPF
     public class YmGadgetSettings : GadgetSettingsBase
     {
         const char SEPARATOR_CHAR = '\u0001';
+        /// <summary>
+        /// XmlSerializer needs a parameterless constructor. Without a gadget the settings file is
+        /// named through FileName.
+        /// </summary>
+        public YmGadgetSettings()
+        {
+        }
+
         public YmGadgetSettings(GadgetBase gadget) : base(gadget)
         {
         }

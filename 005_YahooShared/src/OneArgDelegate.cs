@@ -1,0 +1,4 @@
+namespace Yahoo.Shared
+{
+    public delegate void OneArgDelegate(object arg);
+}

@@ -1,0 +1,103 @@
+using System;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using Xunit;
+using Yahoo.Shared;
+
+namespace Yahoo.Shared.Tests
+{
+    public class RunOnceTests
+    {
+        static string UniqueName()
+        {
+            return "RunOnceTest" + Guid.NewGuid().ToString("N");
+        }
+
+        // Stands in for a running instance: accepts one connection on the name's port and returns
+        // what was sent.
+        static string ReceiveOne(string appName, Action start)
+        {
+            var listener = new TcpListener(IPAddress.Loopback, RunOnce.GetPort(appName));
+            listener.Start();
+            try {
+                start();
+                Assert.True(listener.Pending(), "nothing connected");
+                using (TcpClient client = listener.AcceptTcpClient()) {
+                    client.ReceiveTimeout = 5000;
+                    byte[] buff = new byte[1024];
+                    int n = client.GetStream().Read(buff, 0, buff.Length);
+                    return Encoding.ASCII.GetString(buff, 0, n);
+                }
+            }
+            finally {
+                listener.Stop();
+            }
+        }
+
+        [Fact]
+        public void FirstStartRunsTheAppOnceAndReleasesTheName()
+        {
+            string name = UniqueName();
+            int runs = 0, innerRuns = 0;
+            RunOnce.StartApplication(name, true, true, delegate {
+                runs++;
+                // A second start while the first runs does not run the app again.
+                RunOnce.StartApplication(name, true, true, delegate { innerRuns++; }, null, null);
+            }, null, null);
+            Assert.Equal(1, runs);
+            Assert.Equal(0, innerRuns);
+
+            RunOnce.StartApplication(name, true, true, delegate { runs++; }, null, null);
+            Assert.Equal(2, runs);
+        }
+
+        [Fact]
+        public void SecondStartAsksTheRunningInstanceToShow()
+        {
+            string name = UniqueName();
+            bool ran = false;
+            string sent = ReceiveOne(name, () => RunOnce.StartApplication(name, true, false, delegate { ran = true; }, null, null));
+            Assert.Equal("show", sent);
+            Assert.False(ran);
+        }
+
+        [Fact]
+        public void KillSendsShutdownAndIgnoresAMissingInstance()
+        {
+            string name = UniqueName();
+            Assert.Equal("shutdown", ReceiveOne(name, () => RunOnce.KillAppIfRunning(name)));
+            RunOnce.KillAppIfRunning(name);
+        }
+
+        [Fact]
+        public void PortIsStableAndInTheDynamicRange()
+        {
+            Assert.Equal(RunOnce.GetPort("YahooMessengerDiablo"), RunOnce.GetPort("YahooMessengerDiablo"));
+            Assert.Equal(61579, RunOnce.GetPort("YahooMessengerDiablo"));
+            for (int i = 0; i < 200; i++) {
+                int port = RunOnce.GetPort(UniqueName());
+                Assert.InRange(port, 49152, 65535);
+            }
+        }
+
+        [Fact]
+        public void MessagesAreReadUpToTheFirstZeroAndTrimmed()
+        {
+            int shows = 0, shutdowns = 0;
+            ZeroArgDelegate show = delegate { shows++; };
+            ZeroArgDelegate shutdown = delegate { shutdowns++; };
+
+            byte[] padded = new byte[1024];
+            Encoding.ASCII.GetBytes("show").CopyTo(padded, 0);
+            RunOnce.HandleMessage(padded, show, shutdown);
+            RunOnce.HandleMessage(Encoding.ASCII.GetBytes(" shutdown\r\n"), show, shutdown);
+            RunOnce.HandleMessage(Encoding.ASCII.GetBytes("Show"), show, shutdown);
+            RunOnce.HandleMessage(new byte[1024], show, shutdown);
+
+            Assert.Equal(1, shows);
+            Assert.Equal(1, shutdowns);
+        }
+    }
+}
