@@ -4,7 +4,6 @@ using System.Security.Authentication;
 using System.Security.Permissions;
 using System.Web;
 using System.Windows;
-using Yahoo.Messenger.Shared;
 using BralaNex;
 using Yahoo.Messenger.YmCore;
 

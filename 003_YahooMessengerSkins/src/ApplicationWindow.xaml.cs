@@ -11,6 +11,7 @@ using Yahoo.Messenger.YmCore;
 using Yahoo.Messenger.YmCore.Preferences;
 using Yahoo.Shared;
 using Yahoo.SharedWPF;
+using Yahoo.Shared.Behaviors.WPF;
 using BralaNex;
 
 namespace Yahoo.Messenger.Skins
@@ -113,9 +114,9 @@ namespace Yahoo.Messenger.Skins
 
 		protected override bool UserApprovesClose()
 		{
-			// The prompt appears only when a conversation window is open. Answering No returns
-			// false, so the window stays open.
-			if (ConversationWindow.AllWindows.Count > 0)
+			// The prompt appears only when a conversation window is open and no approved shutdown
+			// is closing the window. Answering No returns false, so the window stays open.
+			if (ConversationWindow.AllWindows.Count > 0 && !YmDefaultSkin.ShuttingDown)
 			{
 				MessageBoxResult result = StyledMessageBox.Show(Application.Current.MainWindow, "There are one or more open conversations.  Do you still wish to sign out?", "Yahoo! Messenger Sign Out", MessageBoxButton.YesNo);
 

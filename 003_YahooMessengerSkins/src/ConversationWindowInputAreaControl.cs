@@ -999,7 +999,10 @@ namespace Yahoo.Messenger.Skins
                 rtb.IsUndoEnabled = wasEnabled;
             }
 
-            _textMessageTextBox.Text = "";
+            if (_textMessageTextBox != null)
+            {
+                _textMessageTextBox.Text = "";
+            }
         }
 
         

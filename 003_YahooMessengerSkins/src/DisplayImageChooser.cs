@@ -159,7 +159,7 @@ namespace Yahoo.Messenger.Skins
 
             browseDialog.CheckFileExists = true;
             browseDialog.CheckPathExists = true;
-            string allImageFiles = "*.BMP;.ICO;*.GIF;*.JPG;*.JPEG;*.PNG;*.TIF;*.TIFF";
+            string allImageFiles = "*.BMP;*.ICO;*.GIF;*.JPG;*.JPEG;*.PNG;*.TIF;*.TIFF";
             browseDialog.Filter = String.Format("Image Files({0})|{0}|All files (*.*)|*.*", allImageFiles); 
             browseDialog.FilterIndex = 0;
             browseDialog.Multiselect = false;

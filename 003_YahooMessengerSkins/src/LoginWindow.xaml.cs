@@ -487,7 +487,9 @@ namespace Yahoo.Messenger.Skins
 			CheckBox cb = sender as CheckBox;
 			if (null != cb)
 			{
+				cb.IsChecked = GeneralApplicationPrefs.Instance.SigninAutomatically;
 				cb.Checked += new RoutedEventHandler(cbSignInAutomatically_Checked);
+				cb.Unchecked += new RoutedEventHandler(cbSignInAutomatically_Checked);
 				cb.Unloaded += new RoutedEventHandler(cbSignInAutomatically_Unloaded);
 			}
 		}
@@ -497,9 +499,14 @@ namespace Yahoo.Messenger.Skins
 			CheckBox cb = sender as CheckBox;
 			if (null != cb)
 			{
-				// Only the Checked event is wired, so unchecking does not reset this preference
-				// here.
-				GeneralApplicationPrefs.Instance.RememberMyPassword = true;
+				// Checked and Unchecked both come here. Signing in automatically needs the remembered
+				// password as well, so checking turns that on too.
+				GeneralApplicationPrefs.Instance.SigninAutomatically = (cb.IsChecked == true);
+				if (cb.IsChecked == true)
+				{
+					GeneralApplicationPrefs.Instance.RememberMyPassword = true;
+				}
+				GeneralApplicationPrefs.Instance.Save();
 			}
 		}
 
@@ -511,6 +518,7 @@ namespace Yahoo.Messenger.Skins
 				cb.Loaded -= new RoutedEventHandler(cbSignInAutomatically_Loaded);
 				cb.Unloaded -= new RoutedEventHandler(cbSignInAutomatically_Unloaded);
 				cb.Checked -= new RoutedEventHandler(cbSignInAutomatically_Checked);
+				cb.Unchecked -= new RoutedEventHandler(cbSignInAutomatically_Checked);
 			}
 		}
 

@@ -385,7 +385,7 @@ namespace Yahoo.Messenger.Skins
 				foreach (ConversationWindow cw in ConversationWindow.AllWindows)
 					cw.Reset();
 
-				this.RootWindow.DWMchanged = true;
+				this.RootWindow.DWMchanged = false;
 			}
 		}
 
@@ -802,8 +802,8 @@ namespace Yahoo.Messenger.Skins
 				}
 				else
 				{
-					Trace.WriteLineIf(OSUtils.TraceSwitch.TraceError, "Error: Attempt to move buddy {0} that isn't in the Contacts list!",
-						data.User.DisplayText);
+					Trace.WriteLineIf(OSUtils.TraceSwitch.TraceError, String.Format("Error: Attempt to move buddy {0} that isn't in the Contacts list!",
+						data.User.DisplayText));
 				}
 			}
 			else
@@ -2479,7 +2479,7 @@ namespace Yahoo.Messenger.Skins
 					// instance under construction instead of recursing. BeginInit and EndInit make
 					// the view type, sort, grouping and source take effect together.
 					_buddyListCvs = new CollectionViewSource();
-					_buddyListCvs.BeginInit();
+					((ISupportInitialize)_buddyListCvs).BeginInit();
 
 					_buddyListCvs.CollectionViewType = typeof(FlatCollectionView<DiabloUser>);
 
@@ -2556,7 +2556,7 @@ namespace Yahoo.Messenger.Skins
 
 					_buddyListCvs.Source = cvsBuddyListSourceCollection;
 
-					_buddyListCvs.EndInit();
+					((ISupportInitialize)_buddyListCvs).EndInit();
 
 					// Filtering is on from creation. OnPreviewUserLoggedOn turns it off and
 					// OnUserLoggedOn turns it back on.

@@ -90,7 +90,7 @@ namespace Yahoo.Messenger.Skins
             if (   tb != null
                 && Args != null
                 && Args.user != null
-                && Args.message.Length > 0 )
+                && !String.IsNullOrEmpty(Args.message) )
             {
                 string sFormat = SkinManager.loadStringFromSkinResourceDictionary("BuddyAddRequestDeniedSays", "{0} says: {1}");
                 tb.Text = String.Format(sFormat, Args.user.yahooUserId, Args.message);

@@ -63,7 +63,7 @@ namespace Yahoo.Messenger.Skins
             TextBlock _tbSays = sender as TextBlock;
             // The sender's note is shown only when present and non-empty; otherwise its TextBlock
             // is collapsed.
-            if (Args != null && Args.user != null && Args.message.Length > 0)
+            if (Args != null && Args.user != null && !String.IsNullOrEmpty(Args.message))
             {
                 // show the buddy's message
                 string sFormat = SkinManager.loadStringFromSkinResourceDictionary("BuddyAddReqeuestedSays", "{0} says: {1}");
@@ -144,7 +144,7 @@ namespace Yahoo.Messenger.Skins
         private void OnRadioButtonAllowLoaded(object sender, EventArgs args)
         {
             RadioButton _radioButtonAllow = sender as RadioButton;
-            _radioButtonAllow.Content = SkinManager.loadStringFromSkinResourceDictionary("BuddyAddRequestedAllow", "What do you want to do?");
+            _radioButtonAllow.Content = SkinManager.loadStringFromSkinResourceDictionary("BuddyAddRequestedAllow", "Allow");
             // Cached at load; Finish reads IsChecked from this reference.
             radioButtonAllow = _radioButtonAllow;
         }
@@ -152,7 +152,7 @@ namespace Yahoo.Messenger.Skins
         private void OnRadioButtonDisallowLoaded(object sender, EventArgs args)
         {
             RadioButton _radioButtonDisallow = sender as RadioButton;
-            _radioButtonDisallow.Content = SkinManager.loadStringFromSkinResourceDictionary("BuddyAddRequestedDisallow", "What do you want to do?");
+            _radioButtonDisallow.Content = SkinManager.loadStringFromSkinResourceDictionary("BuddyAddRequestedDisallow", "Do not allow");
             // Cached at load; Finish reads IsChecked from this reference.
             radioButtonDisallow = _radioButtonDisallow;
         }

@@ -25,8 +25,6 @@ namespace Yahoo.Messenger.Skins
     using System.Reflection;
     using Yahoo.Messenger.YmCore;
     using Yahoo.Messenger.Skins.Preferences;
-    using Yahoo.SearchAPI.YML.MailAPI;
-    using Yahoo.Messenger.Detail;
 
     /// <summary>
     /// Base window that wires the preferences, color picker, add contact, about and feedback
@@ -508,7 +506,6 @@ namespace Yahoo.Messenger.Skins
             // Cleared first so values from a previous opening do not carry over.
             AddContactControl.Data.Clear();
             AddContactControl.Data.UserID = user != null ? user.Id : string.Empty;
-            AddContactControl.Data.CloudID = BuddyNetworkID.NetworkLive;
             AddContactControl.Data.GroupName = strGroupName;
             AddContactControl.IsUserIDEditable = IsAddContactUserIDEditable;
             AddContactControl.IsGroupEditable = bEditGroup;

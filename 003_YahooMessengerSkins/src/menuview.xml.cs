@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Yahoo.Messenger.YmCore;
-using Yahoo.Messenger.Services;
 using System.Windows.Media;
 
 namespace Yahoo.Messenger.Skins
@@ -87,6 +86,7 @@ namespace Yahoo.Messenger.Skins
 
         protected override void OnInitialized(EventArgs e)
         {
+            base.OnInitialized(e);
         }
 
         #region public static void SetBlockContextMenuView(DependencyObject dependencyObject, bool mv) { ... }

@@ -101,20 +101,11 @@ namespace Yahoo.Messenger.YmCore
         #region public methods
 
         /// <summary>
-        /// Leaves the typing indicator and the typing timer null. Close, ReceiveIMessage and the
-        /// typing methods dereference both, so they need one of the constructors that take a
-        /// DiabloUser.
+        /// Sets up the typing indicator and the typing timer, which Close, ReceiveIMessage and the
+        /// typing methods use.
         /// </summary>
         public Conversation()
         {
-        }
-
-        public Conversation( DiabloUser otherParty, bool bInitiatedByOtherParty )
-            : this()
-        {
-            OtherParty = otherParty;
-            InitiatedByOtherParty = bInitiatedByOtherParty;
-
             OtherPartyIsTypingMessage = new IsTypingMessage();
             OtherPartyIsTypingMessage.IsVisible = false;
             // The TimeStamp is set before the PropertyChanged handler is attached, so this first
@@ -131,6 +122,13 @@ namespace Yahoo.Messenger.YmCore
             // Five seconds without a SendIsTypingMessage call ends the notice: calls at 0, 2 and 4
             // s send one "typing" notice at 0 s, and the tick at 9 s sends "not typing".
             _userIsTypingTimer.Interval = TimeSpan.FromSeconds(5);
+        }
+
+        public Conversation( DiabloUser otherParty, bool bInitiatedByOtherParty )
+            : this()
+        {
+            OtherParty = otherParty;
+            InitiatedByOtherParty = bInitiatedByOtherParty;
         }
 
         void OtherPartyIsTypingMessage_PropertyChanged(object sender, PropertyChangedEventArgs e)
@@ -445,7 +443,12 @@ namespace Yahoo.Messenger.YmCore
             {
                 if ( BuzzMessage.IsBuzz( e.message ) )
                 {
-                    ReceiveMessage( new BuzzMessage() );
+                    BuzzMessage buzzMessage = new BuzzMessage();
+                    buzzMessage.TimeStamp = e.message.timestamp;
+                    buzzMessage.Sender = SessionManager.Current.CurrentUser;
+                    buzzMessage.Recipient = OtherParty;
+                    buzzMessage.OriginalPELRAREXMessage = e.message;
+                    ReceiveMessage( buzzMessage );
                 }
                 else
                 {

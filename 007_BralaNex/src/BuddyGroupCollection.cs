@@ -9,7 +9,7 @@ namespace BralaNex
 	/// Buddy-group counterpart of UserCollectionBase: read-only, change-notifying, with mutating
 	/// members as no-ops.
 	/// </summary>
-	public class BuddyGroupCollectionBase : BuddyGroupListBase, IDisposable
+	public class BuddyGroupCollectionBase : BuddyGroupListBase, IList, IList<IBuddyGroup>, INotifyCollectionChanged, IDisposable
 	{
 		private NotifyCollectionChangedEventHandler m_CollectionChanged;
 		private readonly EventConnection m_CollectionChangedConnection = new EventConnection();
@@ -173,6 +173,31 @@ namespace BralaNex
 			Dispose(true);
 			GC.SuppressFinalize(this);
 		}
+
+		#region engine
+		/// <summary>
+		/// Changes made by the engine; each raises CollectionChanged.
+		/// </summary>
+		internal void AddItem(IBuddyGroup item)
+		{
+			m_items.Add(item);
+			raise_CollectionChanged(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, item, m_items.Count - 1));
+		}
+		internal void RemoveItem(IBuddyGroup item)
+		{
+			int index = m_items.IndexOf(item);
+			if (index >= 0)
+			{
+				m_items.RemoveAt(index);
+				raise_CollectionChanged(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, item, index));
+			}
+		}
+		internal void ClearItems()
+		{
+			m_items.Clear();
+			raise_CollectionChanged(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
+		}
+		#endregion
 	};
 
 	public class BuddyGroupCollection : BuddyGroupCollectionBase

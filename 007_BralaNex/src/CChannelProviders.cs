@@ -97,6 +97,23 @@ namespace BralaNex {
             // Suppresses finalization because cleanup has already run.
             GC.SuppressFinalize(this);
         }
+
+        #region engine
+        private readonly ClientEngine m_engine;
+
+        internal YahooIMChannelProvider(ClientEngine engine) {
+            m_embeddedp = new NativeChannelErrorHandle();
+            m_engine = engine;
+        }
+
+        /// <summary>
+        /// The open channel with participant, or a new one. Channels that the other party opens are
+        /// announced through NewChannel before their first message.
+        /// </summary>
+        public virtual IChannel findOrCreateChannel(IUser participant, ref YCPError error) {
+            return m_engine.FindOrCreateIMChannel(participant, ref error, false);
+        }
+        #endregion
     };
     
     /// <summary>
@@ -176,6 +193,23 @@ namespace BralaNex {
             Dispose(true);
             GC.SuppressFinalize(this);
         }
+
+        #region engine
+        private readonly ClientEngine m_engine;
+
+        internal YahooFileTransferChannelProvider(ClientEngine engine) {
+            m_embeddedp = new NativeIMHandle();
+            m_engine = engine;
+        }
+
+        /// <summary>
+        /// The open channel with participant, or a new one. Channels that the other party opens are
+        /// announced through NewChannel before their first message.
+        /// </summary>
+        public virtual IChannel findOrCreateChannel(IUser participant, ref YCPError error) {
+            return m_engine.FindOrCreateFileTransferChannel(participant, ref error, false);
+        }
+        #endregion
     };
     
     /// <summary>
@@ -255,6 +289,20 @@ namespace BralaNex {
             Dispose(true);
             GC.SuppressFinalize(this);
         }
+
+        #region engine
+        internal YahooPhotoSharingChannelProvider() {
+            m_embeddedp = new NativeBuddyHandle();
+        }
+
+        /// <summary>
+        /// The engine carries no photo sharing, so no channel is handed out.
+        /// </summary>
+        public virtual IChannel findOrCreateChannel(IUser participant, ref YCPError error) {
+            error = new YCPError(YCPErrorCode.PELRAREX_NotImplemented, "YMSG.NotAvailable");
+            return null;
+        }
+        #endregion
     };
     
     /// <summary>
@@ -334,5 +382,19 @@ namespace BralaNex {
             Dispose(true);
             GC.SuppressFinalize(this);
         }
+
+        #region engine
+        internal YahooPluginChannelProvider() {
+            m_embeddedp = new NativeGroupHandle();
+        }
+
+        /// <summary>
+        /// The engine carries no plugins, so no channel is handed out.
+        /// </summary>
+        public virtual IChannel findOrCreateChannel(IUser participant, ref YCPError error) {
+            error = new YCPError(YCPErrorCode.PELRAREX_NotImplemented, "YMSG.NotAvailable");
+            return null;
+        }
+        #endregion
     };
 }

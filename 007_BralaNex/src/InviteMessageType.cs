@@ -10,6 +10,7 @@ namespace BralaNex
 		IMT_CANCEL = 3,
 		IMT_DECLINE = 2,
 		IMT_ACCEPT = 1,
-		IMT_INVITE = 0
+		IMT_INVITE = 0,
+		Invite = IMT_INVITE
 	}
 }

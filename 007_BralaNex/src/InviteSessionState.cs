@@ -11,6 +11,7 @@ namespace BralaNex
 		ISS_ACCEPTED,
 		ISS_COMPLETED,
 		ISS_DECLINED,
-		ISS_CANCELLED
+		ISS_CANCELLED,
+		Terminated
 	}
 }

@@ -67,5 +67,44 @@ namespace BralaNex {
             this.Dispose(true);
             System.GC.SuppressFinalize(this);
         }
+
+        #region engine
+        private readonly IUserDomain m_domain;
+        private readonly string m_number;
+        private readonly YahooStatus m_status;
+
+        internal PhoneUser(IUserDomain domain, string number)
+        {
+            m_embeddedp = new ResourceHandle();
+            m_domain = domain;
+            m_number = number;
+            m_status = new YahooStatus(this);
+        }
+
+        public virtual string uniqueUserId { get { return "phone/" + m_number; } }
+        public virtual string displayName { get { return m_number; } }
+        public virtual IUserDomain userDomain { get { return m_domain; } }
+        /// <summary>
+        /// A telephone number has no presence.
+        /// </summary>
+        public virtual bool isOnline { [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] get { return false; } }
+        public virtual IStatus status { get { return m_status; } }
+
+        public virtual string getType() { return GetType().Name; }
+        [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+        public virtual bool isType(string type) { return PropertyContainer.IsType(this, type); }
+
+        public virtual unsafe NativeUser* getNativeIUserPtr(NativeUser* p0) { return null; }
+        public virtual unsafe NativeObject* getNativePtr(NativeObject* p0) { return null; }
+
+        private bool m_notificationsOff;
+
+        public virtual string getStringProperty(string propertyName) { return PropertyContainer.GetStringProperty(this, propertyName); }
+        public virtual string toXML() { return PropertyContainer.ToXml(this); }
+        [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+        public virtual bool getPropertyNotificationsOn() { return !m_notificationsOff; }
+        public virtual void disablePropertyNotifications() { m_notificationsOff = true; }
+        public virtual void enablePropertyNotifications() { m_notificationsOff = false; }
+        #endregion
     }
 }

@@ -7,6 +7,9 @@ namespace BralaNex
 	{
 		VisibleTo,
 		InvisibleTo,
-		None
+		None,
+		YVIS_NONE = None,
+		YVIS_HIDDEN = InvisibleTo,
+		YVIS_IGNORED = VisibleTo
 	}
 }

@@ -22,6 +22,19 @@ namespace BralaNex
 		/// </summary>
 		Offline = -1,
 		Unknown = 14,
-		Custom = 99
+		Custom = 99,
+		_AVAILABLE = Available,
+		_BRB = BeRightBack,
+		_BUSY = Busy,
+		_IDLE = Idle,
+		_CUSTOM = Custom,
+		_LUNCH = OutToLunch,
+		_PHONE = OnThePhone,
+		_VACATION = OnVacation,
+		_WORK = 100,
+		_MEETING = 101,
+		_GAMING_OR_OTHER_GROUP = 102,
+		_STEALTH_PERM_OFFLINE = 103,
+		_NO_REAL_STATUS = 104
 	}
 }

@@ -9,7 +9,7 @@ namespace BralaNex
 	/// Read-only, change-notifying list of users over UserListBase; lookups and indexing delegate
 	/// to the base, while every mutating member is a no-op.
 	/// </summary>
-	public class UserCollectionBase : UserListBase, IDisposable
+	public class UserCollectionBase : UserListBase, IList, IList<IUser>, INotifyCollectionChanged, IDisposable
 	{
 		private NotifyCollectionChangedEventHandler m_CollectionChanged;
 		private readonly EventConnection m_CollectionChangedConnection = new EventConnection();
@@ -181,6 +181,31 @@ namespace BralaNex
 			Dispose(true);
 			GC.SuppressFinalize(this);
 		}
+
+		#region engine
+		/// <summary>
+		/// Changes made by the engine; each raises CollectionChanged.
+		/// </summary>
+		internal void AddItem(IUser item)
+		{
+			m_items.Add(item);
+			raise_CollectionChanged(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, item, m_items.Count - 1));
+		}
+		internal void RemoveItem(IUser item)
+		{
+			int index = m_items.IndexOf(item);
+			if (index >= 0)
+			{
+				m_items.RemoveAt(index);
+				raise_CollectionChanged(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, item, index));
+			}
+		}
+		internal void ClearItems()
+		{
+			m_items.Clear();
+			raise_CollectionChanged(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
+		}
+		#endregion
 	};
 
 	public class UserCollection : UserCollectionBase

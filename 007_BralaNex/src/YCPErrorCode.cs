@@ -1,8 +1,8 @@
 namespace BralaNex
 {
 	/// <summary>
-	/// Three groups with their own numbering, so the numeric ranges overlap: TokenAuth values start
-	/// at 39, the same as YCP_threadInsufficientResources.
+	/// Three groups with their own numbering: YCP 0-38, TokenAuth 39-52 (right after
+	/// YCP_threadInsufficientResources = 38), PELRAREX 53-72. No two of these values are equal.
 	/// </summary>
 	public enum YCPErrorCode
 	{
@@ -69,8 +69,7 @@ namespace BralaNex
 		PELRAREX_Communications_InvalidParticipant,
 		PELRAREX_Communications_NotEnoughParticipants,
 		/// <summary>
-		/// Restarts at 39, so TokenAuth_UnknownStatus and YCP_threadInsufficientResources share a
-		/// value and cannot be told apart by number alone.
+		/// Restarts at 39, filling the gap between the YCP group (up to 38) and the PELRAREX group.
 		/// </summary>
 		TokenAuth_UnknownStatus = 39,
 		TokenAuth_GeneralError,
@@ -85,6 +84,10 @@ namespace BralaNex
 		TokenAuth_AccountSuspended,
 		TokenAuth_AccountKids,
 		TokenAuth_UnverifiedAccount,
-		TokenAuth_PartnerSSLSubmit
+		TokenAuth_PartnerSSLSubmit,
+		NoError = YCP_none,
+		PasswordIncorrect = TokenAuth_InvalidPassword,
+		LoginUnknownError1 = TokenAuth_IdDoesNotExist,
+		LoginUnknownError2 = TokenAuth_UnknownStatus
 	}
 }

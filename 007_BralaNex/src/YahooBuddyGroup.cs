@@ -60,5 +60,38 @@ public class YahooBuddyGroup : IBuddyGroup, IDisposable
         Dispose(true);
         GC.SuppressFinalize(this);
     }
+
+    #region engine
+    internal string m_name;
+    internal readonly UserCollection m_buddies = new UserCollection();
+
+    internal YahooBuddyGroup(YahooBuddyNetwork network, string name)
+    {
+        m_embeddedp = new NativeParticipantHandle();
+        m_name = name;
+    }
+
+    public virtual string GroupName { get { return m_name; } }
+    public virtual UserCollection getBuddiesInGroup() { return m_buddies; }
+    private bool m_notificationsOff;
+
+    public virtual string getStringProperty(string propertyName) { return PropertyContainer.GetStringProperty(this, propertyName); }
+    public virtual string toXML() { return PropertyContainer.ToXml(this); }
+    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+    public virtual bool getPropertyNotificationsOn() { return !m_notificationsOff; }
+    public virtual void disablePropertyNotifications() { m_notificationsOff = true; }
+    public virtual void enablePropertyNotifications() { m_notificationsOff = false; }
+
+    /// <summary>
+    /// Raises PropertyChanged unless notifications are disabled.
+    /// </summary>
+    internal void NotifyPropertyChanged(string name)
+    {
+        if (!m_notificationsOff)
+        {
+            raise_PropertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs(name));
+        }
+    }
+    #endregion
 }
 }

@@ -1112,5 +1112,191 @@ namespace BralaNex
             this.Dispose(true);
             GC.SuppressFinalize(this);
         }
+
+        #region engine
+        internal readonly ClientEngine m_engine;
+
+        /// <summary>
+        /// Nothing connects before login; ServerHost and ServerPort say where to.
+        /// </summary>
+        public YahooBuddyNetwork()
+        {
+            this.m_embeddedp = new NativeAlertHandle();
+            this.ServerHost = "localhost";
+            this.ServerPort = WireProtocol.DefaultPort;
+            this.m_engine = new ClientEngine(this);
+        }
+
+        /// <summary>
+        /// Host name of the messenger server.
+        /// </summary>
+        public string ServerHost { get; set; }
+        public int ServerPort { get; set; }
+
+        /// <summary>
+        /// Starts signing in and returns at once: BeforeLoggedIn and LoggedIn follow, or LoginFailed. A
+        /// null password signs in with the token stored for userId by an earlier login with remember set.
+        /// Events come on the SynchronizationContext current here, or on the engine's thread when none.
+        /// </summary>
+        public virtual YCPError login(string userId, string password, [MarshalAs(UnmanagedType.U1)] bool visible, [MarshalAs(UnmanagedType.U1)] bool remember)
+        {
+            return this.m_engine.Login(userId, password, visible, remember);
+        }
+
+        /// <summary>
+        /// Stops a login that has not completed; LoginFailed follows.
+        /// </summary>
+        public virtual void cancelLogin()
+        {
+            this.m_engine.CancelLogin();
+        }
+
+        /// <summary>
+        /// LoggedOff follows. A sign-out that nobody asked for raises LogoffFailed instead.
+        /// </summary>
+        public virtual YCPError logoff()
+        {
+            return this.m_engine.Logoff();
+        }
+
+        /// <summary>
+        /// The stored remember-password token of the user, or null.
+        /// </summary>
+        public virtual string getTokenCredentials(string userId)
+        {
+            return this.m_engine.m_tokens.Get(userId);
+        }
+
+        public virtual BuddyGroupCollection getBuddyGroups()
+        {
+            return this.m_engine.m_groups;
+        }
+
+        /// <summary>
+        /// The group of that name, or null. A group emptied in this session keeps its object, which is
+        /// then not in getBuddyGroups().
+        /// </summary>
+        public virtual IBuddyGroup getBuddyGroupObject(string name)
+        {
+            return this.m_engine.FindGroup(name);
+        }
+
+        public virtual YahooBuddyGroup getYahooBuddyGroupObject(string name)
+        {
+            return this.m_engine.FindGroup(name);
+        }
+
+        /// <summary>
+        /// The signed-in user; null while signed out.
+        /// </summary>
+        public virtual YahooMyself getYahooMyself()
+        {
+            return this.m_engine.m_myself;
+        }
+
+        /// <summary>
+        /// The user of a uuid made by YahooUser.GenerateUUID, also when not a buddy; always the same object.
+        /// </summary>
+        public virtual IUser getUserObject(string uniqueUserId)
+        {
+            return this.m_engine.GetUserObject(uniqueUserId);
+        }
+
+        public virtual string getUserDomainId()
+        {
+            return "yahoo";
+        }
+
+        /// <summary>
+        /// BuddyAdded or BuddyAddError follows; the user's answer later comes as BuddyAddAccepted or
+        /// BuddyAddDenied.
+        /// </summary>
+        public virtual YCPError addBuddy(string userId, string groupName, string message)
+        {
+            return this.m_engine.AddBuddy(userId, groupName, message);
+        }
+
+        public virtual YCPError removeBuddy(IUser user, IBuddyGroup group)
+        {
+            return this.m_engine.RemoveBuddy(user, group);
+        }
+
+        public virtual YCPError moveBuddy(IUser user, IBuddyGroup fromGroup, IBuddyGroup toGroup)
+        {
+            return this.m_engine.MoveBuddy(user, fromGroup, toGroup == null ? null : toGroup.GroupName);
+        }
+
+        /// <summary>
+        /// Moves into a group by name, also one that has no object yet (an empty group of the caller).
+        /// </summary>
+        public virtual YCPError moveBuddy(IUser user, IBuddyGroup fromGroup, string toGroupName)
+        {
+            return this.m_engine.MoveBuddy(user, fromGroup, toGroupName);
+        }
+
+        /// <summary>
+        /// When the server has renamed it, the group raises PropertyChanged("GroupName").
+        /// </summary>
+        public virtual YCPError renameGroup(IBuddyGroup group, string newName)
+        {
+            return this.m_engine.RenameGroup(group, newName);
+        }
+
+        public virtual void acceptBuddyRequest(YahooUser user)
+        {
+            this.m_engine.Send(WireProtocol.Accept, user.yahooUserId);
+        }
+
+        public virtual void declineBuddyRequest(YahooUser user, string reason)
+        {
+            this.m_engine.Send(WireProtocol.Decline, user.yahooUserId, reason ?? string.Empty);
+        }
+
+        /// <summary>
+        /// How we show ourselves to that user: VisibleTo (always online), InvisibleTo (never) or None
+        /// (as defaultVisibility says).
+        /// </summary>
+        public virtual StealthSetting getStealthSetting(IUser user)
+        {
+            YahooUser buddy = user as YahooUser;
+            return buddy == null ? StealthSetting.None : buddy.m_stealth;
+        }
+
+        public virtual YCPError setStealthSetting(IUser user, StealthSetting setting)
+        {
+            return this.m_engine.SetStealth(user, setting);
+        }
+
+        /// <summary>
+        /// The provider of channels for typeof(IIMMessage), typeof(IFileTransferMessage) or
+        /// typeof(IMediaMessage) (which answers that media is not available); null for other types.
+        /// </summary>
+        public virtual IChannelProvider getChannelProvider(Type messageType)
+        {
+            if (messageType == typeof(IIMMessage))
+            {
+                return this.m_engine.m_imProvider;
+            }
+            if (messageType == typeof(IFileTransferMessage))
+            {
+                return this.m_engine.m_ftProvider;
+            }
+            if (messageType == typeof(IMediaMessage))
+            {
+                return this.m_engine.m_mediaProvider;
+            }
+            return null;
+        }
+
+        public virtual unsafe NativeObject* getNativePtr(NativeObject* p0)
+        {
+            return null;
+        }
+
+        public virtual unsafe NativeUserDomain* getNativeIUserDomainPtr(NativeUserDomain* p0)
+        {
+            return null;
+        }
+        #endregion
     }
 }

@@ -336,5 +336,91 @@ namespace BralaNex
 			Dispose(true);
 			System.GC.SuppressFinalize(this);
 		}
+
+		#region engine
+		internal readonly ClientEngine m_engine;
+		internal readonly YahooUser m_participant;
+		private readonly UserCollection m_participants = new UserCollection();
+		private ChannelState m_state = ChannelState.Active;
+
+		internal YahooFileTransferChannel(ClientEngine engine, YahooUser participant)
+		{
+			m_embeddedp = new NativeFileTransfer();
+			m_engine = engine;
+			m_participant = participant;
+			m_participants.AddItem(participant);
+		}
+
+		public virtual ChannelState state { get { return m_state; } }
+		public virtual UserCollection getParticipants() { return m_participants; }
+
+		/// <summary>
+		/// The channel carries nothing more; the provider hands out a new one for this user on next use.
+		/// </summary>
+		public virtual void close()
+		{
+			if (m_state != ChannelState.Closed)
+			{
+				m_state = ChannelState.Closed;
+				m_engine.ChannelClosed(this);
+				NotifyPropertyChanged("state");
+			}
+		}
+
+		/// <summary>
+		/// Invites the other party to take the files; MessageSent brings the invite back. The files go
+		/// once the other party accepts; the invite's session reports progress and the end.
+		/// </summary>
+		public virtual void beginNewFileTransfer(System.Collections.ArrayList filePaths, ref YCPError error)
+		{
+			if (m_state == ChannelState.Closed)
+			{
+				error = new YCPError(YCPErrorCode.PELRAREX_InvalidState, "YMSG.ChannelClosed");
+				return;
+			}
+			m_engine.BeginFileTransfer(this, filePaths, ref error);
+		}
+
+		/// <summary>
+		/// Takes the files of an incoming invite into folder (created if missing).
+		/// </summary>
+		public virtual void acceptInvite(IFileTransferMessage invite, string folder, ref YCPError error)
+		{
+			m_engine.AcceptInvite(this, invite, folder, ref error);
+		}
+
+		public virtual void declineInvite(IFileTransferMessage invite, ref YCPError error)
+		{
+			m_engine.DeclineInvite(this, invite, ref error);
+		}
+
+		/// <summary>
+		/// Stops a transfer in any state before its end, on either side.
+		/// </summary>
+		public virtual void cancelSession(IInviteSession session, ref YCPError error)
+		{
+			m_engine.CancelTransfer(this, session, ref error);
+		}
+
+		private bool m_notificationsOff;
+
+		public virtual string getStringProperty(string propertyName) { return PropertyContainer.GetStringProperty(this, propertyName); }
+		public virtual string toXML() { return PropertyContainer.ToXml(this); }
+		[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+		public virtual bool getPropertyNotificationsOn() { return !m_notificationsOff; }
+		public virtual void disablePropertyNotifications() { m_notificationsOff = true; }
+		public virtual void enablePropertyNotifications() { m_notificationsOff = false; }
+
+		/// <summary>
+		/// Raises PropertyChanged unless notifications are disabled.
+		/// </summary>
+		internal void NotifyPropertyChanged(string name)
+		{
+			if (!m_notificationsOff)
+			{
+				raise_PropertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs(name));
+			}
+		}
+		#endregion
 	}
 }

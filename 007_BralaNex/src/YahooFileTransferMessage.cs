@@ -72,5 +72,48 @@ namespace BralaNex
 			Dispose(true);
 			System.GC.SuppressFinalize(this);
 		}
+
+		#region engine
+		internal YahooFileTransferMessage(IChannel channel, IUser sender, InviteMessageType type, IInviteSession session)
+		{
+			m_embeddedp = new NativeFileMessage();
+			m_channel = channel;
+			m_sender = sender;
+			m_type = type;
+			m_session = session;
+			m_timestamp = System.DateTime.Now;
+		}
+
+		private readonly InviteMessageType m_type;
+		private readonly IInviteSession m_session;
+
+		public virtual InviteMessageType inviteMessageType { get { return m_type; } }
+		public virtual IInviteSession session { get { return m_session; } }
+		public virtual unsafe CountedSlotA* getNativeIInviteMessagePtr(CountedSlotA* p0) { return null; }
+
+		private readonly IChannel m_channel;
+		private readonly IUser m_sender;
+		private System.DateTime m_timestamp;
+
+		public virtual IChannel channel { get { return m_channel; } }
+		public virtual IUser sender { get { return m_sender; } }
+		public virtual System.DateTime timestamp { get { return m_timestamp; } }
+
+		public virtual string getType() { return GetType().Name; }
+		[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+		public virtual bool isType(string type) { return PropertyContainer.IsType(this, type); }
+
+		public virtual unsafe CountedSlotWz* getNativeIMessagePtr(CountedSlotWz* p0) { return null; }
+		public virtual unsafe NativeObject* getNativePtr(NativeObject* p0) { return null; }
+
+		private bool m_notificationsOff;
+
+		public virtual string getStringProperty(string propertyName) { return PropertyContainer.GetStringProperty(this, propertyName); }
+		public virtual string toXML() { return PropertyContainer.ToXml(this); }
+		[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+		public virtual bool getPropertyNotificationsOn() { return !m_notificationsOff; }
+		public virtual void disablePropertyNotifications() { m_notificationsOff = true; }
+		public virtual void enablePropertyNotifications() { m_notificationsOff = false; }
+		#endregion
 	}
 }

@@ -331,5 +331,88 @@ namespace BralaNex{
             Dispose(true);
             GC.SuppressFinalize(this);
         }
+
+		#region engine
+		internal readonly ClientEngine m_engine;
+		internal readonly YahooUser m_participant;
+		private readonly UserCollection m_participants = new UserCollection();
+		private ChannelState m_state = ChannelState.Active;
+
+		internal YahooIMChannel(ClientEngine engine, YahooUser participant)
+		{
+			m_embeddedp = new EmbeddedChannel();
+			m_engine = engine;
+			m_participant = participant;
+			m_participants.AddItem(participant);
+		}
+
+		public virtual ChannelState state { get { return m_state; } }
+		public virtual UserCollection getParticipants() { return m_participants; }
+
+		/// <summary>
+		/// The channel carries nothing more; the provider hands out a new one for this user on next use.
+		/// </summary>
+		public virtual void close()
+		{
+			if (m_state != ChannelState.Closed)
+			{
+				m_state = ChannelState.Closed;
+				m_engine.ChannelClosed(this);
+				NotifyPropertyChanged("state");
+			}
+		}
+
+		/// <summary>
+		/// The typing message delivered on this channel; later notices flip its isTyping.
+		/// </summary>
+		internal YahooTypingMessage m_typingMessage;
+
+		/// <summary>
+		/// Sends text to the other party; on success MessageSent brings it back as our own IIMMessage.
+		/// </summary>
+		public virtual void sendIM(string text, ref YCPError error)
+		{
+			if (m_state == ChannelState.Closed)
+			{
+				error = new YCPError(YCPErrorCode.PELRAREX_InvalidState, "YMSG.ChannelClosed");
+				return;
+			}
+			error = m_engine.Send(WireProtocol.IM, m_participant.yahooUserId, text ?? string.Empty);
+			if (error.Succeeded())
+			{
+				raise_MessageSent(this, new MessageReceivedArgs(this, new YahooIMMessage(this, m_engine.m_myself, text ?? string.Empty, DateTime.Now)));
+			}
+		}
+
+		public virtual void sendTypingNotification([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool typing, ref YCPError error)
+		{
+			if (m_state == ChannelState.Closed)
+			{
+				error = new YCPError(YCPErrorCode.PELRAREX_InvalidState, "YMSG.ChannelClosed");
+				return;
+			}
+			error = m_engine.Send(WireProtocol.Typing, m_participant.yahooUserId, WireProtocol.Bool(typing));
+		}
+
+		private bool m_notificationsOff;
+
+		public virtual string getStringProperty(string propertyName) { return PropertyContainer.GetStringProperty(this, propertyName); }
+		public virtual string toXML() { return PropertyContainer.ToXml(this); }
+		[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+		public virtual bool getPropertyNotificationsOn() { return !m_notificationsOff; }
+		public virtual void disablePropertyNotifications() { m_notificationsOff = true; }
+		public virtual void enablePropertyNotifications() { m_notificationsOff = false; }
+
+		/// <summary>
+		/// Raises PropertyChanged unless notifications are disabled.
+		/// </summary>
+		internal void NotifyPropertyChanged(string name)
+		{
+			if (!m_notificationsOff)
+			{
+				raise_PropertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs(name));
+			}
+		}
+		#endregion
 	}
 }

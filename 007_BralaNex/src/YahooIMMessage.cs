@@ -72,5 +72,44 @@ namespace BralaNex
 			Dispose(true);
 			System.GC.SuppressFinalize(this);
 		}
+
+		#region engine
+		private readonly string m_message;
+
+		internal YahooIMMessage(IChannel channel, IUser sender, string message, System.DateTime time)
+		{
+			m_embeddedp = new NativeIMMessage();
+			m_channel = channel;
+			m_sender = sender;
+			m_message = message;
+			m_timestamp = time;
+		}
+
+		public virtual string message { get { return m_message; } }
+
+		private readonly IChannel m_channel;
+		private readonly IUser m_sender;
+		private System.DateTime m_timestamp;
+
+		public virtual IChannel channel { get { return m_channel; } }
+		public virtual IUser sender { get { return m_sender; } }
+		public virtual System.DateTime timestamp { get { return m_timestamp; } }
+
+		public virtual string getType() { return GetType().Name; }
+		[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+		public virtual bool isType(string type) { return PropertyContainer.IsType(this, type); }
+
+		public virtual unsafe CountedSlotWz* getNativeIMessagePtr(CountedSlotWz* p0) { return null; }
+		public virtual unsafe NativeObject* getNativePtr(NativeObject* p0) { return null; }
+
+		private bool m_notificationsOff;
+
+		public virtual string getStringProperty(string propertyName) { return PropertyContainer.GetStringProperty(this, propertyName); }
+		public virtual string toXML() { return PropertyContainer.ToXml(this); }
+		[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+		public virtual bool getPropertyNotificationsOn() { return !m_notificationsOff; }
+		public virtual void disablePropertyNotifications() { m_notificationsOff = true; }
+		public virtual void enablePropertyNotifications() { m_notificationsOff = false; }
+		#endregion
 	}
 }

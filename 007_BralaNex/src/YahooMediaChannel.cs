@@ -318,5 +318,65 @@ namespace BralaNex
         protected virtual void OnParticipantRemoved(ParticipantChangedArgs args)
         {
         }
+
+        #region engine
+        private readonly UserCollection m_participants = new UserCollection();
+        private ChannelState m_state = ChannelState.Active;
+
+        internal YahooMediaChannel(IUser participant)
+        {
+            m_embeddedp = new NativeBufferOwner();
+            m_participants.AddItem(participant);
+        }
+
+        public virtual ChannelState state { get { return m_state; } }
+        public virtual UserCollection getParticipants() { return m_participants; }
+
+        public virtual void close()
+        {
+            if (m_state != ChannelState.Closed)
+            {
+                m_state = ChannelState.Closed;
+                NotifyPropertyChanged("state");
+            }
+        }
+
+        /// <summary>
+        /// There is no voice server to reach, so no call starts (see MediaUnavailableChannelProvider).
+        /// </summary>
+        public virtual IMediaSession beginVoiceSession(IUser user, ref YCPError error)
+        {
+            error = new YCPError(YCPErrorCode.PELRAREX_NotImplemented, "YMSG.MediaNotAvailable");
+            return null;
+        }
+
+        public virtual void cancelSession(IInviteSession session, ref YCPError error)
+        {
+            error = new YCPError(YCPErrorCode.PELRAREX_NotImplemented, "YMSG.MediaNotAvailable");
+        }
+
+        public virtual unsafe HandleTd* getNativeIMediaChannelPtr(HandleTd* p0) { return null; }
+        public virtual unsafe NativeObject* getNativePtr(NativeObject* p0) { return null; }
+
+        private bool m_notificationsOff;
+
+        public virtual string getStringProperty(string propertyName) { return PropertyContainer.GetStringProperty(this, propertyName); }
+        public virtual string toXML() { return PropertyContainer.ToXml(this); }
+        [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+        public virtual bool getPropertyNotificationsOn() { return !m_notificationsOff; }
+        public virtual void disablePropertyNotifications() { m_notificationsOff = true; }
+        public virtual void enablePropertyNotifications() { m_notificationsOff = false; }
+
+        /// <summary>
+        /// Raises PropertyChanged unless notifications are disabled.
+        /// </summary>
+        internal void NotifyPropertyChanged(string name)
+        {
+            if (!m_notificationsOff)
+            {
+                raise_PropertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs(name));
+            }
+        }
+        #endregion
     }
 }

@@ -72,5 +72,68 @@ namespace BralaNex
             this.Dispose(true);
             GC.SuppressFinalize(this);
         }
+
+        #region engine
+        private bool m_isTyping;
+
+        internal YahooTypingMessage(IChannel channel, IUser sender, bool typing)
+        {
+            m_embeddedp = new NativeSetOwner();
+            m_channel = channel;
+            m_sender = sender;
+            m_isTyping = typing;
+            m_timestamp = DateTime.Now;
+        }
+
+        /// <summary>
+        /// Whether the other party is typing now; PropertyChanged("isTyping") tells each change.
+        /// </summary>
+        public virtual bool isTyping { get { return m_isTyping; } }
+
+        internal void SetTyping(bool typing)
+        {
+            m_timestamp = DateTime.Now;
+            if (m_isTyping != typing)
+            {
+                m_isTyping = typing;
+                NotifyPropertyChanged("isTyping");
+            }
+        }
+
+        private readonly IChannel m_channel;
+        private readonly IUser m_sender;
+        private DateTime m_timestamp;
+
+        public virtual IChannel channel { get { return m_channel; } }
+        public virtual IUser sender { get { return m_sender; } }
+        public virtual DateTime timestamp { get { return m_timestamp; } }
+
+        public virtual string getType() { return GetType().Name; }
+        [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+        public virtual bool isType(string type) { return PropertyContainer.IsType(this, type); }
+
+        public virtual unsafe CountedSlotWz* getNativeIMessagePtr(CountedSlotWz* p0) { return null; }
+        public virtual unsafe NativeObject* getNativePtr(NativeObject* p0) { return null; }
+
+        private bool m_notificationsOff;
+
+        public virtual string getStringProperty(string propertyName) { return PropertyContainer.GetStringProperty(this, propertyName); }
+        public virtual string toXML() { return PropertyContainer.ToXml(this); }
+        [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+        public virtual bool getPropertyNotificationsOn() { return !m_notificationsOff; }
+        public virtual void disablePropertyNotifications() { m_notificationsOff = true; }
+        public virtual void enablePropertyNotifications() { m_notificationsOff = false; }
+
+        /// <summary>
+        /// Raises PropertyChanged unless notifications are disabled.
+        /// </summary>
+        internal void NotifyPropertyChanged(string name)
+        {
+            if (!m_notificationsOff)
+            {
+                raise_PropertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs(name));
+            }
+        }
+        #endregion
     }
 }

@@ -61,5 +61,92 @@ public class YahooUser : IUser, IDisposable
         Dispose(true);
         GC.SuppressFinalize(this);
     }
+
+    #region engine
+    internal readonly YahooBuddyNetwork m_network;
+    private readonly string m_id;
+    private readonly YahooStatus m_status;
+    internal readonly BuddyGroupCollection m_groups = new BuddyGroupCollection();
+    private bool m_online;
+    internal StealthSetting m_stealth = StealthSetting.None;
+
+    internal YahooUser(YahooBuddyNetwork network, string id)
+    {
+        m_embeddedp = new NativeIgnoreEntryHandle();
+        m_network = network;
+        m_id = id;
+        m_status = new YahooStatus(this);
+    }
+
+    /// <summary>
+    /// Key of a user of a network, as uniqueUserId gives it; the id is normalised (lower case, no
+    /// "@yahoo..." suffix).
+    /// </summary>
+    public static string GenerateUUID(string id, string network)
+    {
+        return (network ?? string.Empty).ToLowerInvariant() + "/" + TokenStore.NormaliseId(id);
+    }
+
+    public virtual string uniqueUserId { get { return GenerateUUID(m_id, "yahoo"); } }
+    public virtual string yahooUserId { get { return m_id; } }
+    public virtual string displayName { get { return m_id; } }
+    public virtual IUserDomain userDomain { get { return m_network; } }
+    public virtual bool isOnline { [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] get { return m_online; } }
+    public virtual IStatus status { get { return m_status; } }
+    /// <summary>
+    /// The groups the user is in (YahooBuddyGroup items); a user may be in several.
+    /// </summary>
+    public virtual BuddyGroupCollection groups { get { return m_groups; } }
+
+    /// <summary>
+    /// A signed-in user of this messenger can take files and conferences.
+    /// </summary>
+    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+    public virtual bool isCapableOf(Capabilities capability)
+    {
+        return m_online;
+    }
+
+    internal void SetPresence(bool online, UserAwayStatus awayStatus, string statusText)
+    {
+        if (m_online != online)
+        {
+            m_online = online;
+            NotifyPropertyChanged("isOnline");
+        }
+        if (m_status.Set(awayStatus, statusText))
+        {
+            NotifyPropertyChanged("status");
+        }
+    }
+
+    public virtual string getType() { return GetType().Name; }
+    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+    public virtual bool isType(string type) { return PropertyContainer.IsType(this, type); }
+
+    public virtual unsafe NativeUser* getNativeIUserPtr(NativeUser* p0) { return null; }
+    public virtual unsafe NativeObject* getNativePtr(NativeObject* p0) { return null; }
+
+    private bool m_notificationsOff;
+
+    public virtual string getStringProperty(string propertyName) { return PropertyContainer.GetStringProperty(this, propertyName); }
+    public virtual string toXML() { return PropertyContainer.ToXml(this); }
+    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+    public virtual bool getPropertyNotificationsOn() { return !m_notificationsOff; }
+    public virtual void disablePropertyNotifications() { m_notificationsOff = true; }
+    public virtual void enablePropertyNotifications() { m_notificationsOff = false; }
+
+    /// <summary>
+    /// Raises PropertyChanged on the user and UserPropertyChanged on its network.
+    /// </summary>
+    internal void NotifyPropertyChanged(string name)
+    {
+        if (!m_notificationsOff)
+        {
+            raise_PropertyChanged(this, new PropertyChangedEventArgs(name));
+        }
+        m_network.raise_UserPropertyChanged(m_network, new UserPropertyChangedArgs(m_network, this, name));
+    }
+    #endregion
 }
 }

@@ -1,0 +1,11 @@
+namespace Yahoo.Messenger.Skins
+{
+    /// <summary>
+    /// Layout of a ConversationAreaControl; only stored.
+    /// </summary>
+    public enum ConversationWindowLayoutMode
+    {
+        Normal,
+        Compact
+    }
+}

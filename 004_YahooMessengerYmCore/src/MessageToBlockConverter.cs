@@ -1,0 +1,68 @@
+using System;
+using System.Globalization;
+using System.Windows;
+using System.Windows.Data;
+using System.Windows.Documents;
+
+namespace Yahoo.Messenger.YmCore
+{
+    /// <summary>
+    /// Turns a conversation message into a paragraph of the message list: the sender's name,
+    /// with IsShowingTimeStamps the time, then the text. Messages from the archive show only
+    /// with IsShowingMessageHistory; messages that are not text give no block.
+    /// </summary>
+    public class MessageToBlockConverter : IValueConverter
+    {
+        private bool _isShowingMessageHistory = true;
+        private bool _isShowingTimeStamps = false;
+
+        public bool IsShowingMessageHistory
+        {
+            get { return _isShowingMessageHistory; }
+            set { _isShowingMessageHistory = value; }
+        }
+
+        public bool IsShowingTimeStamps
+        {
+            get { return _isShowingTimeStamps; }
+            set { _isShowingTimeStamps = value; }
+        }
+
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            Message message = value as Message;
+            if (message == null || (message.IsHistorical && !_isShowingMessageHistory))
+            {
+                return null;
+            }
+            if (!(message is TextMessage || message is BuzzMessage))
+            {
+                return null;
+            }
+
+            Paragraph paragraph = (Paragraph)new YmlToXamlConverter().Convert(message.ToString(), typeof(Paragraph), null, culture);
+
+            string prefix = message.Sender != null ? message.Sender.DisplayText + ": " : string.Empty;
+            if (_isShowingTimeStamps)
+            {
+                prefix = string.Format(culture, "[{0:t}] {1}", message.TimeStamp, prefix);
+            }
+            Run header = new Run(prefix);
+            header.FontWeight = FontWeights.Bold;
+            if (paragraph.Inlines.FirstInline != null)
+            {
+                paragraph.Inlines.InsertBefore(paragraph.Inlines.FirstInline, header);
+            }
+            else
+            {
+                paragraph.Inlines.Add(header);
+            }
+            return paragraph;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            throw new NotSupportedException();
+        }
+    }
+}

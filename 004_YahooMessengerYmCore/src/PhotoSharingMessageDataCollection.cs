@@ -1,0 +1,8 @@
+using System.Collections.ObjectModel;
+
+namespace Yahoo.Messenger.YmCore
+{
+    public class PhotoSharingMessageDataCollection : ObservableCollection<PhotoSharingMessageData>
+    {
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace BralaNex
+{
+	public interface IBuddyGroup : IPropertyContainer
+	{
+		String GroupName{ get; }
+		UserCollection getBuddiesInGroup();
+	}
+}

@@ -1,0 +1,6 @@
+namespace BralaNex
+{
+	public interface IBuddyNetwork : IUserDomain, IBuddyManagement, IAuthenticationProvider
+	{
+	}
+}

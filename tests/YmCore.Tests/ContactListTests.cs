@@ -1,0 +1,198 @@
+using System;
+using System.Linq;
+using System.Threading;
+using BralaNex;
+using Xunit;
+using Yahoo.Messenger.YmCore;
+
+namespace YmCore.Tests
+{
+	public class ContactListTests
+	{
+		private static DiabloUser Row(string id, string group)
+		{
+			return SessionManager.Current.FindBuddyInGroup(TestNet.Uuid(id), group, false);
+		}
+
+		/// <summary>
+		/// Adds a buddy as the add-contact dialog does and waits for its row.
+		/// </summary>
+		private static void Add(string id, string group)
+		{
+			SessionManager.Current.AddBuddy(id, DiabloUser.GenerateCloudId(id).ToString(), group, "hi", null, null);
+			TestNet.WaitFor(() => Row(id, group) != null, id + " in " + group);
+		}
+
+		[Fact]
+		public void ContactList_AtSignInHasBuddiesAndGroupsAndRelaysPresence()
+		{
+			using (TestNet net = new TestNet("alice", "bob", "carol"))
+			{
+				YahooBuddyNetwork bob = net.Peer("bob");
+				bob.BuddyAddRequested += (s, e) => bob.acceptBuddyRequest(e.user);
+				YahooBuddyNetwork aliceElsewhere = net.Peer("alice");
+				aliceElsewhere.addBuddy("bob", "Friends", "hi");
+				aliceElsewhere.addBuddy("bob", "Work", "hi");
+				aliceElsewhere.addBuddy("carol", "Work", "hi");
+				IUser bobSeenElsewhere = aliceElsewhere.getUserObject(TestNet.Uuid("bob"));
+				TestNet.WaitFor(() => bobSeenElsewhere.isOnline && aliceElsewhere.getBuddyGroupObject("Work") != null
+					&& aliceElsewhere.getBuddyGroupObject("Work").getBuddiesInGroup().count() == 2, "list stored and accepted");
+				aliceElsewhere.logoff();
+
+				net.SignIn("alice");
+				SessionManager sm = SessionManager.Current;
+
+				Assert.Equal(3, sm.CurrentUser.Buddies.Count);
+				Assert.Equal(new[] { "Friends", "Work" }, sm.GroupNames.OrderBy(n => n).ToArray());
+				DiabloUser bobInFriends = Row("bob", "Friends");
+				Assert.NotSame(bobInFriends, Row("bob", "Work"));
+				Assert.Same(sm.FindBuddy(TestNet.Uuid("bob"), false), sm.FindBuddy(TestNet.Uuid("bob"), true));
+				Assert.True(bobInFriends.IsBuddy);
+				Assert.True(bobInFriends.IsOnline);
+
+				using (ManualResetEventSlim wentOffline = new ManualResetEventSlim())
+				{
+					sm.CurrentUser.Buddies.BuddyPropertyChanged += (s, e) =>
+					{
+						if (e.PropertyName == "IsOnline" && e.Buddy == bobInFriends && !e.Buddy.IsOnline)
+						{
+							wentOffline.Set();
+						}
+					};
+
+					bob.logoff();
+
+					Assert.True(wentOffline.Wait(TimeSpan.FromSeconds(10)));
+				}
+			}
+		}
+
+		[Fact]
+		public void AddContact_RequestAcceptedMakesTheBuddyVisible()
+		{
+			using (TestNet net = new TestNet("alice", "bob"))
+			using (ManualResetEventSlim requested = new ManualResetEventSlim())
+			{
+				YahooBuddyNetwork bob = net.Peer("bob");
+				YahooUser requester = null;
+				bob.BuddyAddRequested += (s, e) => { requester = e.user; requested.Set(); };
+				net.SignIn("alice");
+				SessionManager sm = SessionManager.Current;
+
+				Add("bob", "Friends");
+				TestNet.WaitFor(() => sm.GroupNames.Contains("Friends"), "group listed");
+				Assert.False(Row("bob", "Friends").IsOnline);
+
+				Assert.True(requested.Wait(TimeSpan.FromSeconds(10)));
+				bob.acceptBuddyRequest(requester);
+
+				TestNet.WaitFor(() => Row("bob", "Friends").IsOnline, "bob online");
+			}
+		}
+
+		[Fact]
+		public void AddContact_UnknownIdReachesBuddyAddErrorWithoutARow()
+		{
+			using (TestNet net = new TestNet("alice"))
+			using (ManualResetEventSlim failed = new ManualResetEventSlim())
+			{
+				net.SignIn("alice");
+				SessionManager sm = SessionManager.Current;
+				EventHandler<BuddyAddErrorArgs> handler = (s, e) => failed.Set();
+				sm.BuddyAddError += handler;
+				try
+				{
+					sm.AddBuddy("nobody", "YAHOO", "Friends", "hi", null, null);
+
+					Assert.True(failed.Wait(TimeSpan.FromSeconds(10)));
+					Assert.False(sm.CurrentUser.Buddies.ContainsUUID(TestNet.Uuid("nobody")));
+					Assert.False(sm.GroupNames.Contains("Friends"));
+				}
+				finally
+				{
+					sm.BuddyAddError -= handler;
+				}
+			}
+		}
+
+		[Fact]
+		public void Groups_MoveRenameAndRemoveKeepRowsAndGroupNamesInStep()
+		{
+			using (TestNet net = new TestNet("alice", "bob", "carol"))
+			{
+				net.SignIn("alice");
+				SessionManager sm = SessionManager.Current;
+				Add("bob", "Friends");
+				Add("carol", "Work");
+				DiabloUser bob = Row("bob", "Friends");
+
+				sm.AttemptBuddyMove(bob, sm.getBuddyGroupObject("Friends"), sm.getBuddyGroupObject("Work"));
+				TestNet.WaitFor(() => bob.GroupName == "Work" && !sm.GroupNames.Contains("Friends"), "bob moved, Friends gone");
+				Assert.Same(bob, Row("bob", "Work"));
+
+				sm.AttemptBuddyRemove(Row("carol", "Work"));
+				TestNet.WaitFor(() => !sm.CurrentUser.Buddies.ContainsUUID(TestNet.Uuid("carol")), "carol removed");
+				Assert.True(sm.GroupNames.Contains("Work"));
+
+				Assert.True(sm.renameGroup(sm.getBuddyGroupObject("Work"), "Job").Succeeded());
+				TestNet.WaitFor(() => sm.getBuddyGroupObject("Job") != null && sm.getBuddyGroupObject("Work") == null, "group renamed");
+			}
+		}
+
+		[Fact]
+		public void EmptyGroup_IsListedUntilRemovedOrFilled()
+		{
+			using (TestNet net = new TestNet("alice", "bob"))
+			{
+				net.SignIn("alice");
+				SessionManager sm = SessionManager.Current;
+
+				SessionManager.StoreEmptyGroup("Later");
+				SessionManager.StoreEmptyGroup("Empty");
+				Assert.True(SessionManager.IsEmptyGroup("Later"));
+				Assert.True(sm.GroupNames.Contains("Empty"));
+
+				SessionManager.RemoveEmptyGroup("Empty");
+				Assert.False(sm.GroupNames.Contains("Empty"));
+
+				Add("bob", "Later");
+				TestNet.WaitFor(() => !SessionManager.IsEmptyGroup("Later"), "group filled");
+				Assert.Equal(new[] { "Later" }, sm.GroupNames.ToArray());
+			}
+		}
+
+		[Fact]
+		public void Status_SetByTheUserIsSeenByABuddy()
+		{
+			using (TestNet net = new TestNet("alice", "bob"))
+			using (ManualResetEventSlim requested = new ManualResetEventSlim())
+			{
+				net.SignIn("alice");
+				SessionManager sm = SessionManager.Current;
+				YahooUser requester = null;
+				EventHandler<BuddyAddRequestedArgs> handler = (s, e) => { requester = e.user; requested.Set(); };
+				sm.BuddyAddRequested += handler;
+				try
+				{
+					YahooBuddyNetwork bob = net.Peer("bob");
+					bob.addBuddy("alice", "Friends", "hi");
+					Assert.True(requested.Wait(TimeSpan.FromSeconds(10)));
+					sm.acceptBuddyRequest(requester);
+					IUser aliceSeenByBob = bob.getUserObject(TestNet.Uuid("alice"));
+					TestNet.WaitFor(() => aliceSeenByBob.isOnline, "alice online for bob");
+
+					sm.CurrentUser.Status = new StatusMessage(UserAwayStatus.Busy);
+					TestNet.WaitFor(() => aliceSeenByBob.status.status == UserAwayStatus.Busy, "busy seen");
+
+					sm.CurrentUser.Status = new StatusMessage("Out for a walk", "busy");
+					TestNet.WaitFor(() => aliceSeenByBob.status.statusText == "Out for a walk", "custom text seen");
+					Assert.Equal(UserAwayStatus.Custom, aliceSeenByBob.status.status);
+				}
+				finally
+				{
+					sm.BuddyAddRequested -= handler;
+				}
+			}
+		}
+	}
+}
