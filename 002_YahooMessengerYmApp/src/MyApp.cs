@@ -110,6 +110,7 @@ namespace Yahoo.Messenger.YmApp
             base.Init();
 
             ServiceManager = new ServiceManager();
+            DispatcherUnhandledException += OnDispatcherUnhandledException;
             Properties["SearchManager"] = SearchManager;
             // Closing the last window does not end the process; only an explicit Shutdown call
             // does.
@@ -142,11 +143,7 @@ namespace Yahoo.Messenger.YmApp
 
             AssemblyName assemblyInfo = Assembly.GetExecutingAssembly().GetName();
 
-            string[] delimiter = { @"file:///" };
-
-            string[] codeBase = assemblyInfo.CodeBase.Split(delimiter, StringSplitOptions.None);
-
-            FileVersionInfo info = FileVersionInfo.GetVersionInfo(codeBase[1]);
+            FileVersionInfo info = FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location);
             Trace.WriteLine(string.Format("{0} v{1} filever:{2}", info.InternalName, assemblyInfo.Version, info.FileVersion));
 
 			// {1} sets the row limit and {0} the text matched in the file name; only images larger
@@ -213,7 +210,7 @@ namespace Yahoo.Messenger.YmApp
                 SessionManager.Current.getTokenCredentials(GeneralApplicationPrefs.Instance.LastUserId) != null)
             {
                 // Auto login on startup
-                SessionManager.Current.AttemptLogin(GeneralApplicationPrefs.Instance.LastUserId, null, true, true);
+                SessionManager.Current.AttemptLogin(GeneralApplicationPrefs.Instance.LastUserId, null, !GeneralApplicationPrefs.Instance.SigninInvisibly, true);
             }
         }
 
@@ -252,7 +249,7 @@ namespace Yahoo.Messenger.YmApp
 
 			// display a meaningful message
 			//
-			SkinManager.Current.CurrentSkin.SkinObject.ShowMessageBox( string.Format( "An Exception has occurred:\r\n{0}", e.Exception.Message),
+			SkinManager.Current.CurrentSkin?.SkinObject?.ShowMessageBox( string.Format( "An Exception has occurred:\r\n{0}", e.Exception.Message),
 				"Yahoo! Messenger for Vista", MessageBoxButton.OK, MessageBoxImage.Error );
 
 			e.Handled = true;

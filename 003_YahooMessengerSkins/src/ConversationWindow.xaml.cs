@@ -2,8 +2,12 @@ using System;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.Windows;
+using System.Windows.Controls;
 using System.Windows.Input;
+using System.Windows.Threading;
 using Yahoo.Messenger.YmCore;
+using Yahoo.Shared;
+using Yahoo.SharedWPF;
 
 namespace Yahoo.Messenger.Skins
 {
@@ -144,11 +148,25 @@ namespace Yahoo.Messenger.Skins
             }
         }
 
+        /// <summary>
+        /// New messages open the windows of new file transfers and scroll the message view to its
+        /// end once the view has been rebuilt.
+        /// </summary>
         private void Messages_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
             if (this.IsLoaded)
             {
                 ConversationWindow_Loaded(this, null);
+
+                Dispatcher.BeginInvoke(DispatcherPriority.Background, (ZeroArgDelegate)delegate
+                {
+                    DependencyObject viewer = WpfUtils.GetVisualChildOfType(this, typeof(FlowDocumentScrollViewer));
+                    ScrollViewer scrollViewer = viewer == null ? null : WpfUtils.GetVisualChildOfType(viewer, typeof(ScrollViewer)) as ScrollViewer;
+                    if (scrollViewer != null)
+                    {
+                        scrollViewer.ScrollToBottom();
+                    }
+                });
             }
         }
 

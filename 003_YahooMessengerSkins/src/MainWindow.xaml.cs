@@ -3023,6 +3023,8 @@ namespace Yahoo.Messenger.Skins
 			{
 				Expander exp = (Expander)sender;
 				FlatCollectionViewGroup fcvg = exp.DataContext as FlatCollectionViewGroup;
+				// The group menu's commands act on the current item, so the clicked group becomes it.
+				BuddyListCvs.View.MoveCurrentTo(fcvg);
 				int nOfOnlineUsers = 0;
 				int nOfOfflineUsers = 0;
 

@@ -34,7 +34,6 @@ namespace Yahoo.Messenger.YmAppServices
         static YmAppServiceSession()
         {
             MappedProperties["DisplayName"] = new string[] { "DisplayName" };
-            MappedProperties["DisplayText"] = new string[] { "DisplayName" };
             MappedProperties["Status"] = new string[] { "StatusText" };
             MappedProperties["status"] = new string[] { "StatusText" };
             MappedProperties["DisplayType"] = new string[] { "DisplayType" };

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -108,22 +109,23 @@ namespace Yahoo.Messenger.YmCore
                 return;
             }
 
-            string yml = (string)new YmlToXamlConverter().ConvertBack(document, typeof(string), null, CultureInfo.CurrentCulture);
-            StringBuilder plain = new StringBuilder();
+            List<string> lines = new List<string>();
             foreach (Block block in document.Blocks)
             {
-                if (!(block is Paragraph))
+                StringBuilder line = new StringBuilder();
+                if (block is Paragraph)
                 {
-                    plain.Append(new TextRange(block.ContentStart, block.ContentEnd).Text);
+                    AppendInlines(line, (block as Paragraph).Inlines);
                 }
-            }
-            if (plain.Length > 0)
-            {
-                yml = yml.Length > 0 ? yml + "\n" + Escape(plain.ToString()) : Escape(plain.ToString());
+                else
+                {
+                    line.Append(Escape(new TextRange(block.ContentStart, block.ContentEnd).Text));
+                }
+                lines.Add(line.ToString());
             }
 
             document.Blocks.Clear();
-            foreach (string line in yml.Split('\n'))
+            foreach (string line in lines)
             {
                 document.Blocks.Add((Paragraph)new YmlToXamlConverter().Convert(line, typeof(Paragraph), null, CultureInfo.CurrentCulture));
             }
