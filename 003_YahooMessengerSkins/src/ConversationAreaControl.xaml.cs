@@ -238,6 +238,21 @@ namespace Yahoo.Messenger.Skins
         {
             _messagesListBox = sender as ListBox;
         }
+
+        private void MessagesViewer_Loaded(object sender, RoutedEventArgs e)
+        {
+            // The list itself never scrolls; the messages scroll in the viewer's own ScrollViewer.
+            ScrollViewer sv = WpfUtils.GetVisualChildOfType((DependencyObject)sender, typeof(ScrollViewer)) as ScrollViewer;
+            if (sv != null)
+            {
+                ScrollBar sb = sv.Template.FindName("PART_VerticalScrollBar", sv) as ScrollBar;
+                if (sb != null)
+                {
+                    sb.IsVisibleChanged -= new DependencyPropertyChangedEventHandler(OnVerticalScrollbarVisibilityChanged);
+                    sb.IsVisibleChanged += new DependencyPropertyChangedEventHandler(OnVerticalScrollbarVisibilityChanged);
+                }
+            }
+        }
         #endregion
 
         public void ResetConversation(ConversationInfo info)

@@ -77,6 +77,7 @@ namespace Yahoo.Messenger.Skins
 		private RemoveGroupControl _rgc;
 		private MoveToGroupControl _mtgc;
 		private Menu _groupContextMenu;
+		private Point _buddyMouseDownPoint;
 
 		#endregion
 
@@ -1659,6 +1660,30 @@ namespace Yahoo.Messenger.Skins
 				if (du != null)
 				{
 					ShowSelection();
+				}
+			}
+		}
+
+		//
+		// dragging a buddy out, e.g. to pin it on the gadget
+		//
+		private void OnBuddyMouseDown(object sender, MouseButtonEventArgs e)
+		{
+			_buddyMouseDownPoint = e.GetPosition(null);
+		}
+
+		private void OnBuddyMouseMove(object sender, MouseEventArgs e)
+		{
+			Vector moved = e.GetPosition(null) - _buddyMouseDownPoint;
+			if (e.LeftButton == MouseButtonState.Pressed &&
+				(Math.Abs(moved.X) > SystemParameters.MinimumHorizontalDragDistance ||
+				 Math.Abs(moved.Y) > SystemParameters.MinimumVerticalDragDistance))
+			{
+				FrameworkElement fe = sender as FrameworkElement;
+				DiabloUser du = UnwrapBuddyListItem(fe.DataContext);
+				if (du != null)
+				{
+					PreviewDragHelper.DoDragDrop(new BuddyDragSource(du, fe), e.GetPosition(fe), fe);
 				}
 			}
 		}
