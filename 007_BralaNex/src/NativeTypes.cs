@@ -43,42 +43,42 @@ internal partial class Module1
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void delete(void* p0);
 
-	[DllImport(NativeModule, CallingConvention = CallingConvention.Cdecl)] public static extern void hik(int p0);
-	[DllImport(NativeModule, CallingConvention = CallingConvention.Cdecl)] public static extern void hij();
-	[DllImport(NativeModule, CallingConvention = CallingConvention.Cdecl)] public static extern void hge(System.IntPtr p0);
-	[DllImport(NativeModule, CallingConvention = CallingConvention.Cdecl)] public static extern void Disconnect(System.IntPtr p0);
-	[DllImport(NativeModule, CallingConvention = CallingConvention.Cdecl)] public static extern void DisconnectEvent(System.IntPtr p0);
-	[DllImport(NativeModule, CallingConvention = CallingConvention.Cdecl)] public static extern void UnbindPropertyChanged(System.IntPtr p0);
-	[DllImport(NativeModule, CallingConvention = CallingConvention.Cdecl)] public unsafe static extern void cou(void* p0);
-	[DllImport(NativeModule, CallingConvention = CallingConvention.Cdecl)] public unsafe static extern void cmm(void* p0);
-	[DllImport(NativeModule, CallingConvention = CallingConvention.Cdecl)] public unsafe static extern void cmu(void* p0);
-	[DllImport(NativeModule, CallingConvention = CallingConvention.Cdecl)] public unsafe static extern void cmx(void* p0);
-	[DllImport(NativeModule, CallingConvention = CallingConvention.Cdecl)] public unsafe static extern void cne(void* p0);
-	[DllImport(NativeModule, CallingConvention = CallingConvention.Cdecl)] public unsafe static extern void cnl(void* p0);
-	[DllImport(NativeModule, CallingConvention = CallingConvention.Cdecl)] public unsafe static extern void cnu(void* p0);
-	[DllImport(NativeModule, CallingConvention = CallingConvention.Cdecl)] public unsafe static extern void cob(void* p0);
-	[DllImport(NativeModule, CallingConvention = CallingConvention.Cdecl)] public unsafe static extern void coi(void* p0);
-	[DllImport(NativeModule, CallingConvention = CallingConvention.Cdecl)] public unsafe static extern void com(void* p0);
-	[DllImport(NativeModule, CallingConvention = CallingConvention.Cdecl)] public unsafe static extern void coq(void* p0);
-	[DllImport(NativeModule, CallingConvention = CallingConvention.Cdecl)] public unsafe static extern void cpa(void* p0);
-	[DllImport(NativeModule, CallingConvention = CallingConvention.Cdecl)] public unsafe static extern void cpi(void* p0);
-	[DllImport(NativeModule, CallingConvention = CallingConvention.Cdecl)] public unsafe static extern void fev(void* p0);
-	[DllImport(NativeModule, CallingConvention = CallingConvention.Cdecl)] public unsafe static extern void ffb(void* p0);
-	[DllImport(NativeModule, CallingConvention = CallingConvention.Cdecl)] public unsafe static extern void fgi(void* p0);
-	[DllImport(NativeModule, CallingConvention = CallingConvention.Cdecl)] public unsafe static extern void fgf(void* p0);
-	[DllImport(NativeModule, CallingConvention = CallingConvention.Cdecl)] public unsafe static extern void fhe(void* p0);
-	[DllImport(NativeModule, CallingConvention = CallingConvention.Cdecl)] public unsafe static extern void AssignYe(void* p0, void* p1);
-	[DllImport(NativeModule, CallingConvention = CallingConvention.Cdecl)] public unsafe static extern void AssignYf(void* p0, void* p1);
-	[DllImport(NativeModule, CallingConvention = CallingConvention.Cdecl)] public unsafe static extern void AssignYj(void* p0, void* p1);
-	[DllImport(NativeModule, CallingConvention = CallingConvention.Cdecl)] public unsafe static extern void AssignYk(void* p0, void* p1);
-	[DllImport(NativeModule, CallingConvention = CallingConvention.Cdecl)] public unsafe static extern void AssignYo(void* p0, void* p1);
+	[DllImport(NativeModule, CallingConvention = CallingConvention.Cdecl, SetLastError = true), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity] public static extern void hik(int p0);
+	[DllImport(NativeModule, CallingConvention = CallingConvention.Cdecl, SetLastError = true), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity] public static extern void hij();
+	[DllImport(NativeModule, CallingConvention = CallingConvention.Cdecl, SetLastError = true), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity] public static extern void hge(System.IntPtr p0);
+	[DllImport(NativeModule, CallingConvention = CallingConvention.Cdecl, SetLastError = true), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity] public static extern void Disconnect(System.IntPtr p0);
+	[DllImport(NativeModule, CallingConvention = CallingConvention.Cdecl, SetLastError = true), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity] public static extern void DisconnectEvent(System.IntPtr p0);
+	[DllImport(NativeModule, CallingConvention = CallingConvention.Cdecl, SetLastError = true), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity] public static extern void UnbindPropertyChanged(System.IntPtr p0);
+	[DllImport(NativeModule, CallingConvention = CallingConvention.Cdecl, SetLastError = true), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity] public unsafe static extern void cou(void* p0);
+	[DllImport(NativeModule, CallingConvention = CallingConvention.Cdecl, SetLastError = true), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity] public unsafe static extern void cmm(void* p0);
+	[DllImport(NativeModule, CallingConvention = CallingConvention.Cdecl, SetLastError = true), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity] public unsafe static extern void cmu(void* p0);
+	[DllImport(NativeModule, CallingConvention = CallingConvention.Cdecl, SetLastError = true), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity] public unsafe static extern void cmx(void* p0);
+	[DllImport(NativeModule, CallingConvention = CallingConvention.Cdecl, SetLastError = true), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity] public unsafe static extern void cne(void* p0);
+	[DllImport(NativeModule, CallingConvention = CallingConvention.Cdecl, SetLastError = true), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity] public unsafe static extern void cnl(void* p0);
+	[DllImport(NativeModule, CallingConvention = CallingConvention.Cdecl, SetLastError = true), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity] public unsafe static extern void cnu(void* p0);
+	[DllImport(NativeModule, CallingConvention = CallingConvention.Cdecl, SetLastError = true), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity] public unsafe static extern void cob(void* p0);
+	[DllImport(NativeModule, CallingConvention = CallingConvention.Cdecl, SetLastError = true), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity] public unsafe static extern void coi(void* p0);
+	[DllImport(NativeModule, CallingConvention = CallingConvention.Cdecl, SetLastError = true), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity] public unsafe static extern void com(void* p0);
+	[DllImport(NativeModule, CallingConvention = CallingConvention.Cdecl, SetLastError = true), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity] public unsafe static extern void coq(void* p0);
+	[DllImport(NativeModule, CallingConvention = CallingConvention.Cdecl, SetLastError = true), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity] public unsafe static extern void cpa(void* p0);
+	[DllImport(NativeModule, CallingConvention = CallingConvention.Cdecl, SetLastError = true), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity] public unsafe static extern void cpi(void* p0);
+	[DllImport(NativeModule, CallingConvention = CallingConvention.Cdecl, SetLastError = true), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity] public unsafe static extern void fev(void* p0);
+	[DllImport(NativeModule, CallingConvention = CallingConvention.Cdecl, SetLastError = true), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity] public unsafe static extern void ffb(void* p0);
+	[DllImport(NativeModule, CallingConvention = CallingConvention.Cdecl, SetLastError = true), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity] public unsafe static extern void fgi(void* p0);
+	[DllImport(NativeModule, CallingConvention = CallingConvention.Cdecl, SetLastError = true), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity] public unsafe static extern void fgf(void* p0);
+	[DllImport(NativeModule, CallingConvention = CallingConvention.Cdecl, SetLastError = true), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity] public unsafe static extern void fhe(void* p0);
+	[DllImport(NativeModule, CallingConvention = CallingConvention.Cdecl, SetLastError = true), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity] public unsafe static extern void AssignYe(void* p0, void* p1);
+	[DllImport(NativeModule, CallingConvention = CallingConvention.Cdecl, SetLastError = true), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity] public unsafe static extern void AssignYf(void* p0, void* p1);
+	[DllImport(NativeModule, CallingConvention = CallingConvention.Cdecl, SetLastError = true), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity] public unsafe static extern void AssignYj(void* p0, void* p1);
+	[DllImport(NativeModule, CallingConvention = CallingConvention.Cdecl, SetLastError = true), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity] public unsafe static extern void AssignYk(void* p0, void* p1);
+	[DllImport(NativeModule, CallingConvention = CallingConvention.Cdecl, SetLastError = true), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity] public unsafe static extern void AssignYo(void* p0, void* p1);
 }
 
 namespace BralaNex
 {
 	internal static class NativeMethods
 	{
-		[DllImport(Module1.NativeModule, CallingConvention = CallingConvention.Cdecl)] public static extern void Unadvise(System.IntPtr p0);
+		[DllImport(Module1.NativeModule, CallingConvention = CallingConvention.Cdecl, SetLastError = true), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity] public static extern void Unadvise(System.IntPtr p0);
 	}
 
 	/// <summary>

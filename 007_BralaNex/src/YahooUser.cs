@@ -107,14 +107,19 @@ public class YahooUser : IUser, IDisposable
         return m_online;
     }
 
+    /// <summary>
+    /// Both values change before either change is told, so a handler reads them in one state.
+    /// </summary>
     internal void SetPresence(bool online, UserAwayStatus awayStatus, string statusText)
     {
-        if (m_online != online)
+        bool onlineChanged = m_online != online;
+        m_online = online;
+        bool statusChanged = m_status.Set(awayStatus, statusText);
+        if (onlineChanged)
         {
-            m_online = online;
             NotifyPropertyChanged("isOnline");
         }
-        if (m_status.Set(awayStatus, statusText))
+        if (statusChanged)
         {
             NotifyPropertyChanged("status");
         }

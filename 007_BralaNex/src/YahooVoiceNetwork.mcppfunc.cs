@@ -94,6 +94,14 @@ namespace BralaNex
 		internal readonly NativeBuffer m_embeddedp;
 
 		/// <summary>
+		/// No voice server is reached here; the handle owns no native object, so Dispose has nothing to free.
+		/// </summary>
+		public YahooVoiceNetwork()
+		{
+			this.m_embeddedp = new NativeBuffer();
+		}
+
+		/// <summary>
 		/// An empty hook that raise_LoggedIn runs before any subscriber. The base does nothing, so
 		/// an override need not call it.
 		/// </summary>

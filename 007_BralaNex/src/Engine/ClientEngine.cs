@@ -30,6 +30,7 @@ namespace BralaNex
 			internal string userId;
 			internal bool visible;
 			internal bool remember;
+			internal bool usedToken;
 			internal SynchronizationContext context;
 			internal TcpClient client;
 			internal StreamWriter writer;
@@ -97,6 +98,7 @@ namespace BralaNex
 				c.userId = id;
 				c.visible = visible;
 				c.remember = remember;
+				c.usedToken = token != null;
 				c.context = SynchronizationContext.Current;
 				c.client = new TcpClient();
 				m_connection = c;
@@ -136,7 +138,7 @@ namespace BralaNex
 				c.logoffRequested = true;
 				if (!Write(c, WireProtocol.Logoff))
 				{
-					EndSession(c);
+					LoggedOff(c);
 				}
 				return new YCPError();
 			}
@@ -180,6 +182,10 @@ namespace BralaNex
 			}
 			catch (InvalidOperationException)
 			{
+			}
+			catch (ArgumentException)
+			{
+				// cancelLogin closed the socket between connecting and opening its stream.
 			}
 			Post(c, delegate() { ConnectionEnded(c, connected); });
 		}
@@ -259,7 +265,7 @@ namespace BralaNex
 			{
 				m_tokens.Set(c.userId, Field(p, 2));
 			}
-			else if (!c.remember)
+			else if (!c.remember && m_tokens.Get(c.userId) != null)
 			{
 				m_tokens.Set(c.userId, null);
 			}
@@ -290,7 +296,8 @@ namespace BralaNex
 			if (code == WireProtocol.ErrWrongPassword)
 			{
 				error = new YCPError(YCPErrorCode.PasswordIncorrect, "YMSG.PasswordIncorrect");
-				if (c.remember)
+				// A token the server no longer takes is forgotten.
+				if (c.usedToken)
 				{
 					m_tokens.Set(c.userId, null);
 				}
