@@ -799,7 +799,7 @@ namespace Yahoo.Messenger.Skins
 						return;
 					}
 
-					SessionManager.Current.AttemptBuddyMove(data.User, oldgroup, newgroup);
+					SessionManager.Current.AttemptBuddyMove(data.User, oldgroup, data.NewGroupName);
 				}
 				else
 				{
@@ -1091,7 +1091,7 @@ namespace Yahoo.Messenger.Skins
 								}
 								else
 								{
-									SessionManager.Current.AttemptBuddyMove(du, group, tg);
+									SessionManager.Current.AttemptBuddyMove(du, group, rgd.TargetGroupName);
 								}
 							}
 						}

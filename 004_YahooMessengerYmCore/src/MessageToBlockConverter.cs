@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.Windows;
+using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Documents;
 
@@ -9,7 +10,8 @@ namespace Yahoo.Messenger.YmCore
     /// <summary>
     /// Turns a conversation message into a paragraph of the message list: the sender's name,
     /// with IsShowingTimeStamps the time, then the text. Messages from the archive show only
-    /// with IsShowingMessageHistory; messages that are not text give no block.
+    /// with IsShowingMessageHistory; the typing indicator is a line of its own; other messages
+    /// that are not text give no block.
     /// </summary>
     public class MessageToBlockConverter : IValueConverter
     {
@@ -34,6 +36,17 @@ namespace Yahoo.Messenger.YmCore
             if (message == null || (message.IsHistorical && !_isShowingMessageHistory))
             {
                 return null;
+            }
+            if (message is IsTypingMessage)
+            {
+                // The indicator stays listed, hidden, after the other party stops typing, so the
+                // line follows IsVisible.
+                TextBlock typing = new TextBlock(new Italic(new Run("is typing...")));
+                Binding visible = new Binding("IsVisible");
+                visible.Source = message;
+                visible.Converter = new BooleanToVisibilityConverter();
+                typing.SetBinding(UIElement.VisibilityProperty, visible);
+                return new Paragraph(new InlineUIContainer(typing));
             }
             if (!(message is TextMessage || message is BuzzMessage))
             {

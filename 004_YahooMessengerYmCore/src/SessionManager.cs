@@ -376,6 +376,15 @@ namespace Yahoo.Messenger.YmCore
         }
 
         /// <summary>
+        /// Moves by group name, so also into an empty group kept here, which the network has no
+        /// group object for yet.
+        /// </summary>
+        public void AttemptBuddyMove( DiabloUser buddy, IBuddyGroup fromGroup, string toGroupName )
+        {
+            moveBuddy( buddy.BaseUser, fromGroup, toGroupName );
+        }
+
+        /// <summary>
         /// Brings the contact list entries of a user in line with the user's groups: an entry
         /// whose group is gone takes a new group of the user or is removed.
         /// </summary>

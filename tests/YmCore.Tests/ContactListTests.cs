@@ -140,7 +140,7 @@ namespace YmCore.Tests
 		}
 
 		[Fact]
-		public void EmptyGroup_IsListedUntilRemovedOrFilled()
+		public void EmptyGroup_IsListedUntilRemovedOrFilledByAnAddOrAMove()
 		{
 			using (TestNet net = new TestNet("alice", "bob"))
 			{
@@ -158,6 +158,11 @@ namespace YmCore.Tests
 				Add("bob", "Later");
 				TestNet.WaitFor(() => !SessionManager.IsEmptyGroup("Later"), "group filled");
 				Assert.Equal(new[] { "Later" }, sm.GroupNames.ToArray());
+
+				// The network has no group object for an empty group: the move goes by its name.
+				SessionManager.StoreEmptyGroup("New");
+				sm.AttemptBuddyMove(Row("bob", "Later"), sm.getBuddyGroupObject("Later"), "New");
+				TestNet.WaitFor(() => Row("bob", "New") != null && !SessionManager.IsEmptyGroup("New"), "bob moved into the empty group");
 			}
 		}
 

@@ -344,7 +344,7 @@ namespace Yahoo.Messenger.YmGadgetWPF
         /// <summary>
         /// Requires _checkAppTimer, which ReconnectClient creates first. The timer is stopped
         /// before disconnecting so no tick pings a channel being torn down. Disconnect failures are
-        /// ignored, and Client is always cleared in the finally block.
+        /// ignored, and Client and CurrentUser are always cleared in the finally block.
         /// </summary>
         private void CleanUpClient()
         {
@@ -361,6 +361,9 @@ namespace Yahoo.Messenger.YmGadgetWPF
                 finally
                 {
                     Client = null;
+                    // A stale user would let the next connect's ProcessSettings unpin the
+                    // stored contact before the restarted app signs in.
+                    CurrentUser = null;
                 }
                 
             }
