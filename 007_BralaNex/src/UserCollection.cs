@@ -183,27 +183,9 @@ namespace BralaNex
 		}
 
 		#region engine
-		/// <summary>
-		/// Changes made by the engine; each raises CollectionChanged.
-		/// </summary>
-		internal void AddItem(IUser item)
+		internal override void ItemsChanged(NotifyCollectionChangedEventArgs e)
 		{
-			m_items.Add(item);
-			raise_CollectionChanged(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, item, m_items.Count - 1));
-		}
-		internal void RemoveItem(IUser item)
-		{
-			int index = m_items.IndexOf(item);
-			if (index >= 0)
-			{
-				m_items.RemoveAt(index);
-				raise_CollectionChanged(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, item, index));
-			}
-		}
-		internal void ClearItems()
-		{
-			m_items.Clear();
-			raise_CollectionChanged(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
+			raise_CollectionChanged(this, e);
 		}
 		#endregion
 	};
