@@ -47,10 +47,7 @@ namespace Yahoo.Messenger.Skins
             this.Unloaded += new RoutedEventHandler(AboutDialogControl_Unloaded);
 
             // Obtain version information from assembly
-            AssemblyName assemblyName = Assembly.GetEntryAssembly().GetName();
-            string[] separator = new string[] { "file:///" };
-            string[] sStringParts = assemblyName.CodeBase.Split(separator, StringSplitOptions.None);
-            this._appFileVersionInfo = FileVersionInfo.GetVersionInfo(sStringParts[1]);
+            this._appFileVersionInfo = FileVersionInfo.GetVersionInfo(Assembly.GetEntryAssembly().Location);
         }
 
         void AboutDialogControl_Unloaded(object sender, RoutedEventArgs e)

@@ -440,7 +440,7 @@ namespace Yahoo.Messenger.Skins
 			// server-closed message replaces the earlier one.
 			TimeSpan timeSpanElapsed = DateTime.Now.Subtract(_pingerStarted);
 			// If we try and timeout for 30 seconds then send out a network failure message...
-			if (timeSpanElapsed.Seconds > 30)
+			if (timeSpanElapsed.TotalSeconds > 30)
 			{
 				_StopPinger();
 				string sError = TryFindResource("YMSG.ServerClosedConnection") as String;

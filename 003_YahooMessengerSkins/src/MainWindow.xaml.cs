@@ -231,8 +231,8 @@ namespace Yahoo.Messenger.Skins
 			// The request window is placed 75 pixels in from the bottom-right corner of the work
 			// area.
 			Point workArea = SystemParameters.WorkArea.BottomRight;
-			w.Left = workArea.X - (w.ActualWidth + 75);
-			w.Top = workArea.Y - (w.ActualHeight + 75);
+			w.Left = workArea.X - (w.Width + 75);
+			w.Top = workArea.Y - (w.Height + 75);
 			w.Show();
 		}
 
@@ -243,8 +243,8 @@ namespace Yahoo.Messenger.Skins
 			w.Owner = Window.GetWindow(this);
 			w.WindowStartupLocation = WindowStartupLocation.Manual;
 			Point workArea = SystemParameters.WorkArea.BottomRight;
-			w.Top = workArea.Y - (w.ActualHeight + 75);
-			w.Left = workArea.X - (w.ActualWidth + 75);
+			w.Top = workArea.Y - (w.Height + 75);
+			w.Left = workArea.X - (w.Width + 75);
 			w.Show();
 		}
 

@@ -122,7 +122,7 @@ namespace Yahoo.Messenger.Skins
             System.Windows.Interop.HwndSource src = System.Windows.PresentationSource.FromVisual(this) as System.Windows.Interop.HwndSource;
             if (null != src)
             {
-                Yahoo.Shared.Win32.SetWindowPos(src.Handle, Yahoo.Shared.Win32.HWND_TOP, 0, 0, 0, 0, 0);
+                Yahoo.Shared.Win32.SetWindowPos(src.Handle, Yahoo.Shared.Win32.HWND_TOP, 0, 0, 0, 0, 0x0001 | 0x0002); // SWP_NOSIZE | SWP_NOMOVE: only brought to the top
             }
 
             // The box is moved to the owner's top-left corner first, and then pulled back on

@@ -274,11 +274,7 @@ namespace Yahoo.Messenger.Skins
                     string strShellUrl = string.Empty;
                     if (!string.IsNullOrEmpty(strUrl))
                     {
-                        AssemblyName assemblyName = Assembly.GetEntryAssembly().GetName();
-                        string[] stringSeparators = new string[] { "file:///" };
-                        string[] words = assemblyName.CodeBase.Split(stringSeparators,StringSplitOptions.None);
-
-                        FileVersionInfo versionInfo = FileVersionInfo.GetVersionInfo(words[1]);
+                        FileVersionInfo versionInfo = FileVersionInfo.GetVersionInfo(Assembly.GetEntryAssembly().Location);
                         if (versionInfo != null )
                         {
                             // The registry value is a format string whose {0} receives the file

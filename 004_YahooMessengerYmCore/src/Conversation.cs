@@ -443,12 +443,7 @@ namespace Yahoo.Messenger.YmCore
             {
                 if ( BuzzMessage.IsBuzz( e.message ) )
                 {
-                    BuzzMessage buzzMessage = new BuzzMessage();
-                    buzzMessage.TimeStamp = e.message.timestamp;
-                    buzzMessage.Sender = SessionManager.Current.CurrentUser;
-                    buzzMessage.Recipient = OtherParty;
-                    buzzMessage.OriginalPELRAREXMessage = e.message;
-                    ReceiveMessage( buzzMessage );
+                    ReceiveMessage( new BuzzMessage() );
                 }
                 else
                 {

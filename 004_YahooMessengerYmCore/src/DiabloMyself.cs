@@ -33,7 +33,8 @@ namespace Yahoo.Messenger.YmCore
             {
                 if ( _status == null )
                 {
-                    _status = new StatusMessage( BaseUser.status.status );
+                    // Signed in invisibly, the status is invisibility, which the idle detector leaves alone.
+                    _status = new StatusMessage( ( BaseUser as YahooMyself ).defaultVisibility ? BaseUser.status.status : UserAwayStatus._STEALTH_PERM_OFFLINE );
                 }
                 return _status;
             }

@@ -602,7 +602,11 @@ namespace Yahoo.Messenger.YmCore
             }
             else if ( !bIdle && _statusBeforeIdle != null )
             {
-                CurrentUser.Status = _statusBeforeIdle;
+                // A status the user chose since coming back stays.
+                if ( CurrentUser.Status.Status == UserAwayStatus.Idle )
+                {
+                    CurrentUser.Status = _statusBeforeIdle;
+                }
                 _statusBeforeIdle = null;
             }
         }

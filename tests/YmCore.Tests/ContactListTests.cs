@@ -172,8 +172,9 @@ namespace YmCore.Tests
 			using (TestNet net = new TestNet("alice", "bob"))
 			using (ManualResetEventSlim requested = new ManualResetEventSlim())
 			{
-				net.SignIn("alice");
+				net.SignIn("alice", false);
 				SessionManager sm = SessionManager.Current;
+				Assert.Equal(UserAwayStatus._STEALTH_PERM_OFFLINE, sm.CurrentUser.Status.Status);
 				YahooUser requester = null;
 				EventHandler<BuddyAddRequestedArgs> handler = (s, e) => { requester = e.user; requested.Set(); };
 				sm.BuddyAddRequested += handler;
@@ -184,10 +185,9 @@ namespace YmCore.Tests
 					Assert.True(requested.Wait(TimeSpan.FromSeconds(10)));
 					sm.acceptBuddyRequest(requester);
 					IUser aliceSeenByBob = bob.getUserObject(TestNet.Uuid("alice"));
-					TestNet.WaitFor(() => aliceSeenByBob.isOnline, "alice online for bob");
 
 					sm.CurrentUser.Status = new StatusMessage(UserAwayStatus.Busy);
-					TestNet.WaitFor(() => aliceSeenByBob.status.status == UserAwayStatus.Busy, "busy seen");
+					TestNet.WaitFor(() => aliceSeenByBob.isOnline && aliceSeenByBob.status.status == UserAwayStatus.Busy, "busy seen");
 
 					sm.CurrentUser.Status = new StatusMessage("Out for a walk", "busy");
 					TestNet.WaitFor(() => aliceSeenByBob.status.statusText == "Out for a walk", "custom text seen");

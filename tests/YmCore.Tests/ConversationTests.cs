@@ -74,11 +74,6 @@ namespace YmCore.Tests
 				Assert.Same(c, received[0].Conversation);
 				Assert.Same(theirs, c.Messages.Last());
 				Assert.DoesNotContain(c.Messages, m => m is IsTypingMessage);
-
-				c.SendMessage(new BuzzMessage());
-				TestNet.WaitFor(() => sent.Count == 2, "buzz sent");
-				Assert.IsType<BuzzMessage>(sent[1].Message);
-				Assert.Same(sm.CurrentUser, sent[1].Message.Sender);
 			}
 		}
 

@@ -49,7 +49,7 @@ namespace YmCore.Tests
 		/// Signs the session in as the window does and waits for LoggedOn. No synchronization
 		/// context is passed on, so events come on the engine's thread.
 		/// </summary>
-		public void SignIn(string id)
+		public void SignIn(string id, bool visible = true)
 		{
 			using (ManualResetEventSlim loggedOn = new ManualResetEventSlim())
 			{
@@ -57,7 +57,7 @@ namespace YmCore.Tests
 				SessionManager.Current.LoggedOn += handler;
 				try
 				{
-					YCPError error = WithoutContext(() => SessionManager.Current.AttemptLogin(id, Password(id), true, false));
+					YCPError error = WithoutContext(() => SessionManager.Current.AttemptLogin(id, Password(id), visible, false));
 					Assert.True(error.Succeeded());
 					Assert.True(loggedOn.Wait(TimeSpan.FromSeconds(10)), "no LoggedOn");
 				}
