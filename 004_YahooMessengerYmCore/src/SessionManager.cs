@@ -488,10 +488,14 @@ namespace Yahoo.Messenger.YmCore
         }
 
         /// <summary>
-        /// Keeps a new group that has no buddy yet.
+        /// Keeps a new group that has no buddy yet; a null or blank name is not a group.
         /// </summary>
         public static void StoreEmptyGroup( string groupName )
         {
+            if ( string.IsNullOrWhiteSpace( groupName ) )
+            {
+                return;
+            }
             if ( !_emptyGroups.Contains( groupName ) )
             {
                 _emptyGroups.Add( groupName );

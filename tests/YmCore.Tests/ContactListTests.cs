@@ -91,7 +91,7 @@ namespace YmCore.Tests
 		}
 
 		[Fact]
-		public void AddContact_UnknownIdReachesBuddyAddErrorWithoutARow()
+		public void AddContact_UnknownIdOrNoGroupReachesBuddyAddErrorWithoutARow()
 		{
 			using (TestNet net = new TestNet("alice"))
 			using (ManualResetEventSlim failed = new ManualResetEventSlim())
@@ -102,6 +102,11 @@ namespace YmCore.Tests
 				sm.BuddyAddError += handler;
 				try
 				{
+					// The add-contact dialog with its group box emptied.
+					sm.AddBuddy("gina", "YAHOO", "", "hi", null, null);
+					Assert.True(failed.IsSet);
+					failed.Reset();
+
 					sm.AddBuddy("nobody", "YAHOO", "Friends", "hi", null, null);
 
 					Assert.True(failed.Wait(TimeSpan.FromSeconds(10)));
@@ -154,6 +159,9 @@ namespace YmCore.Tests
 
 				SessionManager.RemoveEmptyGroup("Empty");
 				Assert.False(sm.GroupNames.Contains("Empty"));
+				// Add in the Add Group popup before a name is typed, or with a blank one.
+				SessionManager.StoreEmptyGroup(null);
+				SessionManager.StoreEmptyGroup(" ");
 
 				Add("bob", "Later");
 				TestNet.WaitFor(() => !SessionManager.IsEmptyGroup("Later"), "group filled");

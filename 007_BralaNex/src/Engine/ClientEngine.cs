@@ -625,6 +625,8 @@ namespace BralaNex
 			string id = TokenStore.NormaliseId(userId);
 			if (id.Length == 0 || string.IsNullOrEmpty(groupName))
 			{
+				// A refused add ends as one that the server refuses.
+				m_network.raise_BuddyAddError(m_network, new BuddyAddErrorArgs(m_network, GetUserObject(id), null, (int)YCPErrorCode.PELRAREX_InvalidArguments));
 				return new YCPError(YCPErrorCode.PELRAREX_InvalidArguments, "YMSG.InvalidArguments");
 			}
 			return Send(WireProtocol.Add, id, groupName, message ?? string.Empty);
