@@ -8,6 +8,7 @@ using System.Windows.Markup;
 
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Diagnostics;
 using System.IO;
 using System.Timers;
@@ -1034,7 +1035,7 @@ namespace Yahoo.Messenger.Skins
 		}
 
 		/// <summary>
-		/// Removes the current group after a fade-out. All of the work runs in the header
+		/// Removes the group that the popup names after a fade-out. All of the work runs in the header
 		/// storyboard's Completed handler, so nothing is removed when the FadeOutItem resource is
 		/// not found. Each member is removed when RemoveContacts is set or when they already belong
 		/// to the target group; otherwise they are moved there. After that the group itself is
@@ -1043,7 +1044,7 @@ namespace Yahoo.Messenger.Skins
 		private void AppCommands_RemoveGroup_Execute(object sender, ExecutedRoutedEventArgs e)
 		{
 			var rgd = e.Parameter as RemoveGroupData;
-			var fcvg = BuddyListCvs.View.CurrentItem as FlatCollectionViewGroup;
+			var fcvg = BuddyListCvs.View.OfType<FlatCollectionViewGroup>().FirstOrDefault(g => g.Name == rgd.GroupName);
 
 			var fe =
 				_buddyList.ItemContainerGenerator.ContainerFromItem(fcvg) as FrameworkElement;
@@ -1138,14 +1139,14 @@ namespace Yahoo.Messenger.Skins
 		}
 
 		/// <summary>
-		/// Puts the current group's header into edit mode; empty groups cannot be renamed. Focus
-		/// and select-all are posted at Render priority so they run after the pending layout and
-		/// rendering.
+		/// Puts the header of the group whose menu issued the command into edit mode; empty groups
+		/// cannot be renamed. Focus and select-all are posted at Render priority so they run after
+		/// the pending layout and rendering.
 		/// </summary>
 		private void AppCommands_EditGroupName_Execute(
 			object sender, ExecutedRoutedEventArgs e)
 		{
-			var fcvg = BuddyListCvs.View.CurrentItem as FlatCollectionViewGroup;
+			var fcvg = e.Parameter as FlatCollectionViewGroup;
 
 			if (SessionManager.IsEmptyGroup(fcvg.Name))
 			{
@@ -3048,7 +3049,7 @@ namespace Yahoo.Messenger.Skins
 			{
 				Expander exp = (Expander)sender;
 				FlatCollectionViewGroup fcvg = exp.DataContext as FlatCollectionViewGroup;
-				// The group menu's commands act on the current item, so the clicked group becomes it.
+				// The remove-group popup reads the current item, so the clicked group becomes it.
 				BuddyListCvs.View.MoveCurrentTo(fcvg);
 				int nOfOnlineUsers = 0;
 				int nOfOfflineUsers = 0;

@@ -15,6 +15,11 @@ namespace Yahoo.Messenger.Skins.Preferences
             this.Closed += new EventHandler(PreferencesPopup_Closed);
         }
 
+        private void ClosePopup(object sender, EventArgs e)
+        {
+            this.IsOpen = false;
+        }
+
         private void PreferencesPopup_Closed(object sender, EventArgs e)
         {
             GeneralApplicationPrefs.Instance.Save();
