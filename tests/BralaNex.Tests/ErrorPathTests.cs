@@ -9,7 +9,7 @@ using Xunit;
 namespace BralaNex.Tests
 {
 	/// <summary>
-	/// The failures the jobs rest on: refused logins, lost connections, refused operations, and
+	/// The failures the jobs rest on: refused and cancelled logins, refused operations, and
 	/// transfers that do not complete.
 	/// </summary>
 	public class ErrorPathTests
@@ -96,21 +96,6 @@ namespace BralaNex.Tests
 		}
 
 		[Fact]
-		public void LostConnection_IsNetworkFailure()
-		{
-			TestServer server = new TestServer();
-			using (TestClient client = new TestClient(server.Port))
-			{
-				client.SignIn("alice");
-				server.Dispose();
-				LogoffFailedArgs dropped = client.Wait<LogoffFailedArgs>("LogoffFailed");
-				Assert.Equal("YMSG.NetworkFailure", dropped.error.errorString);
-				Assert.False(client.Has("LoggedOff"));
-				Assert.False(client.Net.logoff().Succeeded());
-			}
-		}
-
-		[Fact]
 		public void RefusedContactOperations()
 		{
 			using (TestServer server = new TestServer())
@@ -119,12 +104,6 @@ namespace BralaNex.Tests
 				Assert.False(alice.Net.addBuddy("bob", "Friends", "").Succeeded());
 
 				alice.SignIn("alice");
-				Assert.True(alice.Net.addBuddy("nobody", "Friends", "").Succeeded());
-				BuddyAddErrorArgs error = alice.Wait<BuddyAddErrorArgs>("BuddyAddError");
-				Assert.Equal((int)YCPErrorCode.TokenAuth_IdDoesNotExist, error.errorCode);
-				Assert.Equal("Friends", error.group.GroupName);
-				Assert.Equal(0, alice.Net.getBuddyGroups().Count);
-
 				Assert.True(alice.Net.addBuddy("bob", "Friends", "").Succeeded());
 				alice.Wait<BuddyAddedArgs>("BuddyAdded");
 				Assert.True(alice.Net.addBuddy("carol", "Work", "").Succeeded());

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.IO;
 using System.Threading;
 using BralaNex;
@@ -21,26 +20,15 @@ namespace BralaNex.Tests
 		private readonly List<KeyValuePair<string, object>> m_events = new List<KeyValuePair<string, object>>();
 		private readonly string m_tokenFile;
 
-		public TestClient(int port, string tokenFile = null)
+		public TestClient(int port)
 		{
-			m_tokenFile = tokenFile ?? Path.Combine(Path.GetTempPath(), "bralanex-tokens-" + Guid.NewGuid().ToString("N") + ".txt");
+			m_tokenFile = Path.Combine(Path.GetTempPath(), "bralanex-tokens-" + Guid.NewGuid().ToString("N") + ".txt");
 			Net.m_engine.m_tokens.m_path = m_tokenFile;
 			Net.ServerPort = port;
 			Net.LoggedIn += (s, e) => Record("LoggedIn", e);
 			Net.LoginFailed += (s, e) => Record("LoginFailed", e);
 			Net.LoggedOff += (s, e) => Record("LoggedOff", e);
-			Net.LogoffFailed += (s, e) => Record("LogoffFailed", e);
 			Net.BuddyAdded += (s, e) => Record("BuddyAdded", e);
-			Net.BuddyAddError += (s, e) => Record("BuddyAddError", e);
-			Net.BuddyAddRequested += (s, e) => Record("BuddyAddRequested", e);
-			Net.BuddyAddAccepted += (s, e) => Record("BuddyAddAccepted", e);
-			Net.BuddyAddDenied += (s, e) => Record("BuddyAddDenied", e);
-			Net.BuddyRemoved += (s, e) => Record("BuddyRemoved", e);
-			Net.BuddyRemoveError += (s, e) => Record("BuddyRemoveError", e);
-			Net.BuddyMoved += (s, e) => Record("BuddyMoved", e);
-			Net.UserPropertyChanged += (s, e) => Record("UserPropertyChanged", e);
-			Net.IMReceived += (s, e) => Record("IMReceived", e);
-			Net.OfflineIMReceived += (s, e) => Record("OfflineIMReceived", e);
 			foreach (Type type in new[] { typeof(IIMMessage), typeof(IFileTransferMessage) })
 			{
 				Net.getChannelProvider(type).NewChannel += (s, e) =>
@@ -51,11 +39,6 @@ namespace BralaNex.Tests
 			}
 		}
 
-		public string TokenFile
-		{
-			get { return m_tokenFile; }
-		}
-
 		/// <summary>
 		/// Records what a channel raises, as a conversation hooks it.
 		/// </summary>
@@ -63,7 +46,6 @@ namespace BralaNex.Tests
 		{
 			channel.MessageReceived += (s, e) => Record("MessageReceived", e);
 			channel.MessageSent += (s, e) => Record("MessageSent", e);
-			channel.MessageSentError += (s, e) => Record("MessageSentError", e);
 		}
 
 		public void Record(string name, object args)
@@ -130,9 +112,9 @@ namespace BralaNex.Tests
 			}
 		}
 
-		public void SignIn(string id, bool visible = true)
+		public void SignIn(string id)
 		{
-			Assert.True(Login(id, id + "123", visible).Succeeded());
+			Assert.True(Login(id, id + "123").Succeeded());
 			Wait<LoggedInArgs>("LoggedIn");
 		}
 

@@ -68,25 +68,43 @@ namespace YmCore.Tests
 		}
 
 		[Fact]
-		public void AddContact_RequestAcceptedMakesTheBuddyVisible()
+		public void AddContact_AcceptedRequestShowsTheBuddyADeniedOneRemovesTheRow()
 		{
-			using (TestNet net = new TestNet("alice", "bob"))
+			using (TestNet net = new TestNet("alice", "bob", "carol"))
 			using (ManualResetEventSlim requested = new ManualResetEventSlim())
+			using (ManualResetEventSlim denied = new ManualResetEventSlim())
 			{
 				YahooBuddyNetwork bob = net.Peer("bob");
 				YahooUser requester = null;
 				bob.BuddyAddRequested += (s, e) => { requester = e.user; requested.Set(); };
+				YahooBuddyNetwork carol = net.Peer("carol");
+				carol.BuddyAddRequested += (s, e) => carol.declineBuddyRequest(e.user, "no thanks");
 				net.SignIn("alice");
 				SessionManager sm = SessionManager.Current;
+				BuddyAddDeniedArgs deniedArgs = null;
+				EventHandler<BuddyAddDeniedArgs> handler = (s, e) => { deniedArgs = e; denied.Set(); };
+				sm.BuddyAddDenied += handler;
+				try
+				{
+					Add("bob", "Friends");
+					TestNet.WaitFor(() => sm.GroupNames.Contains("Friends"), "group listed");
+					Assert.False(Row("bob", "Friends").IsOnline);
 
-				Add("bob", "Friends");
-				TestNet.WaitFor(() => sm.GroupNames.Contains("Friends"), "group listed");
-				Assert.False(Row("bob", "Friends").IsOnline);
+					Assert.True(requested.Wait(TimeSpan.FromSeconds(10)));
+					bob.acceptBuddyRequest(requester);
 
-				Assert.True(requested.Wait(TimeSpan.FromSeconds(10)));
-				bob.acceptBuddyRequest(requester);
+					TestNet.WaitFor(() => Row("bob", "Friends").IsOnline, "bob online");
 
-				TestNet.WaitFor(() => Row("bob", "Friends").IsOnline, "bob online");
+					Add("carol", "Friends");
+					Assert.True(denied.Wait(TimeSpan.FromSeconds(10)));
+					Assert.Equal("no thanks", deniedArgs.message);
+					TestNet.WaitFor(() => Row("carol", "Friends") == null, "carol's row removed");
+					Assert.NotNull(Row("bob", "Friends"));
+				}
+				finally
+				{
+					sm.BuddyAddDenied -= handler;
+				}
 			}
 		}
 
@@ -175,7 +193,7 @@ namespace YmCore.Tests
 		}
 
 		[Fact]
-		public void Status_SetByTheUserIsSeenByABuddy()
+		public void Status_InvisibilityAndStealthSetByTheUserAreSeenByABuddy()
 		{
 			using (TestNet net = new TestNet("alice", "bob"))
 			using (ManualResetEventSlim requested = new ManualResetEventSlim())
@@ -200,6 +218,18 @@ namespace YmCore.Tests
 					sm.CurrentUser.Status = new StatusMessage("Out for a walk", "busy");
 					TestNet.WaitFor(() => aliceSeenByBob.status.statusText == "Out for a walk", "custom text seen");
 					Assert.Equal(UserAwayStatus.Custom, aliceSeenByBob.status.status);
+
+					sm.CurrentUser.Status = new StatusMessage(UserAwayStatus.Invisible);
+					TestNet.WaitFor(() => !aliceSeenByBob.isOnline, "invisible");
+
+					// Online to bob alone while invisible; then, visible to all, offline to bob alone.
+					DiabloUser bobRow = sm.FindBuddy(TestNet.Uuid("bob"), true);
+					bobRow.ToggleStealthSetting();
+					Assert.Equal(StealthSetting.VisibleTo, bobRow.StealthSetting);
+					TestNet.WaitFor(() => aliceSeenByBob.isOnline, "online to bob alone");
+					sm.CurrentUser.Status = new StatusMessage(UserAwayStatus.Available);
+					bobRow.ToggleStealthSetting();
+					TestNet.WaitFor(() => !aliceSeenByBob.isOnline, "offline to bob alone");
 				}
 				finally
 				{
