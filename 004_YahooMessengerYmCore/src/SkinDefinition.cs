@@ -34,11 +34,6 @@ namespace Yahoo.Messenger.YmCore
             get { return _assemblyName; }
         }
 
-        public string TypeName
-        {
-            get { return _typeName; }
-        }
-
         /// <summary>
         /// The skin object, created on first use; null when the assembly or type cannot be had.
         /// </summary>

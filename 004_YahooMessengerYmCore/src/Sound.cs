@@ -25,11 +25,6 @@ namespace Yahoo.Messenger.YmCore
             get { return _name; }
         }
 
-        public string RelativePath
-        {
-            get { return _relativePath; }
-        }
-
         public void Play()
         {
             string path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, _relativePath);

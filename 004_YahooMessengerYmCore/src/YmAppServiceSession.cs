@@ -25,7 +25,6 @@ namespace Yahoo.Messenger.YmAppServices
 
         private static readonly List<YmAppServiceSession> _sessions = new List<YmAppServiceSession>();
         private static SessionManager _hookedSession = null;
-        private static Func<string, DiabloBaseUser> _findUser = FindUserInSession;
 
         private IYmAppServiceCallback _callback;
         private List<string> _registered = new List<string>();
@@ -49,23 +48,6 @@ namespace Yahoo.Messenger.YmAppServices
         /// Finds the user of a unique user id: the signed-in user or one of its buddies; null
         /// when signed out or unknown.
         /// </summary>
-        public static Func<string, DiabloBaseUser> FindUser
-        {
-            get { return _findUser; }
-            set { _findUser = value; }
-        }
-
-        public static int SessionCount
-        {
-            get
-            {
-                lock (_sessions)
-                {
-                    return _sessions.Count;
-                }
-            }
-        }
-
         private static DiabloBaseUser FindUserInSession(string uniqueUserId)
         {
             SessionManager session = SessionManager.Current;
@@ -214,7 +196,7 @@ namespace Yahoo.Messenger.YmAppServices
             {
                 return;
             }
-            DiabloBaseUser user = _findUser(uniqueUserId);
+            DiabloBaseUser user = FindUserInSession(uniqueUserId);
             if (user == null)
             {
                 return;

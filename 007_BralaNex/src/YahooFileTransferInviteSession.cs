@@ -20,11 +20,9 @@ namespace BralaNex
 		private readonly String m_sessionId;
 		private readonly bool m_isIncoming;
 		private readonly String[] m_fileNames;
-		private readonly long[] m_fileSizes;
 		private long m_totalBytes;
 		private long m_bytesTransferred;
 		private InviteSessionState m_state;
-		internal String m_folder;
 		internal String m_reason = String.Empty;
 		/// <summary>
 		/// The sender's source files, or the receiver's target files once accepted.
@@ -45,12 +43,10 @@ namespace BralaNex
 			m_isIncoming = isIncoming;
 			int count = (invite.Length - 3) / 2;
 			m_fileNames = new String[count];
-			m_fileSizes = new long[count];
 			for (int i = 0; i < count; i++)
 			{
 				m_fileNames[i] = invite[3 + 2 * i];
-				m_fileSizes[i] = long.Parse(invite[4 + 2 * i]);
-				m_totalBytes += m_fileSizes[i];
+				m_totalBytes += long.Parse(invite[4 + 2 * i]);
 			}
 		}
 
@@ -82,7 +78,6 @@ namespace BralaNex
 		/// File names without folder, in invite order.
 		/// </summary>
 		public String[] fileNames { get { return m_fileNames; } }
-		public long[] fileSizes { get { return m_fileSizes; } }
 		public long totalBytes { get { return m_totalBytes; } }
 		public long bytesTransferred { get { return m_bytesTransferred; } }
 		/// <summary>

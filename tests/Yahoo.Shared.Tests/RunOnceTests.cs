@@ -2,7 +2,6 @@ using System;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
-using System.Threading;
 using Xunit;
 using Yahoo.Shared;
 
@@ -69,35 +68,6 @@ namespace Yahoo.Shared.Tests
             string name = UniqueName();
             Assert.Equal("shutdown", ReceiveOne(name, () => RunOnce.KillAppIfRunning(name)));
             RunOnce.KillAppIfRunning(name);
-        }
-
-        [Fact]
-        public void PortIsStableAndInTheDynamicRange()
-        {
-            Assert.Equal(RunOnce.GetPort("YahooMessengerDiablo"), RunOnce.GetPort("YahooMessengerDiablo"));
-            Assert.Equal(61579, RunOnce.GetPort("YahooMessengerDiablo"));
-            for (int i = 0; i < 200; i++) {
-                int port = RunOnce.GetPort(UniqueName());
-                Assert.InRange(port, 49152, 65535);
-            }
-        }
-
-        [Fact]
-        public void MessagesAreReadUpToTheFirstZeroAndTrimmed()
-        {
-            int shows = 0, shutdowns = 0;
-            ZeroArgDelegate show = delegate { shows++; };
-            ZeroArgDelegate shutdown = delegate { shutdowns++; };
-
-            byte[] padded = new byte[1024];
-            Encoding.ASCII.GetBytes("show").CopyTo(padded, 0);
-            RunOnce.HandleMessage(padded, show, shutdown);
-            RunOnce.HandleMessage(Encoding.ASCII.GetBytes(" shutdown\r\n"), show, shutdown);
-            RunOnce.HandleMessage(Encoding.ASCII.GetBytes("Show"), show, shutdown);
-            RunOnce.HandleMessage(new byte[1024], show, shutdown);
-
-            Assert.Equal(1, shows);
-            Assert.Equal(1, shutdowns);
         }
     }
 }

@@ -158,12 +158,13 @@ namespace YmAppService.Tests
             FakeGadget gadget = new FakeGadget();
             YmAppServiceSession session = new YmAppServiceSession(gadget);
             session.Open();
-            int live = YmAppServiceSession.SessionCount;
             gadget.Gone = true;
-
             YmAppServiceSession.OnLoginFailed(SessionManager.Current, null);
 
-            Assert.Equal(live - 1, YmAppServiceSession.SessionCount);
+            gadget.Gone = false;
+            YmAppServiceSession.OnLoginFailed(SessionManager.Current, null);
+
+            Assert.Empty(gadget.CurrentUsers);
         }
     }
 }

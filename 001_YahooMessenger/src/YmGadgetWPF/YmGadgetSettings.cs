@@ -19,8 +19,7 @@ namespace Yahoo.Messenger.YmGadgetWPF
     {
         const char SEPARATOR_CHAR = '\u0001';
         /// <summary>
-        /// XmlSerializer needs a parameterless constructor. Without a gadget the settings file is
-        /// named through FileName.
+        /// The settings without a gadget: the settings file is named through FileName.
         /// </summary>
         public YmGadgetSettings()
         {

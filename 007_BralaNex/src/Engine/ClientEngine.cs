@@ -65,11 +65,6 @@ namespace BralaNex
 			m_mediaProvider = new MediaUnavailableChannelProvider();
 		}
 
-		internal YahooBuddyNetwork Network
-		{
-			get { return m_network; }
-		}
-
 		#region sign-in
 
 		internal YCPError Login(string userId, string password, bool visible, bool remember)
@@ -923,7 +918,6 @@ namespace BralaNex
 				try
 				{
 					Directory.CreateDirectory(folder);
-					session.m_folder = folder;
 					session.m_filePaths = new string[session.fileNames.Length];
 					for (int i = 0; i < session.m_filePaths.Length; i++)
 					{

@@ -54,7 +54,6 @@ namespace BralaNex
 
 		public const string ErrUnknownId = "UnknownId";
 		public const string ErrWrongPassword = "WrongPassword";
-		public const string ErrBadRequest = "BadRequest";
 		public const string ErrAlreadyInGroup = "AlreadyInGroup";
 		public const string ErrSelf = "Self";
 		public const string ErrNotInGroup = "NotInGroup";
