@@ -80,15 +80,13 @@ namespace Yahoo.Messenger.Skins
         public string FirstName
         {
             get { return _firstName; }
-            // FirstName and LastName raise no change notification, so bound views do not see new
-            // values.
-            set { _firstName = value; }
+            set { _firstName = value; RaisePropertyChanged("FirstName"); }
         }
 
         public string LastName
         {
             get { return _lastName; }
-            set { _lastName = value; }
+            set { _lastName = value; RaisePropertyChanged("LastName"); }
         }
 
         public bool AutoSetCloudID

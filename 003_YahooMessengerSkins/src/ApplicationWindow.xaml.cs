@@ -109,6 +109,8 @@ namespace Yahoo.Messenger.Skins
 			SessionManager.Current.PreviewLoggedOut -= new EventHandler<LoginEventArgs>(this.SessionManager_PreviewLoggedOut);
 			SessionManager.Current.ForcefullyLoggedOut -= new EventHandler<LoginEventArgs>(this.SessionManager_PreviewLoggedOut);
 
+			SessionManager.Current.LoginFailed -= new EventHandler<LoginFailedArgs>(this.SessionManager_LoginFailed);
+
 			SystemEvents.PowerModeChanged -= new PowerModeChangedEventHandler(this.SystemEvents_PowerModeChanged);
 		}
 

@@ -173,8 +173,7 @@ namespace Yahoo.Messenger.Skins
 
             MemoryStream ms = new MemoryStream();
             tr.Save(ms, DataFormats.Text);
-            // Decoded with the system's default ANSI code page.
-            string retstr = System.Text.Encoding.Default.GetString(ms.ToArray());
+            string retstr = System.Text.Encoding.UTF8.GetString(ms.ToArray());
 
             //The textrange appends \r\n behind the scenes...Let's get rid of that.
             //unless the user actually wrote in lots of \r\n's..

@@ -92,8 +92,8 @@ namespace Yahoo.Messenger.Skins
           void ShowFontPicker_CanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
    
-            // The font picker is offered only in rich text mode.
-            e.CanExecute = this.UseRichTextBox;
+            // The font picker is offered only in rich text mode, once it has loaded.
+            e.CanExecute = this.UseRichTextBox && (this.FontPicker != null);
         }
 
 
@@ -356,9 +356,9 @@ namespace Yahoo.Messenger.Skins
 
         void _textMessageTextBox_TextChanged(object sender, TextChangedEventArgs e)
         {
-            ConversationInfo info = (ConversationInfo)this.DataContext;
+            ConversationInfo info = this.DataContext as ConversationInfo;
 
-            if ((info.SourceConversation != null) && (info.SourceConversation.OtherParty != null))
+            if ((info != null) && (info.SourceConversation != null) && (info.SourceConversation.OtherParty != null))
             {
                 if (((DiabloBaseUser)info.SourceConversation.OtherParty).IsMobile)
                 {
@@ -698,11 +698,12 @@ namespace Yahoo.Messenger.Skins
                     // beside the file that GetTempFileName creates.
                     fn += ".jpg";
             
-                    FileStream fs = new FileStream(fn, System.IO.FileMode.Create);
-                    JpegBitmapEncoder encoder = new JpegBitmapEncoder();
-                    encoder.Frames.Add(BitmapFrame.Create(Clipboard.GetImage()));
-                    encoder.Save(fs);
-                    fs.Close();
+                    using (FileStream fs = new FileStream(fn, System.IO.FileMode.Create))
+                    {
+                        JpegBitmapEncoder encoder = new JpegBitmapEncoder();
+                        encoder.Frames.Add(BitmapFrame.Create(Clipboard.GetImage()));
+                        encoder.Save(fs);
+                    }
                     
                     ArrayList images = new ArrayList();
                     images.Add(fn);
@@ -739,10 +740,11 @@ namespace Yahoo.Messenger.Skins
 
         private void Paste_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            // A clipboard with no text is never pasted here, so an image-only or file-only
-            // clipboard does nothing through this command.
+            // A clipboard with no text goes out as an image or file transfer instead.
             if (!Clipboard.ContainsText())
             {
+                PasteImage();
+                PasteFileList();
                 return;
             }
 

@@ -192,6 +192,7 @@ namespace Yahoo.Messenger.Skins
 			SessionManager.Current.PreviewLoggedOn		-= OnUserLoggedOn;
 			SessionManager.Current.PreviewLoggedOut		-= OnUserLoggedOut;
 			SessionManager.Current.ForcefullyLoggedOut	-= OnUserForcefullyLoggedOut;
+			((YahooBuddyNetwork)SessionManager.Current).LoginFailed -= this.Current_LoginFailed;
 		}
 		#endregion
 
@@ -379,7 +380,10 @@ namespace Yahoo.Messenger.Skins
 
 			// Clearing after a failure also drops the placeholder, so the next attempt needs a
 			// typed password.
-			this.PasswordBox.Password = string.Empty;
+			if (null != this.PasswordBox)
+			{
+				this.PasswordBox.Password = string.Empty;
+			}
 
 		}
 

@@ -412,6 +412,10 @@ namespace Yahoo.Messenger.Skins
 			SessionManager.Current.PropertyChanged -= new PropertyChangedEventHandler(OnSessionManagerPropertyChanged);
 			SessionManager.Current.CurrentUserPropertyChanged -= new EventHandler<CurrentUserPropertyChangedEventArgs>(OnCurrentUserPropertyChanged);
 			SessionManager.Current.Conversations.CollectionChanged -= new System.Collections.Specialized.NotifyCollectionChangedEventHandler(OnSessionManagerConversationsCollectionChanged);
+			SessionManager.Current.BuddyAddError -= new EventHandler<BuddyAddErrorArgs>(Current_BuddyAddError);
+			SessionManager.Current.BuddyAddRequested -= new EventHandler<BuddyAddRequestedArgs>(Current_BuddyAddRequested);
+			SessionManager.Current.BuddyAddDenied -= new EventHandler<BuddyAddDeniedArgs>(Current_BuddyAddDenied);
+			AppearancePrefs.Instance.PropertyChanged -= new PropertyChangedEventHandler(AppearancePrefs_PropertyChanged);
 
 			if (this.RootWindow != null)
 			{
@@ -1807,6 +1811,7 @@ namespace Yahoo.Messenger.Skins
 		{
 			_buddyList.Unloaded -= new RoutedEventHandler(BuddyList_Unloaded);
 			_buddyList.PreviewKeyDown -= new KeyEventHandler(BuddyList_PreviewKeyDown);
+			_buddyList.PreviewMouseWheel -= new MouseWheelEventHandler(this.BuddyList_PreviewMouseWheel);
 		}
 
 		/// <summary>

@@ -42,14 +42,13 @@ namespace Yahoo.Messenger.Skins
 
         void WaitIndicatorControl_Unloaded(object sender, RoutedEventArgs e)
         {
-            // Handlers detach on the first unload, so a control put back into the tree does not
-            // look up its storyboard again.
-            this.Loaded -= new RoutedEventHandler(WaitIndicatorControl_Loaded);
-            this.Unloaded -= new RoutedEventHandler(WaitIndicatorControl_Unloaded);
-            // Stopping first, while _sb is still set, lets UpdateAnimation call Stop before the
-            // reference is dropped.
-            IsRunning = false;
-            Storyboard = null;
+            // The storyboard stops and is dropped, but IsRunning keeps its value and binding, so
+            // a control put back into the tree looks it up again on Loaded and resumes.
+            if (_sb != null)
+            {
+                _sb.Stop(this);
+                _sb = null;
+            }
         }
 
         /// <summary>

@@ -108,8 +108,8 @@ namespace Yahoo.Messenger.Skins
             if (tb != null)
             {
                 string sFormat = SkinManager.loadStringFromSkinResourceDictionary("BuddyAddRequestDeniedMessage", "{0} has denied your request to add them to your Yahoo! Messenger List.");
-                // Falls back to the word "User" when no Args were given.
-                tb.Text = String.Format(sFormat, Args != null ? Args.user.yahooUserId : "User");
+                // Falls back to the word "User" when no Args or no user were given.
+                tb.Text = String.Format(sFormat, (Args != null && Args.user != null) ? Args.user.yahooUserId : "User");
             }
         }
 

@@ -268,6 +268,7 @@ namespace Yahoo.Messenger.Skins
             if (rk != null)
             {
                 Object obj = rk.GetValue("FeedbackUrl", string.Empty);
+                rk.Close();
                 if (obj is string)
                 {
                     string strUrl = (string)obj;
@@ -301,6 +302,7 @@ namespace Yahoo.Messenger.Skins
             if (rk != null)
             {
                 Object obj = rk.GetValue("FeedbackUrl", string.Empty);
+                rk.Close();
                 if (obj is string)
                 {
                     string strUrl = (string)obj;

@@ -110,8 +110,8 @@ namespace Yahoo.Messenger.Skins
         static void OnBrushKeyChanged(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs e)
         {
             // Null or empty keys are never stored. Changing an object's key drops the entry under
-            // its old key.
-            if (e.OldValue != null && ((string)e.OldValue).Length > 0)
+            // its old key while that entry is still this object's.
+            if (e.OldValue != null && ((string)e.OldValue).Length > 0 && ColorPick._brushDict[e.OldValue] == dependencyObject)
             {
                 ColorPick._brushDict.Remove(e.OldValue);
             }

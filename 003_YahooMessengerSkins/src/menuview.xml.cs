@@ -172,9 +172,19 @@ namespace Yahoo.Messenger.Skins
             // Targets that are not FrameworkElements keep the property value but get no handlers,
             // so the menu never opens for them.
             if (element == null) { return; }
+            // Handlers are taken off first, so a second attach adds them only once.
+            element.Unloaded -= new RoutedEventHandler(element_Unloaded);
+            element.MouseUp -= new MouseButtonEventHandler(ui_MouseUp);
+            element.DataContextChanged -= new DependencyPropertyChangedEventHandler(element_DataContextChanged);
             element.Unloaded += new RoutedEventHandler(element_Unloaded);
             element.MouseUp += new MouseButtonEventHandler(ui_MouseUp);
             element.DataContextChanged += new DependencyPropertyChangedEventHandler(element_DataContextChanged);
+
+            MenuView old = e.OldValue as MenuView;
+            if (old != null && Menus.ContainsKey(old) && --Menus[old] <= 0)
+            {
+                Menus.Remove(old);
+            }
 
             MenuView mv = e.NewValue as MenuView;
             if (mv != null)
@@ -296,10 +306,11 @@ namespace Yahoo.Messenger.Skins
             if (element != null)
             {
                 // The handlers are removed so the element no longer opens or updates this menu
-                // after it unloads.
+                // after it unloads; they come back when it loads again.
                 element.Unloaded -= new RoutedEventHandler(element_Unloaded);
                 element.DataContextChanged -= new DependencyPropertyChangedEventHandler(element_DataContextChanged);
                 element.MouseUp -= new MouseButtonEventHandler(ui_MouseUp);
+                element.Loaded += new RoutedEventHandler(element_Loaded);
 
                 MenuView mv = GetContextMenuView(element);
                 if (mv != null)
@@ -316,6 +327,13 @@ namespace Yahoo.Messenger.Skins
                     }
                 }
             }
+        }
+
+        private static void element_Loaded(object sender, RoutedEventArgs e)
+        {
+            FrameworkElement element = (FrameworkElement)sender;
+            element.Loaded -= new RoutedEventHandler(element_Loaded);
+            ContextMenuViewPropertyChanged(element, new DependencyPropertyChangedEventArgs(ContextMenuViewProperty, null, GetContextMenuView(element)));
         }
         #endregion
 

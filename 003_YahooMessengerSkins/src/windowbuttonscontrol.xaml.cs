@@ -26,6 +26,7 @@ namespace Yahoo.Messenger.Skins
                 // A missing value yields an empty string. A value of another registry type fails
                 // the string check and is ignored.
                 object val = feedbackkey.GetValue(@"FeedbackUrl", string.Empty);
+                feedbackkey.Close();
                 if (val is string)
                 {
                     string url = (string)val;
