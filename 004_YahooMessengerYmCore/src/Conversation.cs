@@ -563,9 +563,7 @@ namespace Yahoo.Messenger.YmCore
                         _mediaSession.PropertyChanged += 
                             new PropertyChangedEventHandler( CurrentMediaSession_PropertyChanged );
                     }
-                    // Listeners must watch "MediaSession"; no "CurrentMediaSession" notification
-                    // is raised.
-                    RaisePropertyChanged( "MediaSession" );
+                    RaisePropertyChanged( "CurrentMediaSession" );
                 }
             }
         }
@@ -598,7 +596,8 @@ namespace Yahoo.Messenger.YmCore
                 }
                 else if ( e.PropertyName == "speakerVolume" )
                 {
-                    SpeakerVolume = CurrentMediaSession.speakerVolume;
+                    // The session holds ten times the volume set here.
+                    SpeakerVolume = CurrentMediaSession.speakerVolume / 10;
                 }
             }
         }
@@ -613,11 +612,11 @@ namespace Yahoo.Messenger.YmCore
             get
             {
                 // While a session exists, every read overwrites the stored value with the
-                // session's speakerVolume, so the last value read from a session is what remains
-                // after it ends.
+                // session's speakerVolume (a tenth of it), so the last value read from a session
+                // is what remains after it ends.
                 if ( CurrentMediaSession != null )
                 {
-                    _speakerVolume = CurrentMediaSession.speakerVolume;
+                    _speakerVolume = CurrentMediaSession.speakerVolume / 10;
                 }
                 return _speakerVolume;
             }
@@ -1552,7 +1551,7 @@ namespace Yahoo.Messenger.YmCore
 
             if ( msg is TextMessage || msg is BuzzMessage )
             {
-                SendMessage( msg.ToString() );
+                return SendMessage( msg.ToString() ) >= 0;
             }
 
             return false;
@@ -1629,11 +1628,14 @@ namespace Yahoo.Messenger.YmCore
             // The flag makes a repeated Dispose do nothing.
             if ( !__disposed )
             {
-                // Only the IM channel (closed through its setter) and the typing-message hook are
-                // released here; Close is the path that clears all three channels.
+                // The media session is canceled, the three channels are closed through their
+                // setters and the typing-message hook is released.
                 if ( bDisposing )
                 {
+                    CurrentMediaSession = null;
                     IMChannel = null;
+                    FileTransferChannel = null;
+                    MediaChannel = null;
                     PELRAREXYahooTypingMessage = null;
                 }
                 __disposed = true;

@@ -76,9 +76,17 @@ namespace Yahoo.Messenger.YmCore
         {
             TextBox tb = (sender as TextBox);
             // Loaded is taken off after the first run; the box stays in the map until Unloaded,
-            // which removes its entry and the other handlers.
+            // which removes its entry and the other handlers until the box loads again.
             tb.Loaded -= TbLoadedForMinMaxLines;
             UpdateHeight(tb);
+        }
+
+        private static void TbReloadedForMinMaxLines(object sender, RoutedEventArgs e)
+        {
+            TextBox tb = (sender as TextBox);
+            tb.Loaded -= TbReloadedForMinMaxLines;
+            SetupMinMaxHooks(tb);
+            TbLoadedForMinMaxLines(tb, e);
         }
 
         private static void TbUnloadedForMinMaxLines(object sender, RoutedEventArgs e)
@@ -90,6 +98,7 @@ namespace Yahoo.Messenger.YmCore
             {
                 _textBoxesForMinMax.Remove(tb);
             }
+            tb.Loaded += TbReloadedForMinMaxLines;
         }
 
         private static void TbTextChangedForMinMaxLines(object sender, TextChangedEventArgs e)
@@ -177,12 +186,12 @@ namespace Yahoo.Messenger.YmCore
             }
 
             // Example with a line height of 14.4: MinLines 2 and 1 line gives 28.8; MaxLines 5 and
-            // 8 lines gives 72.
+            // 8 lines gives 72. MaxLines left at 0 sets no maximum.
             if (lc < md)
             {
                 height = md * lineHeight;
             }
-            else if (lc > MaxLines)
+            else if (MaxLines > 0 && lc > MaxLines)
             {
                 height = MaxLines * lineHeight;
             }
@@ -190,8 +199,7 @@ namespace Yahoo.Messenger.YmCore
             {
                 height = lc * lineHeight;
             }
-            // With MaxLines left at 0 and more than one line the result is 0, so at least one line
-            // height is used.
+            // At least one line height is used.
             if (height == 0.0)
             {
                 height = lineHeight;
