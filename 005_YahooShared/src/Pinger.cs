@@ -126,7 +126,7 @@ namespace Yahoo.Shared
         /// </summary>
         public void Stop()
         {
-            // Does nothing, and raises no PingStopped, unless the timer is running.
+            // Raises no PingStopped unless the timer is running.
             if ((_dispatcherTimer != null) && (_dispatcherTimer.IsEnabled))
             {
                 _dispatcherTimer.Stop();
@@ -135,6 +135,11 @@ namespace Yahoo.Shared
                 _dispatcherTimer = null;
 
                 OnPingStopped();
+            }
+            else
+            {
+                // A timer paused for a retry is dropped too, so the retry does not start it again.
+                _dispatcherTimer = null;
             }
         }
 
@@ -169,6 +174,7 @@ namespace Yahoo.Shared
         private void PingCompletedCallback(object sender, PingCompletedEventArgs e)
         {
             int attempt = (int)e.UserState;
+            ((Ping)sender).Dispose();
 
             // If the operation was canceled, report the failure.
             if (e.Cancelled)
@@ -182,9 +188,11 @@ namespace Yahoo.Shared
             // If an error occurred, retry or report the failure.
             else if (e.Error != null || (e.Reply.Status != IPStatus.Success && e.Reply.Status != IPStatus.TtlExpired))
             {
-                // TtlExpired counts as success. On failure the timer is stopped and PingStopped is
-                // raised before any retry.
+                // TtlExpired counts as success. On failure the timer is paused and PingStopped is
+                // raised before any retry; a retry that succeeds starts the timer again.
+                DispatcherTimer timer = _dispatcherTimer;
                 Stop();
+                _dispatcherTimer = timer;
                 
                 if (e.Error != null)
                 {
@@ -226,8 +234,8 @@ namespace Yahoo.Shared
             else
             {
                 _succeededOnce = true;
-                // Restarts only a paused timer. Once Stop has discarded it, pinging does not
-                // resume here.
+                // Restarts a timer paused for a retry. Once Stop has discarded it, pinging does
+                // not resume here.
                 if ((_dispatcherTimer != null) && !_dispatcherTimer.IsEnabled)
                 {
                     _dispatcherTimer.Start();

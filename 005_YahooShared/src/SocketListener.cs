@@ -16,8 +16,8 @@ namespace Yahoo.Shared
 	{
 		#region Members
 		/// <summary>
-		/// This is the size of each client's receive buffer. Only one read is ever made per
-		/// connection, so data beyond this many bytes is never delivered.
+		/// This is the size of each client's receive buffer. A connection is read until it closes
+		/// or the buffer is full, so data beyond this many bytes is never delivered.
 		/// </summary>
 		private const Int32 MAX_BYTES = 1024;
 
@@ -25,11 +25,11 @@ namespace Yahoo.Shared
 		private TcpListener _listener;
 
 		// The thread signalling Listen to attempt to accept a connection
-		private static ManualResetEvent _acceptEvent = new ManualResetEvent(false);
+		private ManualResetEvent _acceptEvent = new ManualResetEvent(false);
 		// Signalling Listen will stop waiting for connections.
-		private static ManualResetEvent _allDoneEvent = new ManualResetEvent(false);
-		// Stores TcpClient and extra information about them
-		private static Dictionary<TcpClient, ClientData> _clientDataMap = null;
+		private ManualResetEvent _allDoneEvent = new ManualResetEvent(false);
+		// Stores TcpClient and extra information about them; locked while it is used.
+		private static Dictionary<TcpClient, ClientData> _clientDataMap = new Dictionary<TcpClient, ClientData>(1);
 
 		private string _address = string.Empty;
 		private bool _isRunning;
@@ -82,8 +82,10 @@ namespace Yahoo.Shared
 		public void Start()
 		{
 			// The listener socket is created on the pool thread, so a bad address or a busy port
-			// surfaces there and not as an exception from Start.
+			// surfaces there and not as an exception from Start; IsRunning then turns false.
 			IsRunning = true;
+			// Set to non-signaled here, so a Stop that comes before the thread runs still counts.
+			_allDoneEvent.Reset();
 			// start a thread to listen on.
 			ThreadPool.QueueUserWorkItem(new WaitCallback(ListenThread), this);
 		}
@@ -133,19 +135,16 @@ namespace Yahoo.Shared
 				port.Listener = new TcpListener(IPAddress.Parse(port.Address), port.Port);
 				port.Listener.Start();
 
-				// Set the event to non-signaled state.
-				_allDoneEvent.Reset();
-
 				// Loop for each new connection.
 				do {
 					// Set the event to non-signaled state.
-					_acceptEvent.Reset();
+					port._acceptEvent.Reset();
 					// Only one accept is outstanding at a time. The next one is queued only after
 					// AcceptCallback sets _acceptEvent.
 					port.Listener.BeginAcceptTcpClient(new AsyncCallback(AcceptCallback), port);
 
 					// Wait until a connection is made or completion signal is received (Stop method)
-					int i = WaitHandle.WaitAny(new WaitHandle[] { _allDoneEvent, _acceptEvent });
+					int i = WaitHandle.WaitAny(new WaitHandle[] { port._allDoneEvent, port._acceptEvent });
 					// check to see if we are done
 					if (i == 0) {
 						// Done, exit
@@ -155,30 +154,33 @@ namespace Yahoo.Shared
 				while (true);
 			}
 			catch (SocketException) {
-				// We're done here.
+				// We're done here: the socket could not be made or bound.
+				port.IsRunning = false;
 			}
 			finally {
 				// Keys are gathered first because removing entries from a Dictionary while
 				// enumerating it throws.
 				List<TcpClient> keysToRemove = new List<TcpClient>();
 
-				// Close client sockets.
-				foreach (TcpClient client in ClientDataMap.Keys) {
-					ClientData cd = ClientDataMap[client];
-					// Only clients belonging to this instance are closed, because the map is
-					// shared by all instances.
-					if (cd.Listener == port) {
-						// clean up dictionary and close.
-						cd.Listener = null;
-						cd.Buffer = null;
-						keysToRemove.Add(client);
+				lock (ClientDataMap) {
+					// Close client sockets.
+					foreach (TcpClient client in ClientDataMap.Keys) {
+						ClientData cd = ClientDataMap[client];
+						// Only clients belonging to this instance are closed, because the map is
+						// shared by all instances.
+						if (cd.Listener == port) {
+							// clean up dictionary and close.
+							cd.Listener = null;
+							cd.Buffer = null;
+							keysToRemove.Add(client);
+						}
 					}
-				}
 
-				// after enumerating then remove items
-				foreach (TcpClient client in keysToRemove) {
-					client.Close();
-					ClientDataMap.Remove(client);
+					// after enumerating then remove items
+					foreach (TcpClient client in keysToRemove) {
+						client.Close();
+						ClientDataMap.Remove(client);
+					}
 				}
 				keysToRemove = null;
 
@@ -189,8 +191,7 @@ namespace Yahoo.Shared
 			}
 		}
 		/// <summary>
-		/// The map is created lazily, and it is read and changed from several pool threads without
-		/// a lock.
+		/// The map is read and changed from several pool threads, each holding its lock.
 		/// </summary>
 		protected static Dictionary<TcpClient, ClientData> ClientDataMap
 		{
@@ -214,7 +215,9 @@ namespace Yahoo.Shared
 				if (client.GetStream().CanRead) {
 					// create a buffer that maps to this client
 					Byte[] buff = new Byte[MAX_BYTES];
-					ClientDataMap[client] = new ClientData(port, buff);
+					lock (ClientDataMap) {
+						ClientDataMap[client] = new ClientData(port, buff);
+					}
 					NetworkStream strm = client.GetStream();
 					// start waiting for input
 					strm.BeginRead(buff, 0, buff.Length, new AsyncCallback(ReadCallback), client);
@@ -227,11 +230,11 @@ namespace Yahoo.Shared
 				}
 			}
 			// Signal the main thread to continue.
-			_acceptEvent.Set();
+			port._acceptEvent.Set();
 		}
 		/// <summary>
-		/// Each connection gets exactly one read. Whatever that read returns is dispatched, and
-		/// then the client is removed and closed.
+		/// A connection is read until the client closes it or the buffer is full. What was read
+		/// is dispatched, and then the client is removed and closed.
 		/// </summary>
 		private static void ReadCallback(IAsyncResult ar)
 		{
@@ -239,19 +242,31 @@ namespace Yahoo.Shared
 			try {
 				NetworkStream ns = client.GetStream();
 				Int32 read = ns.EndRead(ar);
-				if (ClientDataMap.ContainsKey(client)) {
-					// The whole buffer is cloned, not just the bytes that were read, so
-					// subscribers always receive MAX_BYTES bytes, with zeros after the data. The
-					// clone lets the UI thread keep its copy after the client entry is removed
-					// below.
-					Byte[] buff = (Byte[])ClientDataMap[client].Buffer.Clone();
-					ClientData cd = new ClientData(ClientDataMap[client].Listener, buff);
-					// Data is available, raise an event to inform subscribers.
-					Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Background, new OneArgDelegate(OnDataReceived), cd);
-					// ClientData is a struct, so clearing this local copy does not touch the copy
-					// already queued to the dispatcher.
-					cd.Buffer = null;
-					buff = null;
+				lock (ClientDataMap) {
+					if (ClientDataMap.ContainsKey(client)) {
+						ClientData entry = ClientDataMap[client];
+						entry.Count += read;
+						// A message may come in several segments, so reading goes on until the
+						// client closes or the buffer is full.
+						if (read > 0 && entry.Count < MAX_BYTES) {
+							ClientDataMap[client] = entry;
+							ns.BeginRead(entry.Buffer, entry.Count, MAX_BYTES - entry.Count, new AsyncCallback(ReadCallback), client);
+							return;
+						}
+						if (entry.Count > 0) {
+							// Only the bytes read are copied. The copy lets the UI thread keep them
+							// after the client entry is removed below.
+							Byte[] buff = new Byte[entry.Count];
+							Array.Copy(entry.Buffer, buff, entry.Count);
+							ClientData cd = new ClientData(entry.Listener, buff);
+							// Data is available, raise an event to inform subscribers.
+							Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Background, new OneArgDelegate(OnDataReceived), cd);
+							// ClientData is a struct, so clearing this local copy does not touch the copy
+							// already queued to the dispatcher.
+							cd.Buffer = null;
+							buff = null;
+						}
+					}
 				}
 			}
 			catch (Exception) {
@@ -259,9 +274,11 @@ namespace Yahoo.Shared
 			}
 
 			// clean up this client.
-			if (ClientDataMap.ContainsKey(client)) {
-				// let it go
-				ClientDataMap.Remove(client);
+			lock (ClientDataMap) {
+				if (ClientDataMap.ContainsKey(client)) {
+					// let it go
+					ClientDataMap.Remove(client);
+				}
 			}
 			client.Close();
 		}
@@ -283,6 +300,8 @@ namespace Yahoo.Shared
 	{
 		public SocketListener Listener;
 		public Byte[] Buffer;
+		// The number of bytes read into Buffer so far.
+		public Int32 Count;
 
 		public ClientData(SocketListener listener, Byte[] buff)
 		{

@@ -2,6 +2,7 @@ using System;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Threading;
 using Xunit;
 using Yahoo.Shared;
 
@@ -32,6 +33,70 @@ namespace Yahoo.Shared.Tests
             }
             finally {
                 listener.Stop();
+            }
+        }
+
+        static int FreePort()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
+        }
+
+        static bool PortInUse(int port)
+        {
+            var probe = new TcpListener(IPAddress.Loopback, port);
+            try {
+                probe.Start();
+                probe.Stop();
+                return false;
+            }
+            catch (SocketException) {
+                return true;
+            }
+        }
+
+        static bool Eventually(Func<bool> condition)
+        {
+            for (int i = 0; i < 100 && !condition(); i++) {
+                Thread.Sleep(50);
+            }
+            return condition();
+        }
+
+        [Fact]
+        public void ListenersStopOneAtATimeAndABusyPortLeavesNoneRunning()
+        {
+            int portA = FreePort(), portB = FreePort();
+            var a = new SocketListener("127.0.0.1", portA);
+            var b = new SocketListener("127.0.0.1", portB);
+            a.Start();
+            b.Start();
+            Assert.True(Eventually(() => PortInUse(portA) && PortInUse(portB)), "not listening");
+
+            a.Stop();
+            Assert.True(Eventually(() => !PortInUse(portA)), "first listener still listens");
+            Assert.True(PortInUse(portB), "second listener stopped with the first");
+            b.Stop();
+
+            // A Stop that comes before the listening thread runs still ends it.
+            var c = new SocketListener("127.0.0.1", portA);
+            c.Start();
+            c.Stop();
+            Thread.Sleep(500);
+            Assert.False(PortInUse(portA), "stopped listener still listens");
+
+            var busy = new TcpListener(IPAddress.Loopback, portB);
+            busy.Start();
+            try {
+                var d = new SocketListener("127.0.0.1", portB);
+                d.Start();
+                Assert.True(Eventually(() => !d.IsRunning), "running on a busy port");
+            }
+            finally {
+                busy.Stop();
             }
         }
 
