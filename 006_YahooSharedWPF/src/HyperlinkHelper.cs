@@ -49,8 +49,17 @@ namespace Yahoo.SharedWPF {
 		}
 
 		private static void link_Unloaded(object sender, RoutedEventArgs e) {
-			// Handlers are dropped on Unload and are not added back if the link loads again later.
+			// Handlers are dropped on Unload and added back if the link loads again later.
 			RemoveHandlers(sender as Hyperlink);
+			((Hyperlink)sender).Loaded += new RoutedEventHandler(link_Loaded);
+		}
+
+		private static void link_Loaded(object sender, RoutedEventArgs e) {
+			Hyperlink link = (Hyperlink)sender;
+			link.Loaded -= new RoutedEventHandler(link_Loaded);
+			if (GetCommand(link) != null) {
+				AddHandlers(link);
+			}
 		}
 
 		private static void link_Click(object sender, RoutedEventArgs e) {

@@ -157,7 +157,7 @@ namespace Yahoo.SharedWPF {
 		public DragDropEffects DoDragDrop(DependencyObject source, DataObject data, DragDropEffects allowedEffects) {
 
 			//see if the user has given us anything to work with
-			if (Visual == null || source == null || data == null) {
+			if ((Visual == null && VisualUsage != VisualUsageMode.None) || source == null || data == null) {
 				//abort, no reason to do the drag/drop because there's no data
 				Trace.WriteLine("abort drag drop because visual is null or source is null or data is null");
 				return DragDropEffects.None;
@@ -239,7 +239,7 @@ namespace Yahoo.SharedWPF {
 				FrameworkElement f = Visual as FrameworkElement;
 				if (f != null) {
 					r = new Rect(new Size(f.ActualWidth, f.ActualHeight));
-					if (r.Width == 0 && r.Height == 0) {
+					if (r.Width == 0 || r.Height == 0) {
                         // Width and Height are NaN when unset, and a NaN size would break the
                         // Rectangle and the bitmap below.
                         if (!double.IsNaN(f.Width) && !double.IsNaN(f.Height)) {
