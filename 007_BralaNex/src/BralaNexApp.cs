@@ -45,7 +45,7 @@ namespace BralaNex
 
 		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
-			if (!disposing)
+			if (disposing)
 			{
 				stop();
 			}

@@ -54,11 +54,11 @@ namespace BralaNex
 		{
 			get
 			{
-				// Created lazily without a lock, so concurrent first reads may return different
-				// objects.
+				// Created lazily; CompareExchange keeps the first object made, so concurrent first
+				// reads return the same object.
 				if (m_syncRoot == null)
 				{
-					m_syncRoot = new object();
+					System.Threading.Interlocked.CompareExchange(ref m_syncRoot, new object(), null);
 				}
 				return m_syncRoot;
 			}

@@ -55,11 +55,11 @@ namespace BralaNex
 		{
 			get
 			{
-				// Lazily created without locking, so two threads racing here may each see a
-				// different sync object; IsSynchronized reports false accordingly.
+				// Created lazily; CompareExchange keeps the first object made, so two threads racing
+				// here see the same sync object.
 				if (m_syncRoot == null)
 				{
-					m_syncRoot = new object();
+					System.Threading.Interlocked.CompareExchange(ref m_syncRoot, new object(), null);
 				}
 				return m_syncRoot;
 			}

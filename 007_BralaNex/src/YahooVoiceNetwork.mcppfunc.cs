@@ -134,8 +134,13 @@ namespace BralaNex
 				// returns the list unchanged when the handler is not in it. Removing anything from
 				// an empty list yields null, so even a remove with nothing subscribed reaches the
 				// disconnect branch.
-				System.EventHandler<LoggedInArgs> obj = (System.EventHandler<LoggedInArgs>)System.Delegate.Remove(this._LoggedIn, value);
-				this._LoggedIn = obj;
+				System.EventHandler<LoggedInArgs> obj;
+				// Under the same lock as add, so a concurrent add is not lost.
+				lock (this)
+				{
+					obj = (System.EventHandler<LoggedInArgs>)System.Delegate.Remove(this._LoggedIn, value);
+					this._LoggedIn = obj;
+				}
 				// Only the removal that empties the list disconnects. Earlier removals leave the
 				// connection as it was.
 				if (obj == null)
@@ -192,8 +197,12 @@ namespace BralaNex
 			remove
 			{
 				EventConnection connection;
-				System.EventHandler<LoggedOffArgs> obj = (System.EventHandler<LoggedOffArgs>)System.Delegate.Remove(this._LoggedOff, value);
-				this._LoggedOff = obj;
+				System.EventHandler<LoggedOffArgs> obj;
+				lock (this)
+				{
+					obj = (System.EventHandler<LoggedOffArgs>)System.Delegate.Remove(this._LoggedOff, value);
+					this._LoggedOff = obj;
+				}
 				if (obj == null)
 				{
 					connection = this.m_LoggedOffConnection;
@@ -239,8 +248,12 @@ namespace BralaNex
 			remove
 			{
 				EventConnection connection;
-				System.EventHandler<LoginFailedArgs> obj = (System.EventHandler<LoginFailedArgs>)System.Delegate.Remove(this._LoginFailed, value);
-				this._LoginFailed = obj;
+				System.EventHandler<LoginFailedArgs> obj;
+				lock (this)
+				{
+					obj = (System.EventHandler<LoginFailedArgs>)System.Delegate.Remove(this._LoginFailed, value);
+					this._LoginFailed = obj;
+				}
 				if (obj == null)
 				{
 					connection = this.m_LoginFailedConnection;
@@ -286,8 +299,12 @@ namespace BralaNex
 			remove
 			{
 				EventConnection connection;
-				System.EventHandler<LogoffFailedArgs> obj = (System.EventHandler<LogoffFailedArgs>)System.Delegate.Remove(this._LogoffFailed, value);
-				this._LogoffFailed = obj;
+				System.EventHandler<LogoffFailedArgs> obj;
+				lock (this)
+				{
+					obj = (System.EventHandler<LogoffFailedArgs>)System.Delegate.Remove(this._LogoffFailed, value);
+					this._LogoffFailed = obj;
+				}
 				if (obj == null)
 				{
 					connection = this.m_LogoffFailedConnection;
@@ -331,8 +348,12 @@ namespace BralaNex
 			remove
 			{
 				EventConnection connection;
-				System.EventHandler<YahooVoiceNetworkUserEventArgs> obj = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._Proceeding, value);
-				this._Proceeding = obj;
+				System.EventHandler<YahooVoiceNetworkUserEventArgs> obj;
+				lock (this)
+				{
+					obj = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._Proceeding, value);
+					this._Proceeding = obj;
+				}
 				if (obj == null)
 				{
 					connection = this.m_ProceedingConnection;
@@ -376,8 +397,12 @@ namespace BralaNex
 			remove
 			{
 				EventConnection connection;
-				System.EventHandler<YahooVoiceNetworkUserEventArgs> obj = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._Trying, value);
-				this._Trying = obj;
+				System.EventHandler<YahooVoiceNetworkUserEventArgs> obj;
+				lock (this)
+				{
+					obj = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._Trying, value);
+					this._Trying = obj;
+				}
 				if (obj == null)
 				{
 					connection = this.m_TryingConnection;
@@ -421,8 +446,12 @@ namespace BralaNex
 			remove
 			{
 				EventConnection connection;
-				System.EventHandler<YahooVoiceNetworkUserEventArgs> obj = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._Hold, value);
-				this._Hold = obj;
+				System.EventHandler<YahooVoiceNetworkUserEventArgs> obj;
+				lock (this)
+				{
+					obj = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._Hold, value);
+					this._Hold = obj;
+				}
 				if (obj == null)
 				{
 					connection = this.m_HoldConnection;
@@ -466,8 +495,12 @@ namespace BralaNex
 			remove
 			{
 				EventConnection connection;
-				System.EventHandler<YahooVoiceNetworkUserEventArgs> obj = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._HoldTimeout, value);
-				this._HoldTimeout = obj;
+				System.EventHandler<YahooVoiceNetworkUserEventArgs> obj;
+				lock (this)
+				{
+					obj = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._HoldTimeout, value);
+					this._HoldTimeout = obj;
+				}
 				if (obj == null)
 				{
 					connection = this.m_HoldTimeoutConnection;
@@ -509,8 +542,12 @@ namespace BralaNex
 			remove
 			{
 				EventConnection connection;
-				System.EventHandler<YahooVoiceNetworkUserEventArgs> obj = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._HoldFail, value);
-				this._HoldFail = obj;
+				System.EventHandler<YahooVoiceNetworkUserEventArgs> obj;
+				lock (this)
+				{
+					obj = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._HoldFail, value);
+					this._HoldFail = obj;
+				}
 				if (obj == null)
 				{
 					connection = this.m_HoldFailConnection;
@@ -552,8 +589,12 @@ namespace BralaNex
 			remove
 			{
 				EventConnection connection;
-				System.EventHandler<YahooVoiceNetworkUserEventArgs> obj = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._CallResume, value);
-				this._CallResume = obj;
+				System.EventHandler<YahooVoiceNetworkUserEventArgs> obj;
+				lock (this)
+				{
+					obj = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._CallResume, value);
+					this._CallResume = obj;
+				}
 				if (obj == null)
 				{
 					connection = this.m_CallResumeConnection;
@@ -597,8 +638,12 @@ namespace BralaNex
 			remove
 			{
 				EventConnection connection;
-				System.EventHandler<YahooVoiceNetworkUserEventArgs> obj = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._VoiceMailInit, value);
-				this._VoiceMailInit = obj;
+				System.EventHandler<YahooVoiceNetworkUserEventArgs> obj;
+				lock (this)
+				{
+					obj = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._VoiceMailInit, value);
+					this._VoiceMailInit = obj;
+				}
 				if (obj == null)
 				{
 					connection = this.m_VoiceMailInitConnection;
@@ -640,8 +685,12 @@ namespace BralaNex
 			remove
 			{
 				EventConnection connection;
-				System.EventHandler<YahooVoiceNetworkUserEventArgs> obj = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._VoiceMailGreeting, value);
-				this._VoiceMailGreeting = obj;
+				System.EventHandler<YahooVoiceNetworkUserEventArgs> obj;
+				lock (this)
+				{
+					obj = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._VoiceMailGreeting, value);
+					this._VoiceMailGreeting = obj;
+				}
 				if (obj == null)
 				{
 					connection = this.m_VoiceMailGreetingConnection;
@@ -683,8 +732,12 @@ namespace BralaNex
 			remove
 			{
 				EventConnection connection;
-				System.EventHandler<YahooVoiceNetworkUserEventArgs> obj = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._VoiceMailGreetingRecord, value);
-				this._VoiceMailGreetingRecord = obj;
+				System.EventHandler<YahooVoiceNetworkUserEventArgs> obj;
+				lock (this)
+				{
+					obj = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._VoiceMailGreetingRecord, value);
+					this._VoiceMailGreetingRecord = obj;
+				}
 				if (obj == null)
 				{
 					connection = this.m_VoiceMailGreetingRecordConnection;
@@ -726,8 +779,12 @@ namespace BralaNex
 			remove
 			{
 				EventConnection connection;
-				System.EventHandler<YahooVoiceNetworkUserEventArgs> obj = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._VoiceMailGreetingRerecord, value);
-				this._VoiceMailGreetingRerecord = obj;
+				System.EventHandler<YahooVoiceNetworkUserEventArgs> obj;
+				lock (this)
+				{
+					obj = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._VoiceMailGreetingRerecord, value);
+					this._VoiceMailGreetingRerecord = obj;
+				}
 				if (obj == null)
 				{
 					connection = this.m_VoiceMailGreetingRerecordConnection;
@@ -769,8 +826,12 @@ namespace BralaNex
 			remove
 			{
 				EventConnection connection;
-				System.EventHandler<YahooVoiceNetworkUserEventArgs> obj = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._VoiceMailRecording, value);
-				this._VoiceMailRecording = obj;
+				System.EventHandler<YahooVoiceNetworkUserEventArgs> obj;
+				lock (this)
+				{
+					obj = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._VoiceMailRecording, value);
+					this._VoiceMailRecording = obj;
+				}
 				if (obj == null)
 				{
 					connection = this.m_VoiceMailRecordingConnection;
@@ -812,8 +873,12 @@ namespace BralaNex
 			remove
 			{
 				EventConnection connection;
-				System.EventHandler<YahooVoiceNetworkUserEventArgs> obj = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._VoiceMailRerecord, value);
-				this._VoiceMailRerecord = obj;
+				System.EventHandler<YahooVoiceNetworkUserEventArgs> obj;
+				lock (this)
+				{
+					obj = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._VoiceMailRerecord, value);
+					this._VoiceMailRerecord = obj;
+				}
 				if (obj == null)
 				{
 					connection = this.m_VoiceMailRerecordConnection;
@@ -855,8 +920,12 @@ namespace BralaNex
 			remove
 			{
 				EventConnection connection;
-				System.EventHandler<YahooVoiceNetworkUserEventArgs> obj = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._VoiceMailRerecordCancel, value);
-				this._VoiceMailRerecordCancel = obj;
+				System.EventHandler<YahooVoiceNetworkUserEventArgs> obj;
+				lock (this)
+				{
+					obj = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._VoiceMailRerecordCancel, value);
+					this._VoiceMailRerecordCancel = obj;
+				}
 				if (obj == null)
 				{
 					connection = this.m_VoiceMailRerecordCancelConnection;
@@ -898,8 +967,12 @@ namespace BralaNex
 			remove
 			{
 				EventConnection connection;
-				System.EventHandler<YahooVoiceNetworkUserEventArgs> obj = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._VoiceMailUploading, value);
-				this._VoiceMailUploading = obj;
+				System.EventHandler<YahooVoiceNetworkUserEventArgs> obj;
+				lock (this)
+				{
+					obj = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._VoiceMailUploading, value);
+					this._VoiceMailUploading = obj;
+				}
 				if (obj == null)
 				{
 					connection = this.m_VoiceMailUploadingConnection;
@@ -941,8 +1014,12 @@ namespace BralaNex
 			remove
 			{
 				EventConnection connection;
-				System.EventHandler<YahooVoiceNetworkUserEventArgs> obj = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._VoiceMailUploadDone, value);
-				this._VoiceMailUploadDone = obj;
+				System.EventHandler<YahooVoiceNetworkUserEventArgs> obj;
+				lock (this)
+				{
+					obj = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._VoiceMailUploadDone, value);
+					this._VoiceMailUploadDone = obj;
+				}
 				if (obj == null)
 				{
 					connection = this.m_VoiceMailUploadDoneConnection;
@@ -986,8 +1063,12 @@ namespace BralaNex
 			remove
 			{
 				EventConnection connection;
-				System.EventHandler<YahooVoiceNetworkUserEventArgs> obj = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._MicrophoneMuted, value);
-				this._MicrophoneMuted = obj;
+				System.EventHandler<YahooVoiceNetworkUserEventArgs> obj;
+				lock (this)
+				{
+					obj = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._MicrophoneMuted, value);
+					this._MicrophoneMuted = obj;
+				}
 				if (obj == null)
 				{
 					connection = this.m_MicrophoneMutedConnection;
@@ -1029,8 +1110,12 @@ namespace BralaNex
 			remove
 			{
 				EventConnection connection;
-				System.EventHandler<YahooVoiceNetworkUserEventArgs> obj = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._MicrophoneUnmuted, value);
-				this._MicrophoneUnmuted = obj;
+				System.EventHandler<YahooVoiceNetworkUserEventArgs> obj;
+				lock (this)
+				{
+					obj = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._MicrophoneUnmuted, value);
+					this._MicrophoneUnmuted = obj;
+				}
 				if (obj == null)
 				{
 					connection = this.m_MicrophoneUnmutedConnection;
@@ -1072,8 +1157,12 @@ namespace BralaNex
 			remove
 			{
 				EventConnection connection;
-				System.EventHandler<YahooVoiceNetworkUserEventArgs> obj = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._SpeakerMuted, value);
-				this._SpeakerMuted = obj;
+				System.EventHandler<YahooVoiceNetworkUserEventArgs> obj;
+				lock (this)
+				{
+					obj = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._SpeakerMuted, value);
+					this._SpeakerMuted = obj;
+				}
 				if (obj == null)
 				{
 					connection = this.m_SpeakerMutedConnection;
@@ -1115,8 +1204,12 @@ namespace BralaNex
 			remove
 			{
 				EventConnection connection;
-				System.EventHandler<YahooVoiceNetworkUserEventArgs> obj = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._SpeakerUnmuted, value);
-				this._SpeakerUnmuted = obj;
+				System.EventHandler<YahooVoiceNetworkUserEventArgs> obj;
+				lock (this)
+				{
+					obj = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._SpeakerUnmuted, value);
+					this._SpeakerUnmuted = obj;
+				}
 				if (obj == null)
 				{
 					connection = this.m_SpeakerUnmutedConnection;
@@ -1158,8 +1251,12 @@ namespace BralaNex
 			remove
 			{
 				EventConnection connection;
-				System.EventHandler<YahooVoiceNetworkUserEventArgs> obj = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._RingerMuted, value);
-				this._RingerMuted = obj;
+				System.EventHandler<YahooVoiceNetworkUserEventArgs> obj;
+				lock (this)
+				{
+					obj = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._RingerMuted, value);
+					this._RingerMuted = obj;
+				}
 				if (obj == null)
 				{
 					connection = this.m_RingerMutedConnection;
@@ -1201,8 +1298,12 @@ namespace BralaNex
 			remove
 			{
 				EventConnection connection;
-				System.EventHandler<YahooVoiceNetworkUserEventArgs> obj = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._RingerUnmuted, value);
-				this._RingerUnmuted = obj;
+				System.EventHandler<YahooVoiceNetworkUserEventArgs> obj;
+				lock (this)
+				{
+					obj = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._RingerUnmuted, value);
+					this._RingerUnmuted = obj;
+				}
 				if (obj == null)
 				{
 					connection = this.m_RingerUnmutedConnection;
@@ -1244,8 +1345,12 @@ namespace BralaNex
 			remove
 			{
 				EventConnection connection;
-				System.EventHandler<YahooVoiceNetworkUserEventArgs> obj = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._Error, value);
-				this._Error = obj;
+				System.EventHandler<YahooVoiceNetworkUserEventArgs> obj;
+				lock (this)
+				{
+					obj = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._Error, value);
+					this._Error = obj;
+				}
 				if (obj == null)
 				{
 					connection = this.m_ErrorConnection;
@@ -1289,8 +1394,12 @@ namespace BralaNex
 			remove
 			{
 				EventConnection connection;
-				System.EventHandler<YahooVoiceNetworkEventArgs> obj = (System.EventHandler<YahooVoiceNetworkEventArgs>)System.Delegate.Remove(this._ConnectingToVoiceServer, value);
-				this._ConnectingToVoiceServer = obj;
+				System.EventHandler<YahooVoiceNetworkEventArgs> obj;
+				lock (this)
+				{
+					obj = (System.EventHandler<YahooVoiceNetworkEventArgs>)System.Delegate.Remove(this._ConnectingToVoiceServer, value);
+					this._ConnectingToVoiceServer = obj;
+				}
 				if (obj == null)
 				{
 					connection = this.m_ConnectingToVoiceServerConnection;
@@ -1332,8 +1441,12 @@ namespace BralaNex
 			remove
 			{
 				EventConnection connection;
-				System.EventHandler<YahooVoiceNetworkEventArgs> obj = (System.EventHandler<YahooVoiceNetworkEventArgs>)System.Delegate.Remove(this._Calling, value);
-				this._Calling = obj;
+				System.EventHandler<YahooVoiceNetworkEventArgs> obj;
+				lock (this)
+				{
+					obj = (System.EventHandler<YahooVoiceNetworkEventArgs>)System.Delegate.Remove(this._Calling, value);
+					this._Calling = obj;
+				}
 				if (obj == null)
 				{
 					connection = this.m_CallingConnection;
@@ -1375,8 +1488,12 @@ namespace BralaNex
 			remove
 			{
 				EventConnection connection;
-				System.EventHandler<YahooVoiceNetworkEventArgs> obj = (System.EventHandler<YahooVoiceNetworkEventArgs>)System.Delegate.Remove(this._Busy, value);
-				this._Busy = obj;
+				System.EventHandler<YahooVoiceNetworkEventArgs> obj;
+				lock (this)
+				{
+					obj = (System.EventHandler<YahooVoiceNetworkEventArgs>)System.Delegate.Remove(this._Busy, value);
+					this._Busy = obj;
+				}
 				if (obj == null)
 				{
 					connection = this.m_BusyConnection;
@@ -1418,8 +1535,12 @@ namespace BralaNex
 			remove
 			{
 				EventConnection connection;
-				System.EventHandler<YahooVoiceNetworkEventArgs> obj = (System.EventHandler<YahooVoiceNetworkEventArgs>)System.Delegate.Remove(this._CallEstablished, value);
-				this._CallEstablished = obj;
+				System.EventHandler<YahooVoiceNetworkEventArgs> obj;
+				lock (this)
+				{
+					obj = (System.EventHandler<YahooVoiceNetworkEventArgs>)System.Delegate.Remove(this._CallEstablished, value);
+					this._CallEstablished = obj;
+				}
 				if (obj == null)
 				{
 					connection = this.m_CallEstablishedConnection;
@@ -1461,8 +1582,12 @@ namespace BralaNex
 			remove
 			{
 				EventConnection connection;
-				System.EventHandler<YahooVoiceNetworkEventArgs> obj = (System.EventHandler<YahooVoiceNetworkEventArgs>)System.Delegate.Remove(this._CallReleased, value);
-				this._CallReleased = obj;
+				System.EventHandler<YahooVoiceNetworkEventArgs> obj;
+				lock (this)
+				{
+					obj = (System.EventHandler<YahooVoiceNetworkEventArgs>)System.Delegate.Remove(this._CallReleased, value);
+					this._CallReleased = obj;
+				}
 				if (obj == null)
 				{
 					connection = this.m_CallReleasedConnection;
@@ -1504,8 +1629,12 @@ namespace BralaNex
 			remove
 			{
 				EventConnection connection;
-				System.EventHandler<YahooVoiceNetworkEventArgs> obj = (System.EventHandler<YahooVoiceNetworkEventArgs>)System.Delegate.Remove(this._CallDeclined, value);
-				this._CallDeclined = obj;
+				System.EventHandler<YahooVoiceNetworkEventArgs> obj;
+				lock (this)
+				{
+					obj = (System.EventHandler<YahooVoiceNetworkEventArgs>)System.Delegate.Remove(this._CallDeclined, value);
+					this._CallDeclined = obj;
+				}
 				if (obj == null)
 				{
 					connection = this.m_CallDeclinedConnection;
@@ -1547,8 +1676,12 @@ namespace BralaNex
 			remove
 			{
 				EventConnection connection;
-				System.EventHandler<YahooVoiceNetworkEventArgs> obj = (System.EventHandler<YahooVoiceNetworkEventArgs>)System.Delegate.Remove(this._CallFinished, value);
-				this._CallFinished = obj;
+				System.EventHandler<YahooVoiceNetworkEventArgs> obj;
+				lock (this)
+				{
+					obj = (System.EventHandler<YahooVoiceNetworkEventArgs>)System.Delegate.Remove(this._CallFinished, value);
+					this._CallFinished = obj;
+				}
 				if (obj == null)
 				{
 					connection = this.m_CallFinishedConnection;
@@ -1591,8 +1724,12 @@ namespace BralaNex
 			remove
 			{
 				EventConnection connection;
-				System.EventHandler<YahooVoiceNetworkIncomingCallEventArgs> obj = (System.EventHandler<YahooVoiceNetworkIncomingCallEventArgs>)System.Delegate.Remove(this._IncomingCall, value);
-				this._IncomingCall = obj;
+				System.EventHandler<YahooVoiceNetworkIncomingCallEventArgs> obj;
+				lock (this)
+				{
+					obj = (System.EventHandler<YahooVoiceNetworkIncomingCallEventArgs>)System.Delegate.Remove(this._IncomingCall, value);
+					this._IncomingCall = obj;
+				}
 				if (obj == null)
 				{
 					connection = this.m_IncomingCallConnection;
@@ -1636,8 +1773,12 @@ namespace BralaNex
 			remove
 			{
 				EventConnection connection;
-				System.EventHandler<YahooVoiceNetworkSpeakerEventArgs> obj = (System.EventHandler<YahooVoiceNetworkSpeakerEventArgs>)System.Delegate.Remove(this._MicrophoneMeter, value);
-				this._MicrophoneMeter = obj;
+				System.EventHandler<YahooVoiceNetworkSpeakerEventArgs> obj;
+				lock (this)
+				{
+					obj = (System.EventHandler<YahooVoiceNetworkSpeakerEventArgs>)System.Delegate.Remove(this._MicrophoneMeter, value);
+					this._MicrophoneMeter = obj;
+				}
 				if (obj == null)
 				{
 					connection = this.m_MicrophoneMeterConnection;
@@ -1679,8 +1820,12 @@ namespace BralaNex
 			remove
 			{
 				EventConnection connection;
-				System.EventHandler<YahooVoiceNetworkSpeakerEventArgs> obj = (System.EventHandler<YahooVoiceNetworkSpeakerEventArgs>)System.Delegate.Remove(this._SpeakerMeter, value);
-				this._SpeakerMeter = obj;
+				System.EventHandler<YahooVoiceNetworkSpeakerEventArgs> obj;
+				lock (this)
+				{
+					obj = (System.EventHandler<YahooVoiceNetworkSpeakerEventArgs>)System.Delegate.Remove(this._SpeakerMeter, value);
+					this._SpeakerMeter = obj;
+				}
 				if (obj == null)
 				{
 					connection = this.m_SpeakerMeterConnection;
@@ -1722,8 +1867,12 @@ namespace BralaNex
 			remove
 			{
 				EventConnection connection;
-				System.EventHandler<YahooVoiceNetworkSpeakerEventArgs> obj = (System.EventHandler<YahooVoiceNetworkSpeakerEventArgs>)System.Delegate.Remove(this._SpeakerVolume, value);
-				this._SpeakerVolume = obj;
+				System.EventHandler<YahooVoiceNetworkSpeakerEventArgs> obj;
+				lock (this)
+				{
+					obj = (System.EventHandler<YahooVoiceNetworkSpeakerEventArgs>)System.Delegate.Remove(this._SpeakerVolume, value);
+					this._SpeakerVolume = obj;
+				}
 				if (obj == null)
 				{
 					connection = this.m_SpeakerVolumeConnection;

@@ -75,11 +75,11 @@ namespace BralaNex
          
          get
          {
-            // Lazily created and unsynchronised, so two threads racing here can each see a
-            // different lock object.
+            // Lazily created; CompareExchange keeps the first object made, so two threads racing
+            // here see the same lock object.
             if (m_syncRoot == null)
             {
-               m_syncRoot = new System.Object();
+               System.Threading.Interlocked.CompareExchange(ref m_syncRoot, new System.Object(), null);
             }
             return m_syncRoot;
          }
