@@ -344,7 +344,8 @@ namespace Yahoo.Messenger.YmGadgetWPF
         /// <summary>
         /// Requires _checkAppTimer, which ReconnectClient creates first. The timer is stopped
         /// before disconnecting so no tick pings a channel being torn down. Disconnect failures are
-        /// ignored, and Client and CurrentUser are always cleared in the finally block.
+        /// ignored, and the channel is always aborted and Client and CurrentUser cleared in the
+        /// finally block.
         /// </summary>
         private void CleanUpClient()
         {
@@ -360,6 +361,7 @@ namespace Yahoo.Messenger.YmGadgetWPF
                 }
                 finally
                 {
+                    ((ICommunicationObject)Client).Abort();
                     Client = null;
                     // A stale user would let the next connect's ProcessSettings unpin the
                     // stored contact before the restarted app signs in.
@@ -489,6 +491,11 @@ namespace Yahoo.Messenger.YmGadgetWPF
             }
             catch (Exception)
             {
+                // The failed channel is released before the next try.
+                if (client != null)
+                {
+                    ((ICommunicationObject)client).Abort();
+                }
                 Thread.Sleep(1000);
                 return null;
             }
