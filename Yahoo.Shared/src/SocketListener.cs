@@ -125,26 +125,26 @@ namespace Yahoo.Shared
 		/// </summary>
 		private static void ListenThread(Object state)
 		{
-			SocketListener port = (SocketListener)state;
+			SocketListener listener = (SocketListener)state;
 			// Cleared first so the finally block can tell whether a socket was ever created.
-			port.Listener = null;
+			listener.Listener = null;
 
 			try {
 
 				// create a listener socket.
-				port.Listener = new TcpListener(IPAddress.Parse(port.Address), port.Port);
-				port.Listener.Start();
+				listener.Listener = new TcpListener(IPAddress.Parse(listener.Address), listener.Port);
+				listener.Listener.Start();
 
 				// Loop for each new connection.
 				do {
 					// Set the event to non-signaled state.
-					port._acceptEvent.Reset();
+					listener._acceptEvent.Reset();
 					// Only one accept is outstanding at a time. The next one is queued only after
 					// AcceptCallback sets _acceptEvent.
-					port.Listener.BeginAcceptTcpClient(new AsyncCallback(AcceptCallback), port);
+					listener.Listener.BeginAcceptTcpClient(new AsyncCallback(AcceptCallback), listener);
 
 					// Wait until a connection is made or completion signal is received (Stop method)
-					int i = WaitHandle.WaitAny(new WaitHandle[] { port._allDoneEvent, port._acceptEvent });
+					int i = WaitHandle.WaitAny(new WaitHandle[] { listener._allDoneEvent, listener._acceptEvent });
 					// check to see if we are done
 					if (i == 0) {
 						// Done, exit
@@ -155,7 +155,7 @@ namespace Yahoo.Shared
 			}
 			catch (SocketException) {
 				// We're done here: the socket could not be made or bound.
-				port.IsRunning = false;
+				listener.IsRunning = false;
 			}
 			finally {
 				// Keys are gathered first because removing entries from a Dictionary while
@@ -168,7 +168,7 @@ namespace Yahoo.Shared
 						ClientData cd = ClientDataMap[client];
 						// Only clients belonging to this instance are closed, because the map is
 						// shared by all instances.
-						if (cd.Listener == port) {
+						if (cd.Listener == listener) {
 							// clean up dictionary and close.
 							cd.Listener = null;
 							cd.Buffer = null;
@@ -185,8 +185,8 @@ namespace Yahoo.Shared
 				keysToRemove = null;
 
 				// Close server socket.
-				if (port.Listener != null) {
-					port.Listener.Stop();
+				if (listener.Listener != null) {
+					listener.Listener.Stop();
 				}
 			}
 		}
@@ -206,17 +206,17 @@ namespace Yahoo.Shared
 		private static void AcceptCallback(IAsyncResult ar)
 		{
 			// Get the socket that handles the client request.
-			SocketListener port = (SocketListener)ar.AsyncState;
+			SocketListener listener = (SocketListener)ar.AsyncState;
 			TcpClient client = null;
 			try {
 				// This runs on a pool thread. If it throws, AcceptCallback still sets _acceptEvent
 				// so the accept loop does not stall.
-				client = port.Listener.EndAcceptTcpClient(ar);
+				client = listener.Listener.EndAcceptTcpClient(ar);
 				if (client.GetStream().CanRead) {
 					// create a buffer that maps to this client
 					Byte[] buff = new Byte[MAX_BYTES];
 					lock (ClientDataMap) {
-						ClientDataMap[client] = new ClientData(port, buff);
+						ClientDataMap[client] = new ClientData(listener, buff);
 					}
 					NetworkStream strm = client.GetStream();
 					// start waiting for input
@@ -230,7 +230,7 @@ namespace Yahoo.Shared
 				}
 			}
 			// Signal the main thread to continue.
-			port._acceptEvent.Set();
+			listener._acceptEvent.Set();
 		}
 		/// <summary>
 		/// A connection is read until the client closes it or the buffer is full. What was read
