@@ -31,7 +31,7 @@ namespace Yahoo.Shared
         public Pinger()
         {
             _buffer = Encoding.ASCII.GetBytes(_data);
-            _options = new PingOptions(64, true);
+            _options = new PingOptions(_ttl, true);
         }
 
         public int Rate
@@ -59,9 +59,9 @@ namespace Yahoo.Shared
 
                 // Adds jitter of 20% of _rate, rounded up. For _rate 10 this is 2, the offset is
                 // -1..2 and the rate is 9..12. For _rate 5 the rate is 5 or 6.
-                int tenPercent = (int)Math.Ceiling(0.20 * _rate);
-                int random20 = random.Next(0, (tenPercent * 2)) - (tenPercent / 2);
-                int rate = _rate + random20;
+                int twentyPercent = (int)Math.Ceiling(0.20 * _rate);
+                int jitter = random.Next(0, (twentyPercent * 2)) - (twentyPercent / 2);
+                int rate = _rate + jitter;
                 
                 Console.WriteLine("Pinger: rate={0}s", rate);
 
@@ -160,14 +160,11 @@ namespace Yahoo.Shared
             // the PingCompletedCallback method is called.
             pingSender.PingCompleted += new PingCompletedEventHandler(PingCompletedCallback);
 
-            // Wait 5 seconds for a reply.
-            int timeout = _timeout;
-
             _options.Ttl = this.TTL;
 
-            // Send the ping asynchronously.
+            // Send the ping asynchronously, waiting 5 seconds for a reply.
             // The user token counts the attempts made so far.
-            pingSender.SendAsync(_server, timeout, _buffer, _options, 0);
+            pingSender.SendAsync(_server, _timeout, _buffer, _options, 0);
         }
         
         
