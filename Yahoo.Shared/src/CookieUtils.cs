@@ -23,9 +23,8 @@ namespace Yahoo.Shared
 
 			// These defaults apply when the text has no second or third ';' segment.
 			string val = "", ckPath = "/", ckDomain = ".yahoo.com";
-			string str = cookie;
 
-			string[] strCk = str.Split(';');
+			string[] strCk = cookie.Split(';');
 			if (strCk != null) {
 				int cl = strCk.Length;
 				if (cl > 0) {
@@ -66,23 +65,22 @@ namespace Yahoo.Shared
 			// A null container fails without parsing. A null strCookie is not checked and throws
 			// on Split.
 			if (cc == null) { return false; }
-			string ck = strCookie;
 
 			// Entries are separated by the character with code 1, not by ';', which already splits
 			// the fields inside one cookie.
-			foreach (string ck1 in ck.Split(Convert.ToChar(1))) {
+			foreach (string entry in strCookie.Split(Convert.ToChar(1))) {
 				// just look for the first = (following cookie names can have '='
 				// and we don't care about the rest).
-				int i = ck1.IndexOf("=");
+				int i = entry.IndexOf("=");
 				// An entry with no '=' is skipped, and so is one that starts with '=' because its
 				// name would be empty.
 				if (i >= 0) {
-					string name = ck1.Substring(0, i);
-					string val = ck1.Substring(i + 1);
+					string name = entry.Substring(0, i);
+					string val = entry.Substring(i + 1);
 
-					Cookie ck2 = CreateCookieFromString(name, val);
-					if (ck2 != null) {
-						cc.Add(ck2);
+					Cookie cookie = CreateCookieFromString(name, val);
+					if (cookie != null) {
+						cc.Add(cookie);
 					}
 				}
 			} // for

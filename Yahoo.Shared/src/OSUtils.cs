@@ -56,10 +56,7 @@ namespace Yahoo.Shared
                 sOutput.Append(tmpHash[i].ToString("x2"));
             }
 
-            string retVal = "";
-            retVal += string.Format("{0}", sOutput.ToString());
-
-            return retVal;
+            return sOutput.ToString();
         }
         #endregion
 

@@ -54,8 +54,7 @@ namespace Yahoo.Shared
 
 			// Failures, including HTTP error statuses, are raised by GetResponse as WebException
 			// and are never returned as null. The caller must dispose the response.
-			HttpWebResponse resp = (HttpWebResponse)req.GetResponse();
-			return resp;
+			return (HttpWebResponse)req.GetResponse();
 		}
 		/// <summary>
 		/// Provides an HTTP POST request of the specified URL using the <see cref="System.Net.CookieContainer"/>
@@ -90,8 +89,7 @@ namespace Yahoo.Shared
 				}
 			}
 
-			HttpWebResponse resp = (HttpWebResponse)req.GetResponse();
-			return resp;
+			return (HttpWebResponse)req.GetResponse();
 		}
 		/// <summary>
 		/// Attempts to create an HTTP response from the specified URL
