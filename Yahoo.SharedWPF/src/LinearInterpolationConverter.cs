@@ -1,131 +1,45 @@
 using System;
-using System.ComponentModel;
-using System.Collections.Generic;
-using System.Globalization;
+using System.Windows;
 using System.Windows.Data;
+using System.Windows.Media;
+using System.Globalization;
 
 namespace Yahoo.SharedWPF
 {
-    // LinearInterpolationConverter interpolates output over specified input points:
-    // Usage is:
-    //      Pairs = in_pt1:out1|in_pt2:out2[|...]
-    // Input values above the last point give the last output.
-    // If the output-type is a proportional (i.e. arithmatic) change, linear interpolation can be used:
-    //      out_w = out_w1 + (out_w2 - out_w1) * (in - in_pt1) / (in_pt2 - in_pt1);
-    public abstract class LinearInterpolationConverter<TOut> : IValueConverter
+    public class LinearInterpolationConverter : IValueConverter
     {
-        protected abstract TOut CalculateOutputValue(TOut lastOutput, TOut thisOutput, double alpha);
-
-        /// <summary>
-        /// Pairs is a string like "0:0|100:1", parsed once on each change so Convert only walks the
-        /// list.
-        /// </summary>
-        private string _pairs = string.Empty;
-        public string Pairs { 
-            get { return _pairs; } 
-            set {
-                if (_pairs != value) {
-                    _pairs = value;
-                    // Pairs are kept in the order written and are not sorted; Convert assumes the
-                    // input points rise.
-                    ParsePairs();
-                }
-            }
-        }
-
-        private List<KeyValuePair<double, TOut>> _pairsList = new List<KeyValuePair<double, TOut>>();
-
-        private void ParsePairs() {
-            _pairsList.Clear();
-            if (string.IsNullOrEmpty(Pairs)) {
-                return;
-            }
-
-            
-            string[] split = Pairs.Split('|');
-            foreach (string pair in split) {
-                string[] kvp = pair.Split(':');
-                // Entries without a colon are skipped, but a number that cannot be parsed throws
-                // out of the Pairs setter.
-                if(kvp.Length >=2 ){
-                    // Inputs are parsed with the invariant culture, so a decimal point is always
-                    // '.' whatever the UI culture is.
-                    double inVal = System.Convert.ToDouble(kvp[0], NumberFormatInfo.InvariantInfo);
-                    TypeConverter tc = TypeDescriptor.GetConverter(typeof(TOut));
-
-                    if (tc != null) {
-                        TOut outVal = (TOut)tc.ConvertFromInvariantString(kvp[1]);
-                        _pairsList.Add(new KeyValuePair<double, TOut>(inVal, outVal));
-                    }
-                }
-            }
-        }
-
-        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        public PointCollection Pairs { get { return _pairs; } set { _pairs = value; } }
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             double input = System.Convert.ToDouble(value);
-
-            if (_pairsList.Count > 0)
+            if (Pairs.Count > 0)
             {
-                double lastInput = _pairsList[0].Key;
-                TOut lastOutput = _pairsList[0].Value;
-                // An input at or below the first point gives the first output, since alpha is not
-                // limited below zero only within the first span.
-                TOut result = lastOutput;
-
-                for (int i = 1; i < _pairsList.Count; i++)
+                // With a single point, the loop never runs and its Y is returned for any input.
+                double start_x, start_y, end_y = start_y = Pairs[0].Y;
+                int i;
+                for (i = 1; i < Pairs.Count; ++i)
                 {
-                    double thisInput = _pairsList [i].Key;
-                    TOut thisOutput = _pairsList[i].Value;
-                    if (input <= thisInput)
+                    double end_x = Pairs[i].X;
+                    double potential_end_y = Pairs[i].Y;
+                    if (input <= end_x)
                     {
-                        // calculate the percentage across the range:
-                        double alpha = (input - lastInput) / (thisInput - lastInput);
-
-                        result = CalculateOutputValue(lastOutput, thisOutput, alpha);
+                        // Interpolates between the previous point and this one; with points (0,0)
+                        // and (10,100), an input of 4 gives 0 + 100 * 4 / 10 = 40.
+                        end_y = start_y + (potential_end_y - start_y) * (input - (start_x = Pairs[i - 1].X)) / (end_x - start_x);
                         break;
                     }
-                    else {
-                        // Past a point the result moves to that point's output, so inputs beyond
-                        // the last point give the last output.
-                        result = thisOutput;
-                    }
-
-                    lastInput = thisInput;
-                    lastOutput = thisOutput;
+                    // Carries this Y forward, so an input past the last X returns the last point's
+                    // Y.
+                    end_y = potential_end_y;
+                    start_x = end_x;
+                    start_y = potential_end_y;
                 }
-
-                return result;
+                return end_y;
             }
-
-            // With no pairs the input comes back unchanged rather than a TOut.
+            // With no points, the input object is returned unconverted.
             return value;
         }
-
-        public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
-        {
-            return null;
-        }
-    }
-
-    public class DoubleLinearInterpolationConverter : LinearInterpolationConverter<double>
-    {
-        protected override double CalculateOutputValue(double lastOutput, double thisOutput, double alpha)
-        {
-            return lastOutput + ((thisOutput - lastOutput) * alpha );
-        }
-    }
-
-    public class ThicknessLinearInterpolationConverter : LinearInterpolationConverter<System.Windows.Thickness>
-    {
-        protected override System.Windows.Thickness CalculateOutputValue(System.Windows.Thickness lastOutput, System.Windows.Thickness thisOutput, double alpha)
-        {
-            return new System.Windows.Thickness(
-                            lastOutput.Left + (thisOutput.Left - lastOutput.Left) * alpha,
-                            lastOutput.Top + (thisOutput.Top - lastOutput.Top) * alpha,
-                            lastOutput.Right + (thisOutput.Right - lastOutput.Right) * alpha,
-                            lastOutput.Bottom + (thisOutput.Bottom - lastOutput.Bottom) * alpha
-                            );
-        }
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) { return null; }
+        private PointCollection _pairs = new PointCollection();
     }
 }
