@@ -233,7 +233,7 @@ namespace Yahoo.SharedWPF {
 			Window.SourceInitialized += new EventHandler(Window_SourceInitialized);
 
 			//make sure it's the right size...
-			Rect r = VisualTreeHelper.GetDescendantBounds((Visual)Visual);
+			Rect r = VisualTreeHelper.GetDescendantBounds(Visual);
 			if (r.IsEmpty) {
 				//using FrameworkElement allows us to set a Width/Height attribute on the guy we are dragging
 				FrameworkElement f = Visual as FrameworkElement;
@@ -304,7 +304,7 @@ namespace Yahoo.SharedWPF {
 		/// window style so that mouse input passes through the overlay window.
 		/// </summary>
 		private void Window_SourceInitialized(object sender, EventArgs e) {
-			PresentationSource ps = PresentationSource.FromVisual((Visual)this.Window);
+			PresentationSource ps = PresentationSource.FromVisual(this.Window);
 			// The cast to HwndSource holds because a WPF Window is always hosted in an HwndSource.
 			IntPtr hWnd = ((HwndSource)ps).Handle;
 			int exStyle = Win32.GetWindowLong(hWnd, Win32.GWL_EXSTYLE);
