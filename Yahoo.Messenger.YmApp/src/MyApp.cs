@@ -57,11 +57,11 @@ namespace Yahoo.Messenger.YmApp
                 {
                     Trace.WriteLine( "diablo not running, run it now" );
 
-                    Assembly ass = Assembly.GetExecutingAssembly();
+                    Assembly assembly = Assembly.GetExecutingAssembly();
                     
                     // The splash resource name is the assembly name plus ".splash.png", so
                     // renaming the assembly or the image breaks this lookup.
-                    Splash splash = new Splash( new System.Drawing.Bitmap(ass.GetManifestResourceStream(ass.GetName().Name + ".splash.png")));
+                    Splash splash = new Splash( new System.Drawing.Bitmap(assembly.GetManifestResourceStream(assembly.GetName().Name + ".splash.png")));
 
                     MyApp app = new MyApp(splash);
                     ResourceDictionary res = new ResourceDictionary();
