@@ -138,9 +138,9 @@ namespace Yahoo.Messenger.YmCore
     /// <summary>
     /// Constructor
     /// </summary>        
-    public MissedMessageGroup(DiabloBaseUser b)
+    public MissedMessageGroup(DiabloBaseUser sender)
     {
-      this.Sender = b;
+      this.Sender = sender;
     }
         
     protected void OnPropertyChanged(string propName)
@@ -207,41 +207,41 @@ namespace Yahoo.Messenger.YmCore
   ///</summary>
   public class MissedMessageGroupCollection : ObservableCollection<MissedMessageGroup>
   {
-    public MissedMessageGroup Find(DiabloBaseUser b)
+    public MissedMessageGroup Find(DiabloBaseUser sender)
     {                
-      foreach (MissedMessageGroup mintVal in this)
+      foreach (MissedMessageGroup group in this)
       {
         // Groups made through GetMissedMessageGroup always have a non-null Sender.
-        if (mintVal.Sender.Equals(b)) 
-          return mintVal;
+        if (group.Sender.Equals(sender)) 
+          return group;
       }
 
       return null;
     }
 
 
-    public MissedMessageGroup GetMissedMessageGroup(DiabloBaseUser b)
+    public MissedMessageGroup GetMissedMessageGroup(DiabloBaseUser sender)
     {
       // A null sender gets no group, so AddMessage returns false.
-      if (b == null)
+      if (sender == null)
         return null;
 
-      MissedMessageGroup mc = Find(b);
+      MissedMessageGroup group = Find(sender);
 
-      if (mc == null)
+      if (group == null)
       {
-        mc = new MissedMessageGroup(b);
-        this.Add(mc);
+        group = new MissedMessageGroup(sender);
+        this.Add(group);
       }
 
-      return mc;
+      return group;
     }
 
-    public bool AddMessage(DiabloBaseUser b, Message msg)
+    public bool AddMessage(DiabloBaseUser sender, Message msg)
     {
-      MissedMessageGroup mc = GetMissedMessageGroup(b);
+      MissedMessageGroup group = GetMissedMessageGroup(sender);
 
-      return mc != null && mc.AddMessage(msg);
+      return group != null && group.AddMessage(msg);
     }    
   }
 }
