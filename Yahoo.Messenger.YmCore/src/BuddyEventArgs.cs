@@ -12,12 +12,12 @@ namespace Yahoo.Messenger.YmCore
         /// <summary>
         /// Constructor
         /// </summary>
-        /// <param name="b">Buddy which has some event attached</param>
-        public BuddyEventArgs(DiabloUser b)
+        /// <param name="buddy">Buddy which has some event attached</param>
+        public BuddyEventArgs(DiabloUser buddy)
         {
             // Setter is protected, so after construction only this class or a subclass can change
             // the buddy.
-            Buddy = b;
+            Buddy = buddy;
         }
 
         /// <summary>

@@ -8,17 +8,17 @@ namespace Yahoo.Messenger.YmCore
     /// </summary>
     public class CurrentUserPropertyChangedEventArgs : PropertyChangedEventArgs
     {
-        private DiabloMyself _buddy;
+        private DiabloMyself _user;
 
         /// <summary>
         /// Constructor
         /// </summary>
-        public CurrentUserPropertyChangedEventArgs(DiabloMyself b, string prop)
+        public CurrentUserPropertyChangedEventArgs(DiabloMyself user, string prop)
             : base(prop)
         {
             // The property name goes to the base PropertyChangedEventArgs; User is read-only and
             // fixed here.
-            _buddy = b;
+            _user = user;
         }
 
         /// <summary>
@@ -26,7 +26,7 @@ namespace Yahoo.Messenger.YmCore
         /// </summary>
         public DiabloMyself User
         {
-            get { return _buddy; }
+            get { return _user; }
         }
     }
 }

@@ -7,15 +7,15 @@ namespace Yahoo.Messenger.YmCore
     /// </summary>
     public class MyselfEventArgs : EventArgs
     {
-        private DiabloMyself _buddy;
+        private DiabloMyself _myself;
 
         /// <summary>
         /// Constructor
         /// </summary>
-        public MyselfEventArgs(DiabloMyself b)
+        public MyselfEventArgs(DiabloMyself myself)
         {
             // Set once here; outside code can read Myself but not replace it.
-            Myself = b;
+            Myself = myself;
         }
 
         /// <summary>
@@ -25,13 +25,13 @@ namespace Yahoo.Messenger.YmCore
         {
             get
             {
-                return _buddy;
+                return _myself;
             }
             // Only this class or a subclass may assign, so the profile seen by handlers stays
             // fixed.
             protected set
             {
-                _buddy = value;
+                _myself = value;
             }
         }
     }
