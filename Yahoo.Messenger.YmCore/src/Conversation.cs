@@ -1500,13 +1500,13 @@ namespace Yahoo.Messenger.YmCore
         public static int CheckIMLength( string text )
         {
             UTF8Encoding m = new UTF8Encoding();
-            int l = m.GetByteCount( text );
+            int length = m.GetByteCount( text );
 
-            if ( l > 930 )
+            if ( length > 930 )
             {
                 return -1;
             }
-            return l;
+            return length;
         }
 
         /// <summary>

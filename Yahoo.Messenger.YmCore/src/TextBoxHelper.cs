@@ -165,15 +165,15 @@ namespace Yahoo.Messenger.YmCore
                 return;
             }
 
-            uint md = GetMinLines(tb);
-            uint MaxLines = GetMaxLines(tb);
+            uint minLines = GetMinLines(tb);
+            uint maxLines = GetMaxLines(tb);
             double height = 0.0;
 
             // An empty box reports fewer than one line; it is still sized as one line.
-            int lc = tb.LineCount;
-            if (lc < 1)
+            int lineCount = tb.LineCount;
+            if (lineCount < 1)
             {
-                lc = 1;
+                lineCount = 1;
             }
 
             object oLineHeight = tb.GetValue(TextBlock.LineHeightProperty);
@@ -187,17 +187,17 @@ namespace Yahoo.Messenger.YmCore
 
             // Example with a line height of 14.4: MinLines 2 and 1 line gives 28.8; MaxLines 5 and
             // 8 lines gives 72. MaxLines left at 0 sets no maximum.
-            if (lc < md)
+            if (lineCount < minLines)
             {
-                height = md * lineHeight;
+                height = minLines * lineHeight;
             }
-            else if (MaxLines > 0 && lc > MaxLines)
+            else if (maxLines > 0 && lineCount > maxLines)
             {
-                height = MaxLines * lineHeight;
+                height = maxLines * lineHeight;
             }
             else
             {
-                height = lc * lineHeight;
+                height = lineCount * lineHeight;
             }
             // At least one line height is used.
             if (height == 0.0)
