@@ -1499,8 +1499,7 @@ namespace Yahoo.Messenger.YmCore
         /// </summary>
         public static int CheckIMLength( string text )
         {
-            UTF8Encoding m = new UTF8Encoding();
-            int length = m.GetByteCount( text );
+            int length = new UTF8Encoding().GetByteCount( text );
 
             if ( length > 930 )
             {

@@ -109,9 +109,7 @@ namespace Yahoo.Messenger.YmCore
         // conversation's current ones, still in chronological order.
         for (int i = msgs.Count - 1; i >= 0; i--)
         {
-          Message m = msgs[i];
-          
-          convo.Messages.Insert(0, m);
+          convo.Messages.Insert(0, msgs[i]);
         }
 
         // The user's entry is emptied and removed, so each archived message is restored only once.

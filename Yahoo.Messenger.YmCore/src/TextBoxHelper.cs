@@ -176,8 +176,7 @@ namespace Yahoo.Messenger.YmCore
                 lineCount = 1;
             }
 
-            object oLineHeight = tb.GetValue(TextBlock.LineHeightProperty);
-            double lineHeight = (double)oLineHeight;
+            double lineHeight = (double)tb.GetValue(TextBlock.LineHeightProperty);
             // With LineHeight unset (NaN) the height comes from the font, e.g. LineSpacing 1.2 at
             // FontSize 12 gives 14.4 per line.
             if (double.IsNaN(lineHeight))
