@@ -5,20 +5,20 @@ namespace Yahoo.Messenger.YmCore
 {
     /// <summary>
     /// Passes on change notifications of the contained collection to outside listeners through
-    /// CollectionChanged2.
+    /// ContainedCollectionChanged.
     /// </summary>
     public class FlatCollectionContainer : CollectionContainer
     {
-        public event NotifyCollectionChangedEventHandler CollectionChanged2;
+        public event NotifyCollectionChangedEventHandler ContainedCollectionChanged;
 
         protected override void OnContainedCollectionChanged(NotifyCollectionChangedEventArgs args)
         {
             // The base call runs first, so the container's own handling is done before
-            // CollectionChanged2 is raised.
+            // ContainedCollectionChanged is raised.
             base.OnContainedCollectionChanged(args);
-            if (CollectionChanged2 != null)
+            if (ContainedCollectionChanged != null)
             {
-                CollectionChanged2(this, args);
+                ContainedCollectionChanged(this, args);
             }
         }
     }

@@ -202,7 +202,7 @@ namespace Yahoo.Messenger.YmCore
             }
         }
 
-        private void Container_CollectionChanged2(object sender, NotifyCollectionChangedEventArgs e)
+        private void Container_ContainedCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
             RefreshOrDefer();
         }
@@ -211,7 +211,7 @@ namespace Yahoo.Messenger.YmCore
         {
             foreach (FlatCollectionContainer container in _containers)
             {
-                container.CollectionChanged2 -= Container_CollectionChanged2;
+                container.ContainedCollectionChanged -= Container_ContainedCollectionChanged;
             }
             _containers.Clear();
 
@@ -220,7 +220,7 @@ namespace Yahoo.Messenger.YmCore
                 FlatCollectionContainer container = o as FlatCollectionContainer;
                 if (container != null)
                 {
-                    container.CollectionChanged2 += Container_CollectionChanged2;
+                    container.ContainedCollectionChanged += Container_ContainedCollectionChanged;
                     _containers.Add(container);
                 }
             }
