@@ -22,7 +22,7 @@ namespace BralaNex {
             a = c;
             // cpi runs on the object before its memory is deleted.
             Module1.cpi(a);
-            Module1.delete((void*)a);
+            Module1.delete(a);
             m_native = null;
           }
         }

@@ -27,7 +27,7 @@ namespace BralaNex {
                 // unbound, and only if the connection was set.
                 if ((a == null)) {
                     g = this.m_PropertyChangedConnection;
-                    if (((bool)(g.IsSet()))) {
+                    if (g.IsSet()) {
                         Module1.UnbindPropertyChanged(EventConnection.op_MemberSelection(g));
                     }
                 }

@@ -37,7 +37,7 @@ namespace BralaNex
 				// yields null again, so repeat removals reach the IsSet check each time.
 				System.ComponentModel.PropertyChangedEventHandler delegateRemove = ((System.ComponentModel.PropertyChangedEventHandler)(System.Delegate.Remove(_PropertyChanged, value)));
 				_PropertyChanged = delegateRemove;
-				if ((delegateRemove == ((System.ComponentModel.PropertyChangedEventHandler)(null))))
+				if (delegateRemove == null)
 				{
 					connection = m_PropertyChangedConnection;
 					if (connection.IsSet())
@@ -86,7 +86,7 @@ namespace BralaNex
 				_MessageReceived = delegateRemove;
 				// Same rule as PropertyChanged: the connection is passed on only when the last
 				// handler is removed.
-				if ((delegateRemove == ((System.EventHandler<MessageReceivedArgs>)(null))))
+				if (delegateRemove == null)
 				{
 					connection = m_MessageReceivedConnection;
 					if (connection.IsSet())
@@ -126,7 +126,7 @@ namespace BralaNex
 				EventConnection connection;
 				System.EventHandler<MessageSentErrorArgs> delegateRemove = ((System.EventHandler<MessageSentErrorArgs>)(System.Delegate.Remove(_MessageSentError, value)));
 				_MessageSentError = delegateRemove;
-				if ((delegateRemove == ((System.EventHandler<MessageSentErrorArgs>)(null))))
+				if (delegateRemove == null)
 				{
 					connection = m_MessageSentErrorConnection;
 					if (connection.IsSet())
@@ -164,7 +164,7 @@ namespace BralaNex
 				EventConnection connection;
 				System.EventHandler<MessageReceivedArgs> delegateRemove = ((System.EventHandler<MessageReceivedArgs>)(System.Delegate.Remove(_MessageSent, value)));
 				_MessageSent = delegateRemove;
-				if ((delegateRemove == ((System.EventHandler<MessageReceivedArgs>)(null))))
+				if (delegateRemove == null)
 				{
 					connection = m_MessageSentConnection;
 					if (connection.IsSet())
@@ -202,7 +202,7 @@ namespace BralaNex
 				EventConnection connection;
 				System.EventHandler<ParticipantChangedArgs> delegateRemove = ((System.EventHandler<ParticipantChangedArgs>)(System.Delegate.Remove(_ParticipantAdded, value)));
 				_ParticipantAdded = delegateRemove;
-				if ((delegateRemove == ((System.EventHandler<ParticipantChangedArgs>)(null))))
+				if (delegateRemove == null)
 				{
 					connection = m_ParticipantAddedConnection;
 					if (connection.IsSet())
@@ -240,7 +240,7 @@ namespace BralaNex
 				EventConnection connection;
 				System.EventHandler<ParticipantChangedArgs> delegateRemove = ((System.EventHandler<ParticipantChangedArgs>)(System.Delegate.Remove(_ParticipantRemoved, value)));
 				_ParticipantRemoved = delegateRemove;
-				if ((delegateRemove == ((System.EventHandler<ParticipantChangedArgs>)(null))))
+				if (delegateRemove == null)
 				{
 					connection = m_ParticipantRemovedConnection;
 					if (connection.IsSet())
@@ -284,41 +284,41 @@ namespace BralaNex
 					// order.
 					try
 					{
-						((System.IDisposable)(m_embeddedp)).Dispose();
+						m_embeddedp.Dispose();
 					}
 					finally
 					{
 						try
 						{
-							((System.IDisposable)(m_ParticipantRemovedConnection)).Dispose();
+							m_ParticipantRemovedConnection.Dispose();
 						}
 						finally
 						{
 							try
 							{
-								((System.IDisposable)(m_ParticipantAddedConnection)).Dispose();
+								m_ParticipantAddedConnection.Dispose();
 							}
 							finally
 							{
 								try
 								{
-									((System.IDisposable)(m_MessageSentConnection)).Dispose();
+									m_MessageSentConnection.Dispose();
 								}
 								finally
 								{
 									try
 									{
-										((System.IDisposable)(m_MessageSentErrorConnection)).Dispose();
+										m_MessageSentErrorConnection.Dispose();
 									}
 									finally
 									{
 										try
 										{
-											((System.IDisposable)(m_MessageReceivedConnection)).Dispose();
+											m_MessageReceivedConnection.Dispose();
 										}
 										finally
 										{
-											((System.IDisposable)(m_PropertyChangedConnection)).Dispose();
+											m_PropertyChangedConnection.Dispose();
 										}
 									}
 								}

@@ -22,7 +22,7 @@ namespace BralaNex
 				_PropertyChanged = delegateRemove;
 				// Once no handler remains, the connection goes to Module1.hge if it is set.
 				// Removing again from an empty list repeats this check.
-				if ((delegateRemove == ((System.ComponentModel.PropertyChangedEventHandler)(null))))
+				if (delegateRemove == null)
 				{
 					connection = m_PropertyChangedConnection;
 					if (connection.IsSet())
@@ -57,11 +57,11 @@ namespace BralaNex
 					// disposes the connection if that first Dispose throws.
 					try
 					{
-						((System.IDisposable)(m_embeddedp)).Dispose();
+						m_embeddedp.Dispose();
 					}
 					finally
 					{
-						((System.IDisposable)(m_PropertyChangedConnection)).Dispose();
+						m_PropertyChangedConnection.Dispose();
 					}
 				}
 			}

@@ -278,41 +278,41 @@ namespace BralaNex{
 				// several throw, only the last exception reaches the caller.
 				try
 				{
-					((IDisposable)m_embeddedp).Dispose();
+					m_embeddedp.Dispose();
 				}
 				finally
 				{
 					try
 					{
-						((IDisposable)m_ParticipantRemovedConnection).Dispose();
+						m_ParticipantRemovedConnection.Dispose();
 					}
 					finally
 					{
 						try
 						{
-							((IDisposable)m_ParticipantAddedConnection).Dispose();
+							m_ParticipantAddedConnection.Dispose();
 						}
 						finally
 						{
 							try
 							{
-								((IDisposable)m_MessageSentConnection).Dispose();
+								m_MessageSentConnection.Dispose();
 							}
 							finally
 							{
 								try
 								{
-									((IDisposable)m_MessageSentErrorConnection).Dispose();
+									m_MessageSentErrorConnection.Dispose();
 								}
 								finally
 								{
 									try
 									{
-										((IDisposable)m_MessageReceivedConnection).Dispose();
+										m_MessageReceivedConnection.Dispose();
 									}
 									finally
 									{
-										((IDisposable)m_PropertyChangedConnection).Dispose();
+										m_PropertyChangedConnection.Dispose();
 									}
 								}
 							}

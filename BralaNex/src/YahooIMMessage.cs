@@ -22,7 +22,7 @@ namespace BralaNex
 				_PropertyChanged = delegateRemove;
 				// The connection is passed on only once the handler list becomes null and the
 				// connection is set. Removing from an empty list reaches this check again.
-				if ((delegateRemove == ((System.ComponentModel.PropertyChangedEventHandler)(null))))
+				if (delegateRemove == null)
 				{
 					connection = m_PropertyChangedConnection;
 					if (connection.IsSet())
@@ -57,11 +57,11 @@ namespace BralaNex
 					// is disposed even if that call throws.
 					try
 					{
-						((System.IDisposable)(m_embeddedp)).Dispose();
+						m_embeddedp.Dispose();
 					}
 					finally
 					{
-						((System.IDisposable)(m_PropertyChangedConnection)).Dispose();
+						m_PropertyChangedConnection.Dispose();
 					}
 				}
 			}

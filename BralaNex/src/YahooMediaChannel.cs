@@ -244,41 +244,41 @@ namespace BralaNex
                 // propagates.
                 try
                 {
-                    ((IDisposable) this.m_embeddedp).Dispose();
+                    this.m_embeddedp.Dispose();
                 }
                 finally
                 {
                     try
                     {
-                        ((IDisposable) this.m_ParticipantRemovedConnection).Dispose();
+                        this.m_ParticipantRemovedConnection.Dispose();
                     }
                     finally
                     {
                         try
                         {
-                            ((IDisposable) this.m_ParticipantAddedConnection).Dispose();
+                            this.m_ParticipantAddedConnection.Dispose();
                         }
                         finally
                         {
                             try
                             {
-                                ((IDisposable) this.m_MessageSentConnection).Dispose();
+                                this.m_MessageSentConnection.Dispose();
                             }
                             finally
                             {
                                 try
                                 {
-                                    ((IDisposable) this.m_MessageSentErrorConnection).Dispose();
+                                    this.m_MessageSentErrorConnection.Dispose();
                                 }
                                 finally
                                 {
                                     try
                                     {
-                                        ((IDisposable) this.m_MessageReceivedConnection).Dispose();
+                                        this.m_MessageReceivedConnection.Dispose();
                                     }
                                     finally
                                     {
-                                        ((IDisposable) this.m_PropertyChangedConnection).Dispose();
+                                        this.m_PropertyChangedConnection.Dispose();
                                     }
                                 }
                             }

@@ -54,11 +54,11 @@ namespace BralaNex
                 // throws.
                 try
                 {
-                    ((IDisposable) this.m_embeddedp).Dispose();
+                    this.m_embeddedp.Dispose();
                 }
                 finally
                 {
-                    ((IDisposable) this.m_PropertyChangedConnection).Dispose();
+                    this.m_PropertyChangedConnection.Dispose();
                 }
             }
         }
