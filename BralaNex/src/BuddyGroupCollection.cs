@@ -396,14 +396,11 @@ namespace BralaNex
 	
 	public class AddedToIgnoreListArgs : EventArgs
 	{
-		/// <summary>
-		/// i, u and e become identity, user and error.
-		/// </summary>
-		internal AddedToIgnoreListArgs(IUser i, IUser u, int e)
+		internal AddedToIgnoreListArgs(IUser identity, IUser user, int errorCode)
 		{
-			m_identity = i;
-			m_user = u;
-			m_errorCode = e;
+			m_identity = identity;
+			m_user = user;
+			m_errorCode = errorCode;
 		}
 		
 		private IUser m_identity;
@@ -426,11 +423,11 @@ namespace BralaNex
 	
 	public class RemovedFromIgnoreListArgs : EventArgs
 	{
-		internal RemovedFromIgnoreListArgs(IUser i, IUser u, int e)
+		internal RemovedFromIgnoreListArgs(IUser identity, IUser user, int errorCode)
 		{
-			m_identity = i;
-			m_user = u;
-			m_errorCode = e;
+			m_identity = identity;
+			m_user = user;
+			m_errorCode = errorCode;
 		}
 		
 		private IUser m_identity;

@@ -19,7 +19,7 @@ namespace BralaNex {
         /// <summary>
         /// Hook for subclasses. It runs before any subscriber, even when none are attached.
         /// </summary>
-        protected virtual void OnNewChannel(NewChannelArgs a) {
+        protected virtual void OnNewChannel(NewChannelArgs e) {
         }
         public virtual event EventHandler<NewChannelArgs> NewChannel {
             add {
@@ -49,7 +49,7 @@ namespace BralaNex {
             }
         }
         
-        protected virtual void OnNewChannelError(NewChannelErrorArgs a) {
+        protected virtual void OnNewChannelError(NewChannelErrorArgs e) {
         }
         public virtual event EventHandler<NewChannelErrorArgs> NewChannelError {
             add {
@@ -127,7 +127,7 @@ namespace BralaNex {
         private readonly EventConnection m_NewChannelErrorConnection;
         internal readonly NativeIMHandle m_embeddedp;
         
-        protected virtual void OnNewChannel(NewChannelArgs a) {
+        protected virtual void OnNewChannel(NewChannelArgs e) {
         }
         public virtual event EventHandler<NewChannelArgs> NewChannel {
             add {
@@ -152,7 +152,7 @@ namespace BralaNex {
             }
         }
         
-        protected virtual void OnNewChannelError(NewChannelErrorArgs a) {
+        protected virtual void OnNewChannelError(NewChannelErrorArgs e) {
         }
         public virtual event EventHandler<NewChannelErrorArgs> NewChannelError {
             add {
@@ -223,7 +223,7 @@ namespace BralaNex {
         private readonly EventConnection m_NewChannelErrorConnection;
         internal readonly NativeBuddyHandle m_embeddedp;
         
-        protected virtual void OnNewChannel(NewChannelArgs a) {
+        protected virtual void OnNewChannel(NewChannelArgs e) {
         }
         public virtual event EventHandler<NewChannelArgs> NewChannel {
             add {
@@ -248,7 +248,7 @@ namespace BralaNex {
             }
         }
         
-        protected virtual void OnNewChannelError(NewChannelErrorArgs a) {
+        protected virtual void OnNewChannelError(NewChannelErrorArgs e) {
         }
         public virtual event EventHandler<NewChannelErrorArgs> NewChannelError {
             add {
@@ -316,7 +316,7 @@ namespace BralaNex {
         private readonly EventConnection m_NewChannelErrorConnection;
         internal readonly NativeGroupHandle m_embeddedp;
         
-        protected virtual void OnNewChannel(NewChannelArgs a) {
+        protected virtual void OnNewChannel(NewChannelArgs e) {
         }
         public virtual event EventHandler<NewChannelArgs> NewChannel {
             add {
@@ -341,7 +341,7 @@ namespace BralaNex {
             }
         }
         
-        protected virtual void OnNewChannelError(NewChannelErrorArgs a) {
+        protected virtual void OnNewChannelError(NewChannelErrorArgs e) {
         }
         public virtual event EventHandler<NewChannelErrorArgs> NewChannelError {
             add {

@@ -35,12 +35,12 @@ namespace BralaNex {
         }
         
         [System.Runtime.CompilerServices.SpecialName()]
-        public virtual void raise_PropertyChanged(object o, System.ComponentModel.PropertyChangedEventArgs h) {
+        public virtual void raise_PropertyChanged(object o, System.ComponentModel.PropertyChangedEventArgs e) {
             // Copying the field first means a handler removed between the null check and the call
             // cannot leave a null delegate to invoke.
             System.ComponentModel.PropertyChangedEventHandler a = this._PropertyChanged;
             if ((a != null)) {
-                a(o, h);
+                a(o, e);
             }
         }
         

@@ -30,14 +30,14 @@ public class YahooBuddyGroup : IBuddyGroup, IDisposable
         }
     }
     [SpecialName]
-    public virtual void raise_PropertyChanged(object o, PropertyChangedEventArgs h)
+    public virtual void raise_PropertyChanged(object o, PropertyChangedEventArgs e)
     {
         // The local copy guards against a remove on another thread emptying the delegate before
         // the call.
         PropertyChangedEventHandler handler = _PropertyChanged;
         if (handler != null)
         {
-            handler(o, h);
+            handler(o, e);
         }
     }
     protected virtual void Dispose(bool disposing)

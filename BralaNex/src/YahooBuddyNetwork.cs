@@ -72,7 +72,7 @@ namespace BralaNex
         /// Empty hook for derived classes. raise_AddedToIgnoreList calls it before any subscriber,
         /// passing only the args and not the sender.
         /// </summary>
-        protected virtual void OnAddedToIgnoreList(AddedToIgnoreListArgs a)
+        protected virtual void OnAddedToIgnoreList(AddedToIgnoreListArgs e)
         {
         }
 
@@ -111,7 +111,7 @@ namespace BralaNex
             }
         }
 
-        protected virtual void OnAddressBookChanged(AddressBookChangedArgs a)
+        protected virtual void OnAddressBookChanged(AddressBookChangedArgs e)
         {
         }
 
@@ -139,7 +139,7 @@ namespace BralaNex
             }
         }
 
-        protected virtual void OnBeforeLoggedIn(LoggedInArgs a)
+        protected virtual void OnBeforeLoggedIn(LoggedInArgs e)
         {
         }
 
@@ -170,7 +170,7 @@ namespace BralaNex
             }
         }
 
-        protected virtual void OnBuddyAdded(BuddyAddedArgs a)
+        protected virtual void OnBuddyAdded(BuddyAddedArgs e)
         {
         }
 
@@ -197,7 +197,7 @@ namespace BralaNex
             }
         }
 
-        protected virtual void OnBuddyAddAccepted(BuddyAddAcceptedArgs a)
+        protected virtual void OnBuddyAddAccepted(BuddyAddAcceptedArgs e)
         {
         }
 
@@ -224,7 +224,7 @@ namespace BralaNex
             }
         }
 
-        protected virtual void OnBuddyAddDenied(BuddyAddDeniedArgs a)
+        protected virtual void OnBuddyAddDenied(BuddyAddDeniedArgs e)
         {
         }
 
@@ -251,7 +251,7 @@ namespace BralaNex
             }
         }
 
-        protected virtual void OnBuddyAddError(BuddyAddErrorArgs a)
+        protected virtual void OnBuddyAddError(BuddyAddErrorArgs e)
         {
         }
 
@@ -278,7 +278,7 @@ namespace BralaNex
             }
         }
 
-        protected virtual void OnBuddyAddRequested(BuddyAddRequestedArgs a)
+        protected virtual void OnBuddyAddRequested(BuddyAddRequestedArgs e)
         {
         }
 
@@ -305,7 +305,7 @@ namespace BralaNex
             }
         }
 
-        protected virtual void OnBuddyMoved(BuddyMovedArgs a)
+        protected virtual void OnBuddyMoved(BuddyMovedArgs e)
         {
         }
 
@@ -332,7 +332,7 @@ namespace BralaNex
             }
         }
 
-        protected virtual void OnBuddyRemoved(BuddyRemovedArgs a)
+        protected virtual void OnBuddyRemoved(BuddyRemovedArgs e)
         {
         }
 
@@ -359,7 +359,7 @@ namespace BralaNex
             }
         }
 
-        protected virtual void OnBuddyRemoveError(BuddyRemoveErrorArgs a)
+        protected virtual void OnBuddyRemoveError(BuddyRemoveErrorArgs e)
         {
         }
 
@@ -391,9 +391,9 @@ namespace BralaNex
         /// as Dispose() does. With false nothing is touched. The U1 marking declares the flag as a
         /// one-byte bool, the size of a C++ bool, instead of the four-byte default.
         /// </summary>
-        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool a)
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
-            if (a)
+            if (disposing)
             {
                 // The entries are in the exact reverse of field declaration order. m_embeddedp is
                 // declared last, so it is released first, and m_UserPropertyChangedConnection,
@@ -463,7 +463,7 @@ namespace BralaNex
         {
         }
 
-        protected virtual void OnGenericAlert(GenericAlertArgs a)
+        protected virtual void OnGenericAlert(GenericAlertArgs e)
         {
         }
 
@@ -490,7 +490,7 @@ namespace BralaNex
             }
         }
 
-        protected virtual void OnIMReceived(IMReceivedArgs a)
+        protected virtual void OnIMReceived(IMReceivedArgs e)
         {
         }
 
@@ -517,7 +517,7 @@ namespace BralaNex
             }
         }
 
-        protected virtual void OnLoggedIn(LoggedInArgs a)
+        protected virtual void OnLoggedIn(LoggedInArgs e)
         {
         }
 
@@ -545,7 +545,7 @@ namespace BralaNex
             }
         }
 
-        protected virtual void OnLoggedOff(LoggedOffArgs a)
+        protected virtual void OnLoggedOff(LoggedOffArgs e)
         {
         }
 
@@ -572,7 +572,7 @@ namespace BralaNex
             }
         }
 
-        protected virtual void OnLoginFailed(LoginFailedArgs a)
+        protected virtual void OnLoginFailed(LoginFailedArgs e)
         {
         }
 
@@ -599,7 +599,7 @@ namespace BralaNex
             }
         }
 
-        protected virtual void OnLogoffFailed(LogoffFailedArgs a)
+        protected virtual void OnLogoffFailed(LogoffFailedArgs e)
         {
         }
 
@@ -626,7 +626,7 @@ namespace BralaNex
             }
         }
 
-        protected virtual void OnMailAlert(MailAlertArgs a)
+        protected virtual void OnMailAlert(MailAlertArgs e)
         {
         }
 
@@ -653,7 +653,7 @@ namespace BralaNex
             }
         }
 
-        protected virtual void OnMingleData(MingleDataArgs a)
+        protected virtual void OnMingleData(MingleDataArgs e)
         {
         }
 
@@ -681,7 +681,7 @@ namespace BralaNex
             }
         }
 
-        protected virtual void OnMingleUpdate(MingleDataArgs a)
+        protected virtual void OnMingleUpdate(MingleDataArgs e)
         {
         }
 
@@ -711,7 +711,7 @@ namespace BralaNex
             }
         }
 
-        protected virtual void OnOfflineIMReceived(OfflineIMReceivedArgs a)
+        protected virtual void OnOfflineIMReceived(OfflineIMReceivedArgs e)
         {
         }
 
@@ -738,7 +738,7 @@ namespace BralaNex
             }
         }
 
-        protected virtual void OnRemovedFromIgnoreList(RemovedFromIgnoreListArgs a)
+        protected virtual void OnRemovedFromIgnoreList(RemovedFromIgnoreListArgs e)
         {
         }
 
@@ -1072,7 +1072,7 @@ namespace BralaNex
             }
         }
 
-        protected virtual void OnUserPropertyChanged(UserPropertyChangedArgs a)
+        protected virtual void OnUserPropertyChanged(UserPropertyChangedArgs e)
         {
         }
 

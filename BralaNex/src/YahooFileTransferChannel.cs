@@ -53,14 +53,14 @@ namespace BralaNex
 		/// naming.
 		/// </summary>
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual void raise_PropertyChanged(object o, System.ComponentModel.PropertyChangedEventArgs h)
+		public virtual void raise_PropertyChanged(object o, System.ComponentModel.PropertyChangedEventArgs e)
 		{
 			// Copying to a local means a handler removed on another thread between the null check
 			// and the call cannot cause a NullReferenceException.
 			System.ComponentModel.PropertyChangedEventHandler handler = _PropertyChanged;
 			if ((handler != null))
 			{
-				handler(o, h);
+				handler(o, e);
 			}
 		}
 

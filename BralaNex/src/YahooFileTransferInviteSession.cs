@@ -57,12 +57,12 @@ namespace BralaNex
 		}
 
 		[SpecialName]
-		public virtual void raise_PropertyChanged(object o, PropertyChangedEventArgs h)
+		public virtual void raise_PropertyChanged(object o, PropertyChangedEventArgs e)
 		{
 			PropertyChangedEventHandler handler = _PropertyChanged;
 			if (handler != null)
 			{
-				handler(o, h);
+				handler(o, e);
 			}
 		}
 

@@ -34,12 +34,12 @@ namespace BralaNex
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual void raise_PropertyChanged(object o, System.ComponentModel.PropertyChangedEventArgs h)
+		public virtual void raise_PropertyChanged(object o, System.ComponentModel.PropertyChangedEventArgs e)
 		{
 			System.ComponentModel.PropertyChangedEventHandler handler = _PropertyChanged;
 			if ((handler != null))
 			{
-				handler(o, h);
+				handler(o, e);
 			}
 		}
 

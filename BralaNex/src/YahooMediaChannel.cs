@@ -225,12 +225,12 @@ namespace BralaNex
         /// <summary>
         /// PropertyChanged has no On hook, so only subscribers see it.
         /// </summary>
-        public virtual void raise_PropertyChanged(object o, PropertyChangedEventArgs h)
+        public virtual void raise_PropertyChanged(object o, PropertyChangedEventArgs e)
         {
             PropertyChangedEventHandler propertyChangedEvent = this._PropertyChanged;
             if (propertyChangedEvent != null)
             {
-                propertyChangedEvent(o, h);
+                propertyChangedEvent(o, e);
             }
         }
 

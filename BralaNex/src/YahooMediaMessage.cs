@@ -35,14 +35,14 @@ namespace BralaNex
             }
         }
 
-        public virtual void raise_PropertyChanged(object o, PropertyChangedEventArgs h)
+        public virtual void raise_PropertyChanged(object o, PropertyChangedEventArgs e)
         {
             // The local copy means a concurrent removal cannot null the delegate between the check
             // and the call.
             PropertyChangedEventHandler propertyChangedEvent = this._PropertyChanged;
             if (propertyChangedEvent != null)
             {
-                propertyChangedEvent(o, h);
+                propertyChangedEvent(o, e);
             }
         }
 

@@ -36,14 +36,14 @@ namespace BralaNex
             }
         }
 
-        public virtual void raise_PropertyChanged(object o, PropertyChangedEventArgs h)
+        public virtual void raise_PropertyChanged(object o, PropertyChangedEventArgs e)
         {
             // Reading the field once means a removal between the check and the call cannot leave a
             // null to invoke.
             PropertyChangedEventHandler propertyChangedEvent = this._PropertyChanged;
             if (propertyChangedEvent != null)
             {
-                propertyChangedEvent(o, h);
+                propertyChangedEvent(o, e);
             }
         }
 

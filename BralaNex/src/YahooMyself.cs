@@ -30,14 +30,14 @@ public class YahooMyself : IMyself, IDisposable
         }
     }
     [SpecialName]
-    public virtual void raise_PropertyChanged(object o, PropertyChangedEventArgs h)
+    public virtual void raise_PropertyChanged(object o, PropertyChangedEventArgs e)
     {
         // The delegate is snapshotted so a concurrent unsubscribe cannot leave a null between test
         // and invoke.
         PropertyChangedEventHandler handler = _PropertyChanged;
         if (handler != null)
         {
-            handler(o, h);
+            handler(o, e);
         }
     }
     protected virtual void Dispose(bool disposing)

@@ -30,14 +30,14 @@ public class YahooStatus : IStatus, IDisposable
         }
     }
     [SpecialName]
-    public virtual void raise_PropertyChanged(object o, PropertyChangedEventArgs h)
+    public virtual void raise_PropertyChanged(object o, PropertyChangedEventArgs e)
     {
         // Read once into a local so another thread's remove cannot null the delegate after the
         // check.
         PropertyChangedEventHandler handler = _PropertyChanged;
         if (handler != null)
         {
-            handler(o, h);
+            handler(o, e);
         }
     }
     protected virtual void Dispose(bool disposing)

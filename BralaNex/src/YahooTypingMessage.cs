@@ -35,14 +35,14 @@ namespace BralaNex
             }
         }
 
-        public virtual void raise_PropertyChanged(object o, PropertyChangedEventArgs h)
+        public virtual void raise_PropertyChanged(object o, PropertyChangedEventArgs e)
         {
             // The field is read once so a removal on another thread cannot null it between the
             // check and the call.
             PropertyChangedEventHandler propertyChangedEvent = this._PropertyChanged;
             if (propertyChangedEvent != null)
             {
-                propertyChangedEvent(o, h);
+                propertyChangedEvent(o, e);
             }
         }
 

@@ -30,14 +30,14 @@ public class YahooUser : IUser, IDisposable
         }
     }
     [SpecialName]
-    public virtual void raise_PropertyChanged(object o, PropertyChangedEventArgs h)
+    public virtual void raise_PropertyChanged(object o, PropertyChangedEventArgs e)
     {
         // A local copy keeps a concurrent remove from nulling the delegate between the check and
         // the call.
         PropertyChangedEventHandler handler = _PropertyChanged;
         if (handler != null)
         {
-            handler(o, h);
+            handler(o, e);
         }
     }
     protected virtual void Dispose(bool disposing)
