@@ -23,12 +23,12 @@ namespace BralaNex
 
 		private unsafe void deleteNative()
 		{
-			NativeAlertList* tmp;
-			if ((tmp = native) != null)
+			NativeAlertList* current;
+			if ((current = native) != null)
 			{
-				NativeAlertList* pp = tmp;
-				Module1.cou(pp);
-				Module1.delete(pp);
+				NativeAlertList* toDelete = current;
+				Module1.cou(toDelete);
+				Module1.delete(toDelete);
 				// Clearing the pointer makes a second Dispose, or a later finalizer run, do
 				// nothing.
 				native = null;

@@ -23,12 +23,12 @@ namespace BralaNex
 
 		private unsafe void deleteNative()
 		{
-			NativeBuddyList* tmp;
-			if ((tmp = native) != null)
+			NativeBuddyList* current;
+			if ((current = native) != null)
 			{
-				NativeBuddyList* pp = tmp;
-				Module1.com(pp);
-				Module1.delete(pp);
+				NativeBuddyList* toDelete = current;
+				Module1.com(toDelete);
+				Module1.delete(toDelete);
 				// Clearing the pointer makes a second Dispose, or a later finalizer run, do
 				// nothing.
 				native = null;

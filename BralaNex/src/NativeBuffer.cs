@@ -14,15 +14,15 @@ namespace BralaNex {
       {
         unsafe
         {
-          ep* a, c;
+          ep* toDelete, current;
           // Clearing m_native after the delete makes a second Release or Dispose a no-op instead
           // of a double delete.
-          if ((c = m_native) != null)
+          if ((current = m_native) != null)
           {
-            a = c;
+            toDelete = current;
             // cpi runs on the object before its memory is deleted.
-            Module1.cpi(a);
-            Module1.delete(a);
+            Module1.cpi(toDelete);
+            Module1.delete(toDelete);
             m_native = null;
           }
         }

@@ -23,12 +23,12 @@ namespace BralaNex
 
 		private unsafe void deleteNative()
 		{
-			NativeGroupList* tmp;
-			if ((tmp = native) != null)
+			NativeGroupList* current;
+			if ((current = native) != null)
 			{
-				NativeGroupList* pp = tmp;
-				Module1.coq(pp);
-				Module1.delete(pp);
+				NativeGroupList* toDelete = current;
+				Module1.coq(toDelete);
+				Module1.delete(toDelete);
 				// Clearing the pointer makes a second Dispose, or a later finalizer run, do
 				// nothing.
 				native = null;

@@ -23,12 +23,12 @@ namespace BralaNex
 
 		private unsafe void deleteNative()
 		{
-			NativeImSession* tmp;
-			if ((tmp = native) != null)
+			NativeImSession* current;
+			if ((current = native) != null)
 			{
-				NativeImSession* pp = tmp;
-				Module1.coi(pp);
-				Module1.delete(pp);
+				NativeImSession* toDelete = current;
+				Module1.coi(toDelete);
+				Module1.delete(toDelete);
 				// Clearing the pointer makes a second Dispose, or a later finalizer run, do
 				// nothing.
 				native = null;

@@ -20,15 +20,15 @@ namespace BralaNex {
                 this._PropertyChanged = ((System.ComponentModel.PropertyChangedEventHandler)(System.Delegate.Combine(this._PropertyChanged, value)));
             }
             remove {
-                EventConnection g;
-                System.ComponentModel.PropertyChangedEventHandler a = ((System.ComponentModel.PropertyChangedEventHandler)(System.Delegate.Remove(this._PropertyChanged, value)));
-                this._PropertyChanged = a;
+                EventConnection connection;
+                System.ComponentModel.PropertyChangedEventHandler handler = ((System.ComponentModel.PropertyChangedEventHandler)(System.Delegate.Remove(this._PropertyChanged, value)));
+                this._PropertyChanged = handler;
                 // Only when the last handler is removed is the native property-change link
                 // unbound, and only if the connection was set.
-                if ((a == null)) {
-                    g = this.m_PropertyChangedConnection;
-                    if (g.IsSet()) {
-                        Module1.UnbindPropertyChanged(EventConnection.op_MemberSelection(g));
+                if ((handler == null)) {
+                    connection = this.m_PropertyChangedConnection;
+                    if (connection.IsSet()) {
+                        Module1.UnbindPropertyChanged(EventConnection.op_MemberSelection(connection));
                     }
                 }
             }
@@ -38,9 +38,9 @@ namespace BralaNex {
         public virtual void raise_PropertyChanged(object o, System.ComponentModel.PropertyChangedEventArgs e) {
             // Copying the field first means a handler removed between the null check and the call
             // cannot leave a null delegate to invoke.
-            System.ComponentModel.PropertyChangedEventHandler a = this._PropertyChanged;
-            if ((a != null)) {
-                a(o, e);
+            System.ComponentModel.PropertyChangedEventHandler handler = this._PropertyChanged;
+            if ((handler != null)) {
+                handler(o, e);
             }
         }
         

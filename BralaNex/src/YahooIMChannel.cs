@@ -34,20 +34,20 @@ namespace BralaNex{
             }
             remove
             {
-                PropertyChangedEventHandler obj = (PropertyChangedEventHandler)Delegate.Remove(_PropertyChanged, value);
-                _PropertyChanged = obj;
+                PropertyChangedEventHandler handler = (PropertyChangedEventHandler)Delegate.Remove(_PropertyChanged, value);
+                _PropertyChanged = handler;
                 // Removing a handler that is not attached leaves the list unchanged. If the list
-                // was already empty, obj is still null and the disconnect check runs again,
+                // was already empty, handler is still null and the disconnect check runs again,
                 // guarded only by IsSet.
-                if (obj == null)
+                if (handler == null)
                 {
-                    EventConnection yS = m_PropertyChangedConnection;
-                    if (yS.IsSet())
+                    EventConnection connection = m_PropertyChangedConnection;
+                    if (connection.IsSet())
                     {
                         // Runs only when the invocation list has just become empty, so listeners
                         // that remain keep receiving the event. Adding a listener never touches
                         // the connection.
-                        Module1.Disconnect(EventConnection.op_MemberSelection(yS));
+                        Module1.Disconnect(EventConnection.op_MemberSelection(connection));
                     }
                 }
             }
@@ -82,14 +82,14 @@ namespace BralaNex{
             }
             remove
             {
-                EventHandler<MessageReceivedArgs> obj = (EventHandler<MessageReceivedArgs>)Delegate.Remove(_MessageReceived, value);
-                _MessageReceived = obj;
-                if (obj == null)
+                EventHandler<MessageReceivedArgs> handler = (EventHandler<MessageReceivedArgs>)Delegate.Remove(_MessageReceived, value);
+                _MessageReceived = handler;
+                if (handler == null)
                 {
-                    EventConnection yS = m_MessageReceivedConnection;
-                    if (yS.IsSet())
+                    EventConnection connection = m_MessageReceivedConnection;
+                    if (connection.IsSet())
                     {
-                        Module1.Disconnect(EventConnection.op_MemberSelection(yS));
+                        Module1.Disconnect(EventConnection.op_MemberSelection(connection));
                     }
                 }
             }
@@ -126,14 +126,14 @@ namespace BralaNex{
             }
             remove
             {
-                EventHandler<MessageSentErrorArgs> obj = (EventHandler<MessageSentErrorArgs>)Delegate.Remove(_MessageSentError, value);
-                _MessageSentError = obj;
-                if (obj == null)
+                EventHandler<MessageSentErrorArgs> handler = (EventHandler<MessageSentErrorArgs>)Delegate.Remove(_MessageSentError, value);
+                _MessageSentError = handler;
+                if (handler == null)
                 {
-                    EventConnection yS = m_MessageSentErrorConnection;
-                    if (yS.IsSet())
+                    EventConnection connection = m_MessageSentErrorConnection;
+                    if (connection.IsSet())
                     {
-                        Module1.Disconnect(EventConnection.op_MemberSelection(yS));
+                        Module1.Disconnect(EventConnection.op_MemberSelection(connection));
                     }
                 }
             }
@@ -168,14 +168,14 @@ namespace BralaNex{
             }
             remove
             {
-                EventHandler<MessageReceivedArgs> obj = (EventHandler<MessageReceivedArgs>)Delegate.Remove(_MessageSent, value);
-                _MessageSent = obj;
-                if (obj == null)
+                EventHandler<MessageReceivedArgs> handler = (EventHandler<MessageReceivedArgs>)Delegate.Remove(_MessageSent, value);
+                _MessageSent = handler;
+                if (handler == null)
                 {
-                    EventConnection yS = m_MessageSentConnection;
-                    if (yS.IsSet())
+                    EventConnection connection = m_MessageSentConnection;
+                    if (connection.IsSet())
                     {
-                        Module1.Disconnect(EventConnection.op_MemberSelection(yS));
+                        Module1.Disconnect(EventConnection.op_MemberSelection(connection));
                     }
                 }
             }
@@ -205,14 +205,14 @@ namespace BralaNex{
             }
             remove
             {
-                EventHandler<ParticipantChangedArgs> obj = (EventHandler<ParticipantChangedArgs>)Delegate.Remove(_ParticipantAdded, value);
-                _ParticipantAdded = obj;
-                if (obj == null)
+                EventHandler<ParticipantChangedArgs> handler = (EventHandler<ParticipantChangedArgs>)Delegate.Remove(_ParticipantAdded, value);
+                _ParticipantAdded = handler;
+                if (handler == null)
                 {
-                    EventConnection yS = m_ParticipantAddedConnection;
-                    if (yS.IsSet())
+                    EventConnection connection = m_ParticipantAddedConnection;
+                    if (connection.IsSet())
                     {
-                        Module1.Disconnect(EventConnection.op_MemberSelection(yS));
+                        Module1.Disconnect(EventConnection.op_MemberSelection(connection));
                     }
                 }
             }
@@ -242,14 +242,14 @@ namespace BralaNex{
             }
             remove
             {
-                EventHandler<ParticipantChangedArgs> obj = (EventHandler<ParticipantChangedArgs>)Delegate.Remove(_ParticipantRemoved, value);
-                _ParticipantRemoved = obj;
-                if (obj == null)
+                EventHandler<ParticipantChangedArgs> handler = (EventHandler<ParticipantChangedArgs>)Delegate.Remove(_ParticipantRemoved, value);
+                _ParticipantRemoved = handler;
+                if (handler == null)
                 {
-                    EventConnection yS = m_ParticipantRemovedConnection;
-                    if (yS.IsSet())
+                    EventConnection connection = m_ParticipantRemovedConnection;
+                    if (connection.IsSet())
                     {
-                        Module1.Disconnect(EventConnection.op_MemberSelection(yS));
+                        Module1.Disconnect(EventConnection.op_MemberSelection(connection));
                     }
                 }
             }
