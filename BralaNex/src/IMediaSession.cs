@@ -23,7 +23,7 @@ namespace BralaNex
 		/// <summary>
 		/// Asynchronous, so isOnHold may not reflect the new value right after this call.
 		/// </summary>
-		void setOnHoldAsync( [MarshalAs(UnmanagedType.U1)] bool flag );
+		void setOnHoldAsync( [MarshalAs(UnmanagedType.U1)] bool onHold );
 		bool isOnHold { [return: MarshalAs(UnmanagedType.U1)] get; }
 		/// <summary>
 		/// Both accessor and setter marshal the bool as one byte for the native side.

@@ -801,13 +801,13 @@ namespace BralaNex
         /// OnBeforeLoggedIn runs before the subscribers. It is raised separately from LoggedIn,
         /// though both use LoggedInArgs.
         /// </summary>
-        public virtual void raise_BeforeLoggedIn(object o, LoggedInArgs argss)
+        public virtual void raise_BeforeLoggedIn(object o, LoggedInArgs args)
         {
-            this.OnBeforeLoggedIn(argss);
+            this.OnBeforeLoggedIn(args);
             EventHandler<LoggedInArgs> handler = this._BeforeLoggedIn;
             if (handler != null)
             {
-                handler(o, argss);
+                handler(o, args);
             }
         }
 
@@ -1023,13 +1023,13 @@ namespace BralaNex
         /// OnMingleUpdate runs before the subscribers. Only _MingleUpdate handlers are called, not
         /// those of MingleData.
         /// </summary>
-        public virtual void raise_MingleUpdate(object o, MingleDataArgs argss)
+        public virtual void raise_MingleUpdate(object o, MingleDataArgs args)
         {
-            this.OnMingleUpdate(argss);
+            this.OnMingleUpdate(args);
             EventHandler<MingleDataArgs> handler = this._MingleUpdate;
             if (handler != null)
             {
-                handler(o, argss);
+                handler(o, args);
             }
         }
 

@@ -138,13 +138,13 @@ namespace BralaNex
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual void raise_MessageSentError(object o, MessageSentErrorArgs argss)
+		public virtual void raise_MessageSentError(object o, MessageSentErrorArgs args)
 		{
-			OnMessageSentError(argss);
+			OnMessageSentError(args);
 			System.EventHandler<MessageSentErrorArgs> handler = _MessageSentError;
 			if ((handler != null))
 			{
-				handler(o, argss);
+				handler(o, args);
 			}
 		}
 
@@ -176,13 +176,13 @@ namespace BralaNex
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual void raise_MessageSent(object o, MessageReceivedArgs argss)
+		public virtual void raise_MessageSent(object o, MessageReceivedArgs args)
 		{
-			OnMessageSent(argss);
+			OnMessageSent(args);
 			System.EventHandler<MessageReceivedArgs> handler = _MessageSent;
 			if ((handler != null))
 			{
-				handler(o, argss);
+				handler(o, args);
 			}
 		}
 
@@ -214,13 +214,13 @@ namespace BralaNex
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual void raise_ParticipantAdded(object o, ParticipantChangedArgs argss)
+		public virtual void raise_ParticipantAdded(object o, ParticipantChangedArgs args)
 		{
-			OnParticipantAdded(argss);
+			OnParticipantAdded(args);
 			System.EventHandler<ParticipantChangedArgs> handler = _ParticipantAdded;
 			if ((handler != null))
 			{
-				handler(o, argss);
+				handler(o, args);
 			}
 		}
 
@@ -252,13 +252,13 @@ namespace BralaNex
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual void raise_ParticipantRemoved(object o, ParticipantChangedArgs argss)
+		public virtual void raise_ParticipantRemoved(object o, ParticipantChangedArgs args)
 		{
-			OnParticipantRemoved(argss);
+			OnParticipantRemoved(args);
 			System.EventHandler<ParticipantChangedArgs> handler = _ParticipantRemoved;
 			if ((handler != null))
 			{
-				handler(o, argss);
+				handler(o, args);
 			}
 		}
 

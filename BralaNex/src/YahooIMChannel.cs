@@ -138,13 +138,13 @@ namespace BralaNex{
                 }
             }
         }
-        public virtual void raise_MessageSentError(object o, MessageSentErrorArgs argss)
+        public virtual void raise_MessageSentError(object o, MessageSentErrorArgs args)
         {
-            OnMessageSentError(argss);
+            OnMessageSentError(args);
             EventHandler<MessageSentErrorArgs> messageSentError = _MessageSentError;
             if (messageSentError != null)
             {
-                messageSentError(o, argss);
+                messageSentError(o, args);
             }
         }
 
@@ -180,13 +180,13 @@ namespace BralaNex{
                 }
             }
         }
-        public virtual void raise_MessageSent(object o, MessageReceivedArgs argss)
+        public virtual void raise_MessageSent(object o, MessageReceivedArgs args)
         {
-            OnMessageSent(argss);
+            OnMessageSent(args);
             EventHandler<MessageReceivedArgs> eventHandler = _MessageSent;
             if (eventHandler != null)
             {
-                eventHandler(o, argss);
+                eventHandler(o, args);
             }
         }
 
@@ -217,13 +217,13 @@ namespace BralaNex{
                 }
             }
         }
-        public virtual void raise_ParticipantAdded(object o, ParticipantChangedArgs argss)
+        public virtual void raise_ParticipantAdded(object o, ParticipantChangedArgs args)
         {
-            OnParticipantAdded(argss);
+            OnParticipantAdded(args);
             EventHandler<ParticipantChangedArgs> participantAdded = _ParticipantAdded;
             if (participantAdded != null)
             {
-                participantAdded(o, argss);
+                participantAdded(o, args);
             }
         }
 
@@ -254,13 +254,13 @@ namespace BralaNex{
                 }
             }
         }
-        public virtual void raise_ParticipantRemoved(object o, ParticipantChangedArgs argss)
+        public virtual void raise_ParticipantRemoved(object o, ParticipantChangedArgs args)
         {
-            OnParticipantRemoved(argss);
+            OnParticipantRemoved(args);
             EventHandler<ParticipantChangedArgs> participantRemoved = _ParticipantRemoved;
             if (participantRemoved != null)
             {
-                participantRemoved(o, argss);
+                participantRemoved(o, args);
             }
         }
         #endregion

@@ -182,43 +182,43 @@ namespace BralaNex
             }
         }
 
-        public virtual void raise_MessageSent(object o, MessageReceivedArgs argss)
+        public virtual void raise_MessageSent(object o, MessageReceivedArgs args)
         {
-            this.OnMessageSent(argss);
+            this.OnMessageSent(args);
             EventHandler<MessageReceivedArgs> messageSentEvent = this._MessageSent;
             if (messageSentEvent != null)
             {
-                messageSentEvent(o, argss);
+                messageSentEvent(o, args);
             }
         }
 
-        public virtual void raise_MessageSentError(object o, MessageSentErrorArgs argss)
+        public virtual void raise_MessageSentError(object o, MessageSentErrorArgs args)
         {
-            this.OnMessageSentError(argss);
+            this.OnMessageSentError(args);
             EventHandler<MessageSentErrorArgs> messageSentErrorEvent = this._MessageSentError;
             if (messageSentErrorEvent != null)
             {
-                messageSentErrorEvent(o, argss);
+                messageSentErrorEvent(o, args);
             }
         }
 
-        public virtual void raise_ParticipantAdded(object o, ParticipantChangedArgs argss)
+        public virtual void raise_ParticipantAdded(object o, ParticipantChangedArgs args)
         {
-            this.OnParticipantAdded(argss);
+            this.OnParticipantAdded(args);
             EventHandler<ParticipantChangedArgs> participantAddedEvent = this._ParticipantAdded;
             if (participantAddedEvent != null)
             {
-                participantAddedEvent(o, argss);
+                participantAddedEvent(o, args);
             }
         }
 
-        public virtual void raise_ParticipantRemoved(object o, ParticipantChangedArgs argss)
+        public virtual void raise_ParticipantRemoved(object o, ParticipantChangedArgs args)
         {
-            this.OnParticipantRemoved(argss);
+            this.OnParticipantRemoved(args);
             EventHandler<ParticipantChangedArgs> participantRemovedEvent = this._ParticipantRemoved;
             if (participantRemovedEvent != null)
             {
-                participantRemovedEvent(o, argss);
+                participantRemovedEvent(o, args);
             }
         }
 

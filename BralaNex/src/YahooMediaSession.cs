@@ -132,11 +132,11 @@ namespace BralaNex
         public virtual uint currentSpeakerVolume { get { return 0; } }
         public virtual string callStats { get { return string.Empty; } }
 
-        public virtual void setOnHoldAsync([param: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool flag)
+        public virtual void setOnHoldAsync([param: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool onHold)
         {
-            if (m_onHold != flag)
+            if (m_onHold != onHold)
             {
-                m_onHold = flag;
+                m_onHold = onHold;
                 NotifyPropertyChanged("isOnHold");
             }
         }

@@ -366,15 +366,15 @@ namespace BralaNex
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual void raise_Proceeding(object o, YahooVoiceNetworkUserEventArgs argss)
+		public virtual void raise_Proceeding(object o, YahooVoiceNetworkUserEventArgs args)
 		{
 			// The hook runs first. The local copy below keeps a concurrent remove from nulling the
 			// delegate between the check and the call.
-			this.OnProceeding(argss);
+			this.OnProceeding(args);
 			System.EventHandler<YahooVoiceNetworkUserEventArgs> eventHandler = this._Proceeding;
 			if (eventHandler != null)
 			{
-				eventHandler(o, argss);
+				eventHandler(o, args);
 			}
 		}
 
@@ -415,14 +415,14 @@ namespace BralaNex
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual void raise_Trying(object o, YahooVoiceNetworkUserEventArgs argss)
+		public virtual void raise_Trying(object o, YahooVoiceNetworkUserEventArgs args)
 		{
 			// The hook runs first, and an exception from it skips the subscribers.
-			this.OnTrying(argss);
+			this.OnTrying(args);
 			System.EventHandler<YahooVoiceNetworkUserEventArgs> eventHandler = this._Trying;
 			if (eventHandler != null)
 			{
-				eventHandler(o, argss);
+				eventHandler(o, args);
 			}
 		}
 
@@ -464,14 +464,14 @@ namespace BralaNex
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual void raise_Hold(object o, YahooVoiceNetworkUserEventArgs argss)
+		public virtual void raise_Hold(object o, YahooVoiceNetworkUserEventArgs args)
 		{
 			// The hook runs first, and an exception from it skips the subscribers.
-			this.OnHold(argss);
+			this.OnHold(args);
 			System.EventHandler<YahooVoiceNetworkUserEventArgs> eventHandler = this._Hold;
 			if (eventHandler != null)
 			{
-				eventHandler(o, argss);
+				eventHandler(o, args);
 			}
 		}
 
@@ -513,13 +513,13 @@ namespace BralaNex
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual void raise_HoldTimeout(object o, YahooVoiceNetworkUserEventArgs argss)
+		public virtual void raise_HoldTimeout(object o, YahooVoiceNetworkUserEventArgs args)
 		{
-			this.OnHoldTimeout(argss);
+			this.OnHoldTimeout(args);
 			System.EventHandler<YahooVoiceNetworkUserEventArgs> eventHandler = this._HoldTimeout;
 			if (eventHandler != null)
 			{
-				eventHandler(o, argss);
+				eventHandler(o, args);
 			}
 		}
 
@@ -560,13 +560,13 @@ namespace BralaNex
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual void raise_HoldFail(object o, YahooVoiceNetworkUserEventArgs argss)
+		public virtual void raise_HoldFail(object o, YahooVoiceNetworkUserEventArgs args)
 		{
-			this.OnHoldFail(argss);
+			this.OnHoldFail(args);
 			System.EventHandler<YahooVoiceNetworkUserEventArgs> eventHandler = this._HoldFail;
 			if (eventHandler != null)
 			{
-				eventHandler(o, argss);
+				eventHandler(o, args);
 			}
 		}
 
@@ -607,13 +607,13 @@ namespace BralaNex
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual void raise_CallResume(object o, YahooVoiceNetworkUserEventArgs argss)
+		public virtual void raise_CallResume(object o, YahooVoiceNetworkUserEventArgs args)
 		{
-			this.OnCallResume(argss);
+			this.OnCallResume(args);
 			System.EventHandler<YahooVoiceNetworkUserEventArgs> eventHandler = this._CallResume;
 			if (eventHandler != null)
 			{
-				eventHandler(o, argss);
+				eventHandler(o, args);
 			}
 		}
 
@@ -656,13 +656,13 @@ namespace BralaNex
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual void raise_VoiceMailInit(object o, YahooVoiceNetworkUserEventArgs argss)
+		public virtual void raise_VoiceMailInit(object o, YahooVoiceNetworkUserEventArgs args)
 		{
-			this.OnVoiceMailInit(argss);
+			this.OnVoiceMailInit(args);
 			System.EventHandler<YahooVoiceNetworkUserEventArgs> eventHandler = this._VoiceMailInit;
 			if (eventHandler != null)
 			{
-				eventHandler(o, argss);
+				eventHandler(o, args);
 			}
 		}
 
@@ -703,13 +703,13 @@ namespace BralaNex
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual void raise_VoiceMailGreeting(object o, YahooVoiceNetworkUserEventArgs argss)
+		public virtual void raise_VoiceMailGreeting(object o, YahooVoiceNetworkUserEventArgs args)
 		{
-			this.OnVoiceMailGreeting(argss);
+			this.OnVoiceMailGreeting(args);
 			System.EventHandler<YahooVoiceNetworkUserEventArgs> eventHandler = this._VoiceMailGreeting;
 			if (eventHandler != null)
 			{
-				eventHandler(o, argss);
+				eventHandler(o, args);
 			}
 		}
 
@@ -750,13 +750,13 @@ namespace BralaNex
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual void raise_VoiceMailGreetingRecord(object o, YahooVoiceNetworkUserEventArgs argss)
+		public virtual void raise_VoiceMailGreetingRecord(object o, YahooVoiceNetworkUserEventArgs args)
 		{
-			this.OnVoiceMailGreetingRecord(argss);
+			this.OnVoiceMailGreetingRecord(args);
 			System.EventHandler<YahooVoiceNetworkUserEventArgs> eventHandler = this._VoiceMailGreetingRecord;
 			if (eventHandler != null)
 			{
-				eventHandler(o, argss);
+				eventHandler(o, args);
 			}
 		}
 
@@ -797,13 +797,13 @@ namespace BralaNex
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual void raise_VoiceMailGreetingRerecord(object o, YahooVoiceNetworkUserEventArgs argss)
+		public virtual void raise_VoiceMailGreetingRerecord(object o, YahooVoiceNetworkUserEventArgs args)
 		{
-			this.OnVoiceMailGreetingRerecord(argss);
+			this.OnVoiceMailGreetingRerecord(args);
 			System.EventHandler<YahooVoiceNetworkUserEventArgs> eventHandler = this._VoiceMailGreetingRerecord;
 			if (eventHandler != null)
 			{
-				eventHandler(o, argss);
+				eventHandler(o, args);
 			}
 		}
 
@@ -844,13 +844,13 @@ namespace BralaNex
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual void raise_VoiceMailRecording(object o, YahooVoiceNetworkUserEventArgs argss)
+		public virtual void raise_VoiceMailRecording(object o, YahooVoiceNetworkUserEventArgs args)
 		{
-			this.OnVoiceMailRecording(argss);
+			this.OnVoiceMailRecording(args);
 			System.EventHandler<YahooVoiceNetworkUserEventArgs> eventHandler = this._VoiceMailRecording;
 			if (eventHandler != null)
 			{
-				eventHandler(o, argss);
+				eventHandler(o, args);
 			}
 		}
 
@@ -891,13 +891,13 @@ namespace BralaNex
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual void raise_VoiceMailRerecord(object o, YahooVoiceNetworkUserEventArgs argss)
+		public virtual void raise_VoiceMailRerecord(object o, YahooVoiceNetworkUserEventArgs args)
 		{
-			this.OnVoiceMailRerecord(argss);
+			this.OnVoiceMailRerecord(args);
 			System.EventHandler<YahooVoiceNetworkUserEventArgs> eventHandler = this._VoiceMailRerecord;
 			if (eventHandler != null)
 			{
-				eventHandler(o, argss);
+				eventHandler(o, args);
 			}
 		}
 
@@ -938,13 +938,13 @@ namespace BralaNex
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual void raise_VoiceMailRerecordCancel(object o, YahooVoiceNetworkUserEventArgs argss)
+		public virtual void raise_VoiceMailRerecordCancel(object o, YahooVoiceNetworkUserEventArgs args)
 		{
-			this.OnVoiceMailRerecordCancel(argss);
+			this.OnVoiceMailRerecordCancel(args);
 			System.EventHandler<YahooVoiceNetworkUserEventArgs> eventHandler = this._VoiceMailRerecordCancel;
 			if (eventHandler != null)
 			{
-				eventHandler(o, argss);
+				eventHandler(o, args);
 			}
 		}
 
@@ -985,13 +985,13 @@ namespace BralaNex
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual void raise_VoiceMailUploading(object o, YahooVoiceNetworkUserEventArgs argss)
+		public virtual void raise_VoiceMailUploading(object o, YahooVoiceNetworkUserEventArgs args)
 		{
-			this.OnVoiceMailUploading(argss);
+			this.OnVoiceMailUploading(args);
 			System.EventHandler<YahooVoiceNetworkUserEventArgs> eventHandler = this._VoiceMailUploading;
 			if (eventHandler != null)
 			{
-				eventHandler(o, argss);
+				eventHandler(o, args);
 			}
 		}
 
@@ -1032,13 +1032,13 @@ namespace BralaNex
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual void raise_VoiceMailUploadDone(object o, YahooVoiceNetworkUserEventArgs argss)
+		public virtual void raise_VoiceMailUploadDone(object o, YahooVoiceNetworkUserEventArgs args)
 		{
-			this.OnVoiceMailUploadDone(argss);
+			this.OnVoiceMailUploadDone(args);
 			System.EventHandler<YahooVoiceNetworkUserEventArgs> eventHandler = this._VoiceMailUploadDone;
 			if (eventHandler != null)
 			{
-				eventHandler(o, argss);
+				eventHandler(o, args);
 			}
 		}
 
@@ -1081,13 +1081,13 @@ namespace BralaNex
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual void raise_MicrophoneMuted(object o, YahooVoiceNetworkUserEventArgs argss)
+		public virtual void raise_MicrophoneMuted(object o, YahooVoiceNetworkUserEventArgs args)
 		{
-			this.OnMicrophoneMuted(argss);
+			this.OnMicrophoneMuted(args);
 			System.EventHandler<YahooVoiceNetworkUserEventArgs> eventHandler = this._MicrophoneMuted;
 			if (eventHandler != null)
 			{
-				eventHandler(o, argss);
+				eventHandler(o, args);
 			}
 		}
 
@@ -1128,13 +1128,13 @@ namespace BralaNex
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual void raise_MicrophoneUnmuted(object o, YahooVoiceNetworkUserEventArgs argss)
+		public virtual void raise_MicrophoneUnmuted(object o, YahooVoiceNetworkUserEventArgs args)
 		{
-			this.OnMicrophoneUnmuted(argss);
+			this.OnMicrophoneUnmuted(args);
 			System.EventHandler<YahooVoiceNetworkUserEventArgs> eventHandler = this._MicrophoneUnmuted;
 			if (eventHandler != null)
 			{
-				eventHandler(o, argss);
+				eventHandler(o, args);
 			}
 		}
 
@@ -1175,13 +1175,13 @@ namespace BralaNex
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual void raise_SpeakerMuted(object o, YahooVoiceNetworkUserEventArgs argss)
+		public virtual void raise_SpeakerMuted(object o, YahooVoiceNetworkUserEventArgs args)
 		{
-			this.OnSpeakerMuted(argss);
+			this.OnSpeakerMuted(args);
 			System.EventHandler<YahooVoiceNetworkUserEventArgs> eventHandler = this._SpeakerMuted;
 			if (eventHandler != null)
 			{
-				eventHandler(o, argss);
+				eventHandler(o, args);
 			}
 		}
 
@@ -1222,13 +1222,13 @@ namespace BralaNex
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual void raise_SpeakerUnmuted(object o, YahooVoiceNetworkUserEventArgs argss)
+		public virtual void raise_SpeakerUnmuted(object o, YahooVoiceNetworkUserEventArgs args)
 		{
-			this.OnSpeakerUnmuted(argss);
+			this.OnSpeakerUnmuted(args);
 			System.EventHandler<YahooVoiceNetworkUserEventArgs> eventHandler = this._SpeakerUnmuted;
 			if (eventHandler != null)
 			{
-				eventHandler(o, argss);
+				eventHandler(o, args);
 			}
 		}
 
@@ -1269,13 +1269,13 @@ namespace BralaNex
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual void raise_RingerMuted(object o, YahooVoiceNetworkUserEventArgs argss)
+		public virtual void raise_RingerMuted(object o, YahooVoiceNetworkUserEventArgs args)
 		{
-			this.OnRingerMuted(argss);
+			this.OnRingerMuted(args);
 			System.EventHandler<YahooVoiceNetworkUserEventArgs> eventHandler = this._RingerMuted;
 			if (eventHandler != null)
 			{
-				eventHandler(o, argss);
+				eventHandler(o, args);
 			}
 		}
 
@@ -1316,13 +1316,13 @@ namespace BralaNex
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual void raise_RingerUnmuted(object o, YahooVoiceNetworkUserEventArgs argss)
+		public virtual void raise_RingerUnmuted(object o, YahooVoiceNetworkUserEventArgs args)
 		{
-			this.OnRingerUnmuted(argss);
+			this.OnRingerUnmuted(args);
 			System.EventHandler<YahooVoiceNetworkUserEventArgs> eventHandler = this._RingerUnmuted;
 			if (eventHandler != null)
 			{
-				eventHandler(o, argss);
+				eventHandler(o, args);
 			}
 		}
 
@@ -1363,14 +1363,14 @@ namespace BralaNex
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual void raise_Error(object o, YahooVoiceNetworkUserEventArgs argss)
+		public virtual void raise_Error(object o, YahooVoiceNetworkUserEventArgs args)
 		{
 			// The hook runs first. An exception from it means no Error subscriber is called.
-			this.OnError(argss);
+			this.OnError(args);
 			System.EventHandler<YahooVoiceNetworkUserEventArgs> eventHandler = this._Error;
 			if (eventHandler != null)
 			{
-				eventHandler(o, argss);
+				eventHandler(o, args);
 			}
 		}
 
@@ -1412,13 +1412,13 @@ namespace BralaNex
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual void raise_ConnectingToVoiceServer(object o, YahooVoiceNetworkEventArgs argss)
+		public virtual void raise_ConnectingToVoiceServer(object o, YahooVoiceNetworkEventArgs args)
 		{
-			this.OnConnectingToVoiceServer(argss);
+			this.OnConnectingToVoiceServer(args);
 			System.EventHandler<YahooVoiceNetworkEventArgs> eventHandler = this._ConnectingToVoiceServer;
 			if (eventHandler != null)
 			{
-				eventHandler(o, argss);
+				eventHandler(o, args);
 			}
 		}
 
@@ -1459,13 +1459,13 @@ namespace BralaNex
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual void raise_Calling(object o, YahooVoiceNetworkEventArgs argss)
+		public virtual void raise_Calling(object o, YahooVoiceNetworkEventArgs args)
 		{
-			this.OnCalling(argss);
+			this.OnCalling(args);
 			System.EventHandler<YahooVoiceNetworkEventArgs> eventHandler = this._Calling;
 			if (eventHandler != null)
 			{
-				eventHandler(o, argss);
+				eventHandler(o, args);
 			}
 		}
 
@@ -1506,13 +1506,13 @@ namespace BralaNex
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual void raise_Busy(object o, YahooVoiceNetworkEventArgs argss)
+		public virtual void raise_Busy(object o, YahooVoiceNetworkEventArgs args)
 		{
-			this.OnBusy(argss);
+			this.OnBusy(args);
 			System.EventHandler<YahooVoiceNetworkEventArgs> eventHandler = this._Busy;
 			if (eventHandler != null)
 			{
-				eventHandler(o, argss);
+				eventHandler(o, args);
 			}
 		}
 
@@ -1553,13 +1553,13 @@ namespace BralaNex
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual void raise_CallEstablished(object o, YahooVoiceNetworkEventArgs argss)
+		public virtual void raise_CallEstablished(object o, YahooVoiceNetworkEventArgs args)
 		{
-			this.OnCallEstablished(argss);
+			this.OnCallEstablished(args);
 			System.EventHandler<YahooVoiceNetworkEventArgs> eventHandler = this._CallEstablished;
 			if (eventHandler != null)
 			{
-				eventHandler(o, argss);
+				eventHandler(o, args);
 			}
 		}
 
@@ -1600,13 +1600,13 @@ namespace BralaNex
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual void raise_CallReleased(object o, YahooVoiceNetworkEventArgs argss)
+		public virtual void raise_CallReleased(object o, YahooVoiceNetworkEventArgs args)
 		{
-			this.OnCallReleased(argss);
+			this.OnCallReleased(args);
 			System.EventHandler<YahooVoiceNetworkEventArgs> eventHandler = this._CallReleased;
 			if (eventHandler != null)
 			{
-				eventHandler(o, argss);
+				eventHandler(o, args);
 			}
 		}
 
@@ -1647,13 +1647,13 @@ namespace BralaNex
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual void raise_CallDeclined(object o, YahooVoiceNetworkEventArgs argss)
+		public virtual void raise_CallDeclined(object o, YahooVoiceNetworkEventArgs args)
 		{
-			this.OnCallDeclined(argss);
+			this.OnCallDeclined(args);
 			System.EventHandler<YahooVoiceNetworkEventArgs> eventHandler = this._CallDeclined;
 			if (eventHandler != null)
 			{
-				eventHandler(o, argss);
+				eventHandler(o, args);
 			}
 		}
 
@@ -1694,13 +1694,13 @@ namespace BralaNex
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual void raise_CallFinished(object o, YahooVoiceNetworkEventArgs argss)
+		public virtual void raise_CallFinished(object o, YahooVoiceNetworkEventArgs args)
 		{
-			this.OnCallFinished(argss);
+			this.OnCallFinished(args);
 			System.EventHandler<YahooVoiceNetworkEventArgs> eventHandler = this._CallFinished;
 			if (eventHandler != null)
 			{
-				eventHandler(o, argss);
+				eventHandler(o, args);
 			}
 		}
 
@@ -1742,14 +1742,14 @@ namespace BralaNex
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual void raise_IncomingCall(object o, YahooVoiceNetworkIncomingCallEventArgs argss)
+		public virtual void raise_IncomingCall(object o, YahooVoiceNetworkIncomingCallEventArgs args)
 		{
 			// The hook runs first, and an exception from it skips the subscribers.
-			this.OnIncomingCall(argss);
+			this.OnIncomingCall(args);
 			System.EventHandler<YahooVoiceNetworkIncomingCallEventArgs> eventHandler = this._IncomingCall;
 			if (eventHandler != null)
 			{
-				eventHandler(o, argss);
+				eventHandler(o, args);
 			}
 		}
 
@@ -1791,13 +1791,13 @@ namespace BralaNex
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual void raise_MicrophoneMeter(object o, YahooVoiceNetworkSpeakerEventArgs argss)
+		public virtual void raise_MicrophoneMeter(object o, YahooVoiceNetworkSpeakerEventArgs args)
 		{
-			this.OnMicrophoneMeter(argss);
+			this.OnMicrophoneMeter(args);
 			System.EventHandler<YahooVoiceNetworkSpeakerEventArgs> eventHandler = this._MicrophoneMeter;
 			if (eventHandler != null)
 			{
-				eventHandler(o, argss);
+				eventHandler(o, args);
 			}
 		}
 
@@ -1838,13 +1838,13 @@ namespace BralaNex
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual void raise_SpeakerMeter(object o, YahooVoiceNetworkSpeakerEventArgs argss)
+		public virtual void raise_SpeakerMeter(object o, YahooVoiceNetworkSpeakerEventArgs args)
 		{
-			this.OnSpeakerMeter(argss);
+			this.OnSpeakerMeter(args);
 			System.EventHandler<YahooVoiceNetworkSpeakerEventArgs> eventHandler = this._SpeakerMeter;
 			if (eventHandler != null)
 			{
-				eventHandler(o, argss);
+				eventHandler(o, args);
 			}
 		}
 
@@ -1885,13 +1885,13 @@ namespace BralaNex
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public virtual void raise_SpeakerVolume(object o, YahooVoiceNetworkSpeakerEventArgs argss)
+		public virtual void raise_SpeakerVolume(object o, YahooVoiceNetworkSpeakerEventArgs args)
 		{
-			this.OnSpeakerVolume(argss);
+			this.OnSpeakerVolume(args);
 			System.EventHandler<YahooVoiceNetworkSpeakerEventArgs> eventHandler = this._SpeakerVolume;
 			if (eventHandler != null)
 			{
-				eventHandler(o, argss);
+				eventHandler(o, args);
 			}
 		}
 
