@@ -94,18 +94,18 @@ namespace BralaNex
             // unchanged, so nothing is unadvised.
             remove
             {
-                EventConnection m_AddedToIgnoreListConnection;
+                EventConnection connection;
                 EventHandler<AddedToIgnoreListArgs> handler = (EventHandler<AddedToIgnoreListArgs>) Delegate.Remove(this._AddedToIgnoreList, value);
                 this._AddedToIgnoreList = handler;
                 // Null means no managed subscriber remains, so the native sink has no one to
                 // deliver to.
                 if (handler == null)
                 {
-                    m_AddedToIgnoreListConnection = this.m_AddedToIgnoreListConnection;
+                    connection = this.m_AddedToIgnoreListConnection;
                     // Unadvise is attempted only on a connection that IsSet reports as set.
-                    if (m_AddedToIgnoreListConnection.IsSet())
+                    if (connection.IsSet())
                     {
-                        NativeMethods.Unadvise(EventConnection.op_MemberSelection(m_AddedToIgnoreListConnection));
+                        NativeMethods.Unadvise(EventConnection.op_MemberSelection(connection));
                     }
                 }
             }
@@ -125,15 +125,15 @@ namespace BralaNex
             // _AddressBookChanged becomes null.
             remove
             {
-                EventConnection m_AddressBookChangedConnection;
+                EventConnection connection;
                 EventHandler<AddressBookChangedArgs> handler = (EventHandler<AddressBookChangedArgs>) Delegate.Remove(this._AddressBookChanged, value);
                 this._AddressBookChanged = handler;
                 if (handler == null)
                 {
-                    m_AddressBookChangedConnection = this.m_AddressBookChangedConnection;
-                    if (m_AddressBookChangedConnection.IsSet())
+                    connection = this.m_AddressBookChangedConnection;
+                    if (connection.IsSet())
                     {
-                        NativeMethods.Unadvise(EventConnection.op_MemberSelection(m_AddressBookChangedConnection));
+                        NativeMethods.Unadvise(EventConnection.op_MemberSelection(connection));
                     }
                 }
             }
@@ -156,15 +156,15 @@ namespace BralaNex
             // removed.
             remove
             {
-                EventConnection m_BeforeLoggedInConnection;
+                EventConnection connection;
                 EventHandler<LoggedInArgs> handler = (EventHandler<LoggedInArgs>) Delegate.Remove(this._BeforeLoggedIn, value);
                 this._BeforeLoggedIn = handler;
                 if (handler == null)
                 {
-                    m_BeforeLoggedInConnection = this.m_BeforeLoggedInConnection;
-                    if (m_BeforeLoggedInConnection.IsSet())
+                    connection = this.m_BeforeLoggedInConnection;
+                    if (connection.IsSet())
                     {
-                        NativeMethods.Unadvise(EventConnection.op_MemberSelection(m_BeforeLoggedInConnection));
+                        NativeMethods.Unadvise(EventConnection.op_MemberSelection(connection));
                     }
                 }
             }
@@ -183,15 +183,15 @@ namespace BralaNex
             // Unadvises m_BuddyAddedConnection when _BuddyAdded becomes null.
             remove
             {
-                EventConnection m_BuddyAddedConnection;
+                EventConnection connection;
                 EventHandler<BuddyAddedArgs> handler = (EventHandler<BuddyAddedArgs>) Delegate.Remove(this._BuddyAdded, value);
                 this._BuddyAdded = handler;
                 if (handler == null)
                 {
-                    m_BuddyAddedConnection = this.m_BuddyAddedConnection;
-                    if (m_BuddyAddedConnection.IsSet())
+                    connection = this.m_BuddyAddedConnection;
+                    if (connection.IsSet())
                     {
-                        NativeMethods.Unadvise(EventConnection.op_MemberSelection(m_BuddyAddedConnection));
+                        NativeMethods.Unadvise(EventConnection.op_MemberSelection(connection));
                     }
                 }
             }
@@ -210,15 +210,15 @@ namespace BralaNex
             // Unadvises m_BuddyAddAcceptedConnection when _BuddyAddAccepted becomes null.
             remove
             {
-                EventConnection m_BuddyAddAcceptedConnection;
+                EventConnection connection;
                 EventHandler<BuddyAddAcceptedArgs> handler = (EventHandler<BuddyAddAcceptedArgs>) Delegate.Remove(this._BuddyAddAccepted, value);
                 this._BuddyAddAccepted = handler;
                 if (handler == null)
                 {
-                    m_BuddyAddAcceptedConnection = this.m_BuddyAddAcceptedConnection;
-                    if (m_BuddyAddAcceptedConnection.IsSet())
+                    connection = this.m_BuddyAddAcceptedConnection;
+                    if (connection.IsSet())
                     {
-                        NativeMethods.Unadvise(EventConnection.op_MemberSelection(m_BuddyAddAcceptedConnection));
+                        NativeMethods.Unadvise(EventConnection.op_MemberSelection(connection));
                     }
                 }
             }
@@ -237,15 +237,15 @@ namespace BralaNex
             // Unadvises m_BuddyAddDeniedConnection when _BuddyAddDenied becomes null.
             remove
             {
-                EventConnection m_BuddyAddDeniedConnection;
+                EventConnection connection;
                 EventHandler<BuddyAddDeniedArgs> handler = (EventHandler<BuddyAddDeniedArgs>) Delegate.Remove(this._BuddyAddDenied, value);
                 this._BuddyAddDenied = handler;
                 if (handler == null)
                 {
-                    m_BuddyAddDeniedConnection = this.m_BuddyAddDeniedConnection;
-                    if (m_BuddyAddDeniedConnection.IsSet())
+                    connection = this.m_BuddyAddDeniedConnection;
+                    if (connection.IsSet())
                     {
-                        NativeMethods.Unadvise(EventConnection.op_MemberSelection(m_BuddyAddDeniedConnection));
+                        NativeMethods.Unadvise(EventConnection.op_MemberSelection(connection));
                     }
                 }
             }
@@ -264,15 +264,15 @@ namespace BralaNex
             // Unadvises m_BuddyAddErrorConnection when _BuddyAddError becomes null.
             remove
             {
-                EventConnection m_BuddyAddErrorConnection;
+                EventConnection connection;
                 EventHandler<BuddyAddErrorArgs> handler = (EventHandler<BuddyAddErrorArgs>) Delegate.Remove(this._BuddyAddError, value);
                 this._BuddyAddError = handler;
                 if (handler == null)
                 {
-                    m_BuddyAddErrorConnection = this.m_BuddyAddErrorConnection;
-                    if (m_BuddyAddErrorConnection.IsSet())
+                    connection = this.m_BuddyAddErrorConnection;
+                    if (connection.IsSet())
                     {
-                        NativeMethods.Unadvise(EventConnection.op_MemberSelection(m_BuddyAddErrorConnection));
+                        NativeMethods.Unadvise(EventConnection.op_MemberSelection(connection));
                     }
                 }
             }
@@ -291,15 +291,15 @@ namespace BralaNex
             // Unadvises m_BuddyAddRequestedConnection when _BuddyAddRequested becomes null.
             remove
             {
-                EventConnection m_BuddyAddRequestedConnection;
+                EventConnection connection;
                 EventHandler<BuddyAddRequestedArgs> handler = (EventHandler<BuddyAddRequestedArgs>) Delegate.Remove(this._BuddyAddRequested, value);
                 this._BuddyAddRequested = handler;
                 if (handler == null)
                 {
-                    m_BuddyAddRequestedConnection = this.m_BuddyAddRequestedConnection;
-                    if (m_BuddyAddRequestedConnection.IsSet())
+                    connection = this.m_BuddyAddRequestedConnection;
+                    if (connection.IsSet())
                     {
-                        NativeMethods.Unadvise(EventConnection.op_MemberSelection(m_BuddyAddRequestedConnection));
+                        NativeMethods.Unadvise(EventConnection.op_MemberSelection(connection));
                     }
                 }
             }
@@ -318,15 +318,15 @@ namespace BralaNex
             // Unadvises m_BuddyMovedConnection when _BuddyMoved becomes null.
             remove
             {
-                EventConnection m_BuddyMovedConnection;
+                EventConnection connection;
                 EventHandler<BuddyMovedArgs> handler = (EventHandler<BuddyMovedArgs>) Delegate.Remove(this._BuddyMoved, value);
                 this._BuddyMoved = handler;
                 if (handler == null)
                 {
-                    m_BuddyMovedConnection = this.m_BuddyMovedConnection;
-                    if (m_BuddyMovedConnection.IsSet())
+                    connection = this.m_BuddyMovedConnection;
+                    if (connection.IsSet())
                     {
-                        NativeMethods.Unadvise(EventConnection.op_MemberSelection(m_BuddyMovedConnection));
+                        NativeMethods.Unadvise(EventConnection.op_MemberSelection(connection));
                     }
                 }
             }
@@ -345,15 +345,15 @@ namespace BralaNex
             // Unadvises m_BuddyRemovedConnection when _BuddyRemoved becomes null.
             remove
             {
-                EventConnection m_BuddyRemovedConnection;
+                EventConnection connection;
                 EventHandler<BuddyRemovedArgs> handler = (EventHandler<BuddyRemovedArgs>) Delegate.Remove(this._BuddyRemoved, value);
                 this._BuddyRemoved = handler;
                 if (handler == null)
                 {
-                    m_BuddyRemovedConnection = this.m_BuddyRemovedConnection;
-                    if (m_BuddyRemovedConnection.IsSet())
+                    connection = this.m_BuddyRemovedConnection;
+                    if (connection.IsSet())
                     {
-                        NativeMethods.Unadvise(EventConnection.op_MemberSelection(m_BuddyRemovedConnection));
+                        NativeMethods.Unadvise(EventConnection.op_MemberSelection(connection));
                     }
                 }
             }
@@ -372,15 +372,15 @@ namespace BralaNex
             // Unadvises m_BuddyRemoveErrorConnection when _BuddyRemoveError becomes null.
             remove
             {
-                EventConnection m_BuddyRemoveErrorConnection;
+                EventConnection connection;
                 EventHandler<BuddyRemoveErrorArgs> handler = (EventHandler<BuddyRemoveErrorArgs>) Delegate.Remove(this._BuddyRemoveError, value);
                 this._BuddyRemoveError = handler;
                 if (handler == null)
                 {
-                    m_BuddyRemoveErrorConnection = this.m_BuddyRemoveErrorConnection;
-                    if (m_BuddyRemoveErrorConnection.IsSet())
+                    connection = this.m_BuddyRemoveErrorConnection;
+                    if (connection.IsSet())
                     {
-                        NativeMethods.Unadvise(EventConnection.op_MemberSelection(m_BuddyRemoveErrorConnection));
+                        NativeMethods.Unadvise(EventConnection.op_MemberSelection(connection));
                     }
                 }
             }
@@ -476,15 +476,15 @@ namespace BralaNex
             // Unadvises m_GenericAlertConnection when _GenericAlert becomes null.
             remove
             {
-                EventConnection m_GenericAlertConnection;
+                EventConnection connection;
                 EventHandler<GenericAlertArgs> handler = (EventHandler<GenericAlertArgs>) Delegate.Remove(this._GenericAlert, value);
                 this._GenericAlert = handler;
                 if (handler == null)
                 {
-                    m_GenericAlertConnection = this.m_GenericAlertConnection;
-                    if (m_GenericAlertConnection.IsSet())
+                    connection = this.m_GenericAlertConnection;
+                    if (connection.IsSet())
                     {
-                        NativeMethods.Unadvise(EventConnection.op_MemberSelection(m_GenericAlertConnection));
+                        NativeMethods.Unadvise(EventConnection.op_MemberSelection(connection));
                     }
                 }
             }
@@ -503,15 +503,15 @@ namespace BralaNex
             // Unadvises m_IMReceivedConnection when _IMReceived becomes null.
             remove
             {
-                EventConnection m_IMReceivedConnection;
+                EventConnection connection;
                 EventHandler<IMReceivedArgs> handler = (EventHandler<IMReceivedArgs>) Delegate.Remove(this._IMReceived, value);
                 this._IMReceived = handler;
                 if (handler == null)
                 {
-                    m_IMReceivedConnection = this.m_IMReceivedConnection;
-                    if (m_IMReceivedConnection.IsSet())
+                    connection = this.m_IMReceivedConnection;
+                    if (connection.IsSet())
                     {
-                        NativeMethods.Unadvise(EventConnection.op_MemberSelection(m_IMReceivedConnection));
+                        NativeMethods.Unadvise(EventConnection.op_MemberSelection(connection));
                     }
                 }
             }
@@ -531,15 +531,15 @@ namespace BralaNex
             // own connection and is unaffected.
             remove
             {
-                EventConnection m_LoggedInConnection;
+                EventConnection connection;
                 EventHandler<LoggedInArgs> handler = (EventHandler<LoggedInArgs>) Delegate.Remove(this._LoggedIn, value);
                 this._LoggedIn = handler;
                 if (handler == null)
                 {
-                    m_LoggedInConnection = this.m_LoggedInConnection;
-                    if (m_LoggedInConnection.IsSet())
+                    connection = this.m_LoggedInConnection;
+                    if (connection.IsSet())
                     {
-                        NativeMethods.Unadvise(EventConnection.op_MemberSelection(m_LoggedInConnection));
+                        NativeMethods.Unadvise(EventConnection.op_MemberSelection(connection));
                     }
                 }
             }
@@ -558,15 +558,15 @@ namespace BralaNex
             // Unadvises m_LoggedOffConnection when _LoggedOff becomes null.
             remove
             {
-                EventConnection m_LoggedOffConnection;
+                EventConnection connection;
                 EventHandler<LoggedOffArgs> handler = (EventHandler<LoggedOffArgs>) Delegate.Remove(this._LoggedOff, value);
                 this._LoggedOff = handler;
                 if (handler == null)
                 {
-                    m_LoggedOffConnection = this.m_LoggedOffConnection;
-                    if (m_LoggedOffConnection.IsSet())
+                    connection = this.m_LoggedOffConnection;
+                    if (connection.IsSet())
                     {
-                        NativeMethods.Unadvise(EventConnection.op_MemberSelection(m_LoggedOffConnection));
+                        NativeMethods.Unadvise(EventConnection.op_MemberSelection(connection));
                     }
                 }
             }
@@ -585,15 +585,15 @@ namespace BralaNex
             // Unadvises m_LoginFailedConnection when _LoginFailed becomes null.
             remove
             {
-                EventConnection m_LoginFailedConnection;
+                EventConnection connection;
                 EventHandler<LoginFailedArgs> handler = (EventHandler<LoginFailedArgs>) Delegate.Remove(this._LoginFailed, value);
                 this._LoginFailed = handler;
                 if (handler == null)
                 {
-                    m_LoginFailedConnection = this.m_LoginFailedConnection;
-                    if (m_LoginFailedConnection.IsSet())
+                    connection = this.m_LoginFailedConnection;
+                    if (connection.IsSet())
                     {
-                        NativeMethods.Unadvise(EventConnection.op_MemberSelection(m_LoginFailedConnection));
+                        NativeMethods.Unadvise(EventConnection.op_MemberSelection(connection));
                     }
                 }
             }
@@ -612,15 +612,15 @@ namespace BralaNex
             // Unadvises m_LogoffFailedConnection when _LogoffFailed becomes null.
             remove
             {
-                EventConnection m_LogoffFailedConnection;
+                EventConnection connection;
                 EventHandler<LogoffFailedArgs> handler = (EventHandler<LogoffFailedArgs>) Delegate.Remove(this._LogoffFailed, value);
                 this._LogoffFailed = handler;
                 if (handler == null)
                 {
-                    m_LogoffFailedConnection = this.m_LogoffFailedConnection;
-                    if (m_LogoffFailedConnection.IsSet())
+                    connection = this.m_LogoffFailedConnection;
+                    if (connection.IsSet())
                     {
-                        NativeMethods.Unadvise(EventConnection.op_MemberSelection(m_LogoffFailedConnection));
+                        NativeMethods.Unadvise(EventConnection.op_MemberSelection(connection));
                     }
                 }
             }
@@ -639,15 +639,15 @@ namespace BralaNex
             // Unadvises m_MailAlertConnection when _MailAlert becomes null.
             remove
             {
-                EventConnection m_MailAlertConnection;
+                EventConnection connection;
                 EventHandler<MailAlertArgs> handler = (EventHandler<MailAlertArgs>) Delegate.Remove(this._MailAlert, value);
                 this._MailAlert = handler;
                 if (handler == null)
                 {
-                    m_MailAlertConnection = this.m_MailAlertConnection;
-                    if (m_MailAlertConnection.IsSet())
+                    connection = this.m_MailAlertConnection;
+                    if (connection.IsSet())
                     {
-                        NativeMethods.Unadvise(EventConnection.op_MemberSelection(m_MailAlertConnection));
+                        NativeMethods.Unadvise(EventConnection.op_MemberSelection(connection));
                     }
                 }
             }
@@ -667,15 +667,15 @@ namespace BralaNex
             // its own connection.
             remove
             {
-                EventConnection m_MingleDataConnection;
+                EventConnection connection;
                 EventHandler<MingleDataArgs> handler = (EventHandler<MingleDataArgs>) Delegate.Remove(this._MingleData, value);
                 this._MingleData = handler;
                 if (handler == null)
                 {
-                    m_MingleDataConnection = this.m_MingleDataConnection;
-                    if (m_MingleDataConnection.IsSet())
+                    connection = this.m_MingleDataConnection;
+                    if (connection.IsSet())
                     {
-                        NativeMethods.Unadvise(EventConnection.op_MemberSelection(m_MingleDataConnection));
+                        NativeMethods.Unadvise(EventConnection.op_MemberSelection(connection));
                     }
                 }
             }
@@ -697,15 +697,15 @@ namespace BralaNex
             // Unadvises m_MingleUpdateConnection when _MingleUpdate becomes null.
             remove
             {
-                EventConnection m_MingleUpdateConnection;
+                EventConnection connection;
                 EventHandler<MingleDataArgs> handler = (EventHandler<MingleDataArgs>) Delegate.Remove(this._MingleUpdate, value);
                 this._MingleUpdate = handler;
                 if (handler == null)
                 {
-                    m_MingleUpdateConnection = this.m_MingleUpdateConnection;
-                    if (m_MingleUpdateConnection.IsSet())
+                    connection = this.m_MingleUpdateConnection;
+                    if (connection.IsSet())
                     {
-                        NativeMethods.Unadvise(EventConnection.op_MemberSelection(m_MingleUpdateConnection));
+                        NativeMethods.Unadvise(EventConnection.op_MemberSelection(connection));
                     }
                 }
             }
@@ -724,15 +724,15 @@ namespace BralaNex
             // Unadvises m_OfflineIMReceivedConnection when _OfflineIMReceived becomes null.
             remove
             {
-                EventConnection m_OfflineIMReceivedConnection;
+                EventConnection connection;
                 EventHandler<OfflineIMReceivedArgs> handler = (EventHandler<OfflineIMReceivedArgs>) Delegate.Remove(this._OfflineIMReceived, value);
                 this._OfflineIMReceived = handler;
                 if (handler == null)
                 {
-                    m_OfflineIMReceivedConnection = this.m_OfflineIMReceivedConnection;
-                    if (m_OfflineIMReceivedConnection.IsSet())
+                    connection = this.m_OfflineIMReceivedConnection;
+                    if (connection.IsSet())
                     {
-                        NativeMethods.Unadvise(EventConnection.op_MemberSelection(m_OfflineIMReceivedConnection));
+                        NativeMethods.Unadvise(EventConnection.op_MemberSelection(connection));
                     }
                 }
             }
@@ -752,15 +752,15 @@ namespace BralaNex
             // null.
             remove
             {
-                EventConnection m_RemovedFromIgnoreListConnection;
+                EventConnection connection;
                 EventHandler<RemovedFromIgnoreListArgs> handler = (EventHandler<RemovedFromIgnoreListArgs>) Delegate.Remove(this._RemovedFromIgnoreList, value);
                 this._RemovedFromIgnoreList = handler;
                 if (handler == null)
                 {
-                    m_RemovedFromIgnoreListConnection = this.m_RemovedFromIgnoreListConnection;
-                    if (m_RemovedFromIgnoreListConnection.IsSet())
+                    connection = this.m_RemovedFromIgnoreListConnection;
+                    if (connection.IsSet())
                     {
-                        NativeMethods.Unadvise(EventConnection.op_MemberSelection(m_RemovedFromIgnoreListConnection));
+                        NativeMethods.Unadvise(EventConnection.op_MemberSelection(connection));
                     }
                 }
             }
@@ -1085,15 +1085,15 @@ namespace BralaNex
             // Unadvises m_UserPropertyChangedConnection when _UserPropertyChanged becomes null.
             remove
             {
-                EventConnection m_UserPropertyChangedConnection;
+                EventConnection connection;
                 EventHandler<UserPropertyChangedArgs> handler = (EventHandler<UserPropertyChangedArgs>) Delegate.Remove(this._UserPropertyChanged, value);
                 this._UserPropertyChanged = handler;
                 if (handler == null)
                 {
-                    m_UserPropertyChangedConnection = this.m_UserPropertyChangedConnection;
-                    if (m_UserPropertyChangedConnection.IsSet())
+                    connection = this.m_UserPropertyChangedConnection;
+                    if (connection.IsSet())
                     {
-                        NativeMethods.Unadvise(EventConnection.op_MemberSelection(m_UserPropertyChangedConnection));
+                        NativeMethods.Unadvise(EventConnection.op_MemberSelection(connection));
                     }
                 }
             }

@@ -134,16 +134,16 @@ namespace BralaNex
 				// returns the list unchanged when the handler is not in it. Removing anything from
 				// an empty list yields null, so even a remove with nothing subscribed reaches the
 				// disconnect branch.
-				System.EventHandler<LoggedInArgs> obj;
+				System.EventHandler<LoggedInArgs> handler;
 				// Under the same lock as add, so a concurrent add is not lost.
 				lock (this)
 				{
-					obj = (System.EventHandler<LoggedInArgs>)System.Delegate.Remove(this._LoggedIn, value);
-					this._LoggedIn = obj;
+					handler = (System.EventHandler<LoggedInArgs>)System.Delegate.Remove(this._LoggedIn, value);
+					this._LoggedIn = handler;
 				}
 				// Only the removal that empties the list disconnects. Earlier removals leave the
 				// connection as it was.
-				if (obj == null)
+				if (handler == null)
 				{
 					connection = this.m_LoggedInConnection;
 					// Disconnect is called only when IsSet reports true.
@@ -197,13 +197,13 @@ namespace BralaNex
 			remove
 			{
 				EventConnection connection;
-				System.EventHandler<LoggedOffArgs> obj;
+				System.EventHandler<LoggedOffArgs> handler;
 				lock (this)
 				{
-					obj = (System.EventHandler<LoggedOffArgs>)System.Delegate.Remove(this._LoggedOff, value);
-					this._LoggedOff = obj;
+					handler = (System.EventHandler<LoggedOffArgs>)System.Delegate.Remove(this._LoggedOff, value);
+					this._LoggedOff = handler;
 				}
-				if (obj == null)
+				if (handler == null)
 				{
 					connection = this.m_LoggedOffConnection;
 					if (connection.IsSet())
@@ -248,13 +248,13 @@ namespace BralaNex
 			remove
 			{
 				EventConnection connection;
-				System.EventHandler<LoginFailedArgs> obj;
+				System.EventHandler<LoginFailedArgs> handler;
 				lock (this)
 				{
-					obj = (System.EventHandler<LoginFailedArgs>)System.Delegate.Remove(this._LoginFailed, value);
-					this._LoginFailed = obj;
+					handler = (System.EventHandler<LoginFailedArgs>)System.Delegate.Remove(this._LoginFailed, value);
+					this._LoginFailed = handler;
 				}
-				if (obj == null)
+				if (handler == null)
 				{
 					connection = this.m_LoginFailedConnection;
 					if (connection.IsSet())
@@ -299,13 +299,13 @@ namespace BralaNex
 			remove
 			{
 				EventConnection connection;
-				System.EventHandler<LogoffFailedArgs> obj;
+				System.EventHandler<LogoffFailedArgs> handler;
 				lock (this)
 				{
-					obj = (System.EventHandler<LogoffFailedArgs>)System.Delegate.Remove(this._LogoffFailed, value);
-					this._LogoffFailed = obj;
+					handler = (System.EventHandler<LogoffFailedArgs>)System.Delegate.Remove(this._LogoffFailed, value);
+					this._LogoffFailed = handler;
 				}
-				if (obj == null)
+				if (handler == null)
 				{
 					connection = this.m_LogoffFailedConnection;
 					if (connection.IsSet())
@@ -348,13 +348,13 @@ namespace BralaNex
 			remove
 			{
 				EventConnection connection;
-				System.EventHandler<YahooVoiceNetworkUserEventArgs> obj;
+				System.EventHandler<YahooVoiceNetworkUserEventArgs> handler;
 				lock (this)
 				{
-					obj = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._Proceeding, value);
-					this._Proceeding = obj;
+					handler = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._Proceeding, value);
+					this._Proceeding = handler;
 				}
-				if (obj == null)
+				if (handler == null)
 				{
 					connection = this.m_ProceedingConnection;
 					if (connection.IsSet())
@@ -397,13 +397,13 @@ namespace BralaNex
 			remove
 			{
 				EventConnection connection;
-				System.EventHandler<YahooVoiceNetworkUserEventArgs> obj;
+				System.EventHandler<YahooVoiceNetworkUserEventArgs> handler;
 				lock (this)
 				{
-					obj = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._Trying, value);
-					this._Trying = obj;
+					handler = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._Trying, value);
+					this._Trying = handler;
 				}
-				if (obj == null)
+				if (handler == null)
 				{
 					connection = this.m_TryingConnection;
 					if (connection.IsSet())
@@ -446,13 +446,13 @@ namespace BralaNex
 			remove
 			{
 				EventConnection connection;
-				System.EventHandler<YahooVoiceNetworkUserEventArgs> obj;
+				System.EventHandler<YahooVoiceNetworkUserEventArgs> handler;
 				lock (this)
 				{
-					obj = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._Hold, value);
-					this._Hold = obj;
+					handler = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._Hold, value);
+					this._Hold = handler;
 				}
-				if (obj == null)
+				if (handler == null)
 				{
 					connection = this.m_HoldConnection;
 					if (connection.IsSet())
@@ -495,13 +495,13 @@ namespace BralaNex
 			remove
 			{
 				EventConnection connection;
-				System.EventHandler<YahooVoiceNetworkUserEventArgs> obj;
+				System.EventHandler<YahooVoiceNetworkUserEventArgs> handler;
 				lock (this)
 				{
-					obj = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._HoldTimeout, value);
-					this._HoldTimeout = obj;
+					handler = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._HoldTimeout, value);
+					this._HoldTimeout = handler;
 				}
-				if (obj == null)
+				if (handler == null)
 				{
 					connection = this.m_HoldTimeoutConnection;
 					if (connection.IsSet())
@@ -542,13 +542,13 @@ namespace BralaNex
 			remove
 			{
 				EventConnection connection;
-				System.EventHandler<YahooVoiceNetworkUserEventArgs> obj;
+				System.EventHandler<YahooVoiceNetworkUserEventArgs> handler;
 				lock (this)
 				{
-					obj = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._HoldFail, value);
-					this._HoldFail = obj;
+					handler = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._HoldFail, value);
+					this._HoldFail = handler;
 				}
-				if (obj == null)
+				if (handler == null)
 				{
 					connection = this.m_HoldFailConnection;
 					if (connection.IsSet())
@@ -589,13 +589,13 @@ namespace BralaNex
 			remove
 			{
 				EventConnection connection;
-				System.EventHandler<YahooVoiceNetworkUserEventArgs> obj;
+				System.EventHandler<YahooVoiceNetworkUserEventArgs> handler;
 				lock (this)
 				{
-					obj = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._CallResume, value);
-					this._CallResume = obj;
+					handler = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._CallResume, value);
+					this._CallResume = handler;
 				}
-				if (obj == null)
+				if (handler == null)
 				{
 					connection = this.m_CallResumeConnection;
 					if (connection.IsSet())
@@ -638,13 +638,13 @@ namespace BralaNex
 			remove
 			{
 				EventConnection connection;
-				System.EventHandler<YahooVoiceNetworkUserEventArgs> obj;
+				System.EventHandler<YahooVoiceNetworkUserEventArgs> handler;
 				lock (this)
 				{
-					obj = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._VoiceMailInit, value);
-					this._VoiceMailInit = obj;
+					handler = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._VoiceMailInit, value);
+					this._VoiceMailInit = handler;
 				}
-				if (obj == null)
+				if (handler == null)
 				{
 					connection = this.m_VoiceMailInitConnection;
 					if (connection.IsSet())
@@ -685,13 +685,13 @@ namespace BralaNex
 			remove
 			{
 				EventConnection connection;
-				System.EventHandler<YahooVoiceNetworkUserEventArgs> obj;
+				System.EventHandler<YahooVoiceNetworkUserEventArgs> handler;
 				lock (this)
 				{
-					obj = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._VoiceMailGreeting, value);
-					this._VoiceMailGreeting = obj;
+					handler = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._VoiceMailGreeting, value);
+					this._VoiceMailGreeting = handler;
 				}
-				if (obj == null)
+				if (handler == null)
 				{
 					connection = this.m_VoiceMailGreetingConnection;
 					if (connection.IsSet())
@@ -732,13 +732,13 @@ namespace BralaNex
 			remove
 			{
 				EventConnection connection;
-				System.EventHandler<YahooVoiceNetworkUserEventArgs> obj;
+				System.EventHandler<YahooVoiceNetworkUserEventArgs> handler;
 				lock (this)
 				{
-					obj = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._VoiceMailGreetingRecord, value);
-					this._VoiceMailGreetingRecord = obj;
+					handler = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._VoiceMailGreetingRecord, value);
+					this._VoiceMailGreetingRecord = handler;
 				}
-				if (obj == null)
+				if (handler == null)
 				{
 					connection = this.m_VoiceMailGreetingRecordConnection;
 					if (connection.IsSet())
@@ -779,13 +779,13 @@ namespace BralaNex
 			remove
 			{
 				EventConnection connection;
-				System.EventHandler<YahooVoiceNetworkUserEventArgs> obj;
+				System.EventHandler<YahooVoiceNetworkUserEventArgs> handler;
 				lock (this)
 				{
-					obj = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._VoiceMailGreetingRerecord, value);
-					this._VoiceMailGreetingRerecord = obj;
+					handler = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._VoiceMailGreetingRerecord, value);
+					this._VoiceMailGreetingRerecord = handler;
 				}
-				if (obj == null)
+				if (handler == null)
 				{
 					connection = this.m_VoiceMailGreetingRerecordConnection;
 					if (connection.IsSet())
@@ -826,13 +826,13 @@ namespace BralaNex
 			remove
 			{
 				EventConnection connection;
-				System.EventHandler<YahooVoiceNetworkUserEventArgs> obj;
+				System.EventHandler<YahooVoiceNetworkUserEventArgs> handler;
 				lock (this)
 				{
-					obj = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._VoiceMailRecording, value);
-					this._VoiceMailRecording = obj;
+					handler = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._VoiceMailRecording, value);
+					this._VoiceMailRecording = handler;
 				}
-				if (obj == null)
+				if (handler == null)
 				{
 					connection = this.m_VoiceMailRecordingConnection;
 					if (connection.IsSet())
@@ -873,13 +873,13 @@ namespace BralaNex
 			remove
 			{
 				EventConnection connection;
-				System.EventHandler<YahooVoiceNetworkUserEventArgs> obj;
+				System.EventHandler<YahooVoiceNetworkUserEventArgs> handler;
 				lock (this)
 				{
-					obj = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._VoiceMailRerecord, value);
-					this._VoiceMailRerecord = obj;
+					handler = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._VoiceMailRerecord, value);
+					this._VoiceMailRerecord = handler;
 				}
-				if (obj == null)
+				if (handler == null)
 				{
 					connection = this.m_VoiceMailRerecordConnection;
 					if (connection.IsSet())
@@ -920,13 +920,13 @@ namespace BralaNex
 			remove
 			{
 				EventConnection connection;
-				System.EventHandler<YahooVoiceNetworkUserEventArgs> obj;
+				System.EventHandler<YahooVoiceNetworkUserEventArgs> handler;
 				lock (this)
 				{
-					obj = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._VoiceMailRerecordCancel, value);
-					this._VoiceMailRerecordCancel = obj;
+					handler = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._VoiceMailRerecordCancel, value);
+					this._VoiceMailRerecordCancel = handler;
 				}
-				if (obj == null)
+				if (handler == null)
 				{
 					connection = this.m_VoiceMailRerecordCancelConnection;
 					if (connection.IsSet())
@@ -967,13 +967,13 @@ namespace BralaNex
 			remove
 			{
 				EventConnection connection;
-				System.EventHandler<YahooVoiceNetworkUserEventArgs> obj;
+				System.EventHandler<YahooVoiceNetworkUserEventArgs> handler;
 				lock (this)
 				{
-					obj = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._VoiceMailUploading, value);
-					this._VoiceMailUploading = obj;
+					handler = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._VoiceMailUploading, value);
+					this._VoiceMailUploading = handler;
 				}
-				if (obj == null)
+				if (handler == null)
 				{
 					connection = this.m_VoiceMailUploadingConnection;
 					if (connection.IsSet())
@@ -1014,13 +1014,13 @@ namespace BralaNex
 			remove
 			{
 				EventConnection connection;
-				System.EventHandler<YahooVoiceNetworkUserEventArgs> obj;
+				System.EventHandler<YahooVoiceNetworkUserEventArgs> handler;
 				lock (this)
 				{
-					obj = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._VoiceMailUploadDone, value);
-					this._VoiceMailUploadDone = obj;
+					handler = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._VoiceMailUploadDone, value);
+					this._VoiceMailUploadDone = handler;
 				}
-				if (obj == null)
+				if (handler == null)
 				{
 					connection = this.m_VoiceMailUploadDoneConnection;
 					if (connection.IsSet())
@@ -1063,13 +1063,13 @@ namespace BralaNex
 			remove
 			{
 				EventConnection connection;
-				System.EventHandler<YahooVoiceNetworkUserEventArgs> obj;
+				System.EventHandler<YahooVoiceNetworkUserEventArgs> handler;
 				lock (this)
 				{
-					obj = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._MicrophoneMuted, value);
-					this._MicrophoneMuted = obj;
+					handler = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._MicrophoneMuted, value);
+					this._MicrophoneMuted = handler;
 				}
-				if (obj == null)
+				if (handler == null)
 				{
 					connection = this.m_MicrophoneMutedConnection;
 					if (connection.IsSet())
@@ -1110,13 +1110,13 @@ namespace BralaNex
 			remove
 			{
 				EventConnection connection;
-				System.EventHandler<YahooVoiceNetworkUserEventArgs> obj;
+				System.EventHandler<YahooVoiceNetworkUserEventArgs> handler;
 				lock (this)
 				{
-					obj = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._MicrophoneUnmuted, value);
-					this._MicrophoneUnmuted = obj;
+					handler = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._MicrophoneUnmuted, value);
+					this._MicrophoneUnmuted = handler;
 				}
-				if (obj == null)
+				if (handler == null)
 				{
 					connection = this.m_MicrophoneUnmutedConnection;
 					if (connection.IsSet())
@@ -1157,13 +1157,13 @@ namespace BralaNex
 			remove
 			{
 				EventConnection connection;
-				System.EventHandler<YahooVoiceNetworkUserEventArgs> obj;
+				System.EventHandler<YahooVoiceNetworkUserEventArgs> handler;
 				lock (this)
 				{
-					obj = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._SpeakerMuted, value);
-					this._SpeakerMuted = obj;
+					handler = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._SpeakerMuted, value);
+					this._SpeakerMuted = handler;
 				}
-				if (obj == null)
+				if (handler == null)
 				{
 					connection = this.m_SpeakerMutedConnection;
 					if (connection.IsSet())
@@ -1204,13 +1204,13 @@ namespace BralaNex
 			remove
 			{
 				EventConnection connection;
-				System.EventHandler<YahooVoiceNetworkUserEventArgs> obj;
+				System.EventHandler<YahooVoiceNetworkUserEventArgs> handler;
 				lock (this)
 				{
-					obj = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._SpeakerUnmuted, value);
-					this._SpeakerUnmuted = obj;
+					handler = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._SpeakerUnmuted, value);
+					this._SpeakerUnmuted = handler;
 				}
-				if (obj == null)
+				if (handler == null)
 				{
 					connection = this.m_SpeakerUnmutedConnection;
 					if (connection.IsSet())
@@ -1251,13 +1251,13 @@ namespace BralaNex
 			remove
 			{
 				EventConnection connection;
-				System.EventHandler<YahooVoiceNetworkUserEventArgs> obj;
+				System.EventHandler<YahooVoiceNetworkUserEventArgs> handler;
 				lock (this)
 				{
-					obj = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._RingerMuted, value);
-					this._RingerMuted = obj;
+					handler = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._RingerMuted, value);
+					this._RingerMuted = handler;
 				}
-				if (obj == null)
+				if (handler == null)
 				{
 					connection = this.m_RingerMutedConnection;
 					if (connection.IsSet())
@@ -1298,13 +1298,13 @@ namespace BralaNex
 			remove
 			{
 				EventConnection connection;
-				System.EventHandler<YahooVoiceNetworkUserEventArgs> obj;
+				System.EventHandler<YahooVoiceNetworkUserEventArgs> handler;
 				lock (this)
 				{
-					obj = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._RingerUnmuted, value);
-					this._RingerUnmuted = obj;
+					handler = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._RingerUnmuted, value);
+					this._RingerUnmuted = handler;
 				}
-				if (obj == null)
+				if (handler == null)
 				{
 					connection = this.m_RingerUnmutedConnection;
 					if (connection.IsSet())
@@ -1345,13 +1345,13 @@ namespace BralaNex
 			remove
 			{
 				EventConnection connection;
-				System.EventHandler<YahooVoiceNetworkUserEventArgs> obj;
+				System.EventHandler<YahooVoiceNetworkUserEventArgs> handler;
 				lock (this)
 				{
-					obj = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._Error, value);
-					this._Error = obj;
+					handler = (System.EventHandler<YahooVoiceNetworkUserEventArgs>)System.Delegate.Remove(this._Error, value);
+					this._Error = handler;
 				}
-				if (obj == null)
+				if (handler == null)
 				{
 					connection = this.m_ErrorConnection;
 					if (connection.IsSet())
@@ -1394,13 +1394,13 @@ namespace BralaNex
 			remove
 			{
 				EventConnection connection;
-				System.EventHandler<YahooVoiceNetworkEventArgs> obj;
+				System.EventHandler<YahooVoiceNetworkEventArgs> handler;
 				lock (this)
 				{
-					obj = (System.EventHandler<YahooVoiceNetworkEventArgs>)System.Delegate.Remove(this._ConnectingToVoiceServer, value);
-					this._ConnectingToVoiceServer = obj;
+					handler = (System.EventHandler<YahooVoiceNetworkEventArgs>)System.Delegate.Remove(this._ConnectingToVoiceServer, value);
+					this._ConnectingToVoiceServer = handler;
 				}
-				if (obj == null)
+				if (handler == null)
 				{
 					connection = this.m_ConnectingToVoiceServerConnection;
 					if (connection.IsSet())
@@ -1441,13 +1441,13 @@ namespace BralaNex
 			remove
 			{
 				EventConnection connection;
-				System.EventHandler<YahooVoiceNetworkEventArgs> obj;
+				System.EventHandler<YahooVoiceNetworkEventArgs> handler;
 				lock (this)
 				{
-					obj = (System.EventHandler<YahooVoiceNetworkEventArgs>)System.Delegate.Remove(this._Calling, value);
-					this._Calling = obj;
+					handler = (System.EventHandler<YahooVoiceNetworkEventArgs>)System.Delegate.Remove(this._Calling, value);
+					this._Calling = handler;
 				}
-				if (obj == null)
+				if (handler == null)
 				{
 					connection = this.m_CallingConnection;
 					if (connection.IsSet())
@@ -1488,13 +1488,13 @@ namespace BralaNex
 			remove
 			{
 				EventConnection connection;
-				System.EventHandler<YahooVoiceNetworkEventArgs> obj;
+				System.EventHandler<YahooVoiceNetworkEventArgs> handler;
 				lock (this)
 				{
-					obj = (System.EventHandler<YahooVoiceNetworkEventArgs>)System.Delegate.Remove(this._Busy, value);
-					this._Busy = obj;
+					handler = (System.EventHandler<YahooVoiceNetworkEventArgs>)System.Delegate.Remove(this._Busy, value);
+					this._Busy = handler;
 				}
-				if (obj == null)
+				if (handler == null)
 				{
 					connection = this.m_BusyConnection;
 					if (connection.IsSet())
@@ -1535,13 +1535,13 @@ namespace BralaNex
 			remove
 			{
 				EventConnection connection;
-				System.EventHandler<YahooVoiceNetworkEventArgs> obj;
+				System.EventHandler<YahooVoiceNetworkEventArgs> handler;
 				lock (this)
 				{
-					obj = (System.EventHandler<YahooVoiceNetworkEventArgs>)System.Delegate.Remove(this._CallEstablished, value);
-					this._CallEstablished = obj;
+					handler = (System.EventHandler<YahooVoiceNetworkEventArgs>)System.Delegate.Remove(this._CallEstablished, value);
+					this._CallEstablished = handler;
 				}
-				if (obj == null)
+				if (handler == null)
 				{
 					connection = this.m_CallEstablishedConnection;
 					if (connection.IsSet())
@@ -1582,13 +1582,13 @@ namespace BralaNex
 			remove
 			{
 				EventConnection connection;
-				System.EventHandler<YahooVoiceNetworkEventArgs> obj;
+				System.EventHandler<YahooVoiceNetworkEventArgs> handler;
 				lock (this)
 				{
-					obj = (System.EventHandler<YahooVoiceNetworkEventArgs>)System.Delegate.Remove(this._CallReleased, value);
-					this._CallReleased = obj;
+					handler = (System.EventHandler<YahooVoiceNetworkEventArgs>)System.Delegate.Remove(this._CallReleased, value);
+					this._CallReleased = handler;
 				}
-				if (obj == null)
+				if (handler == null)
 				{
 					connection = this.m_CallReleasedConnection;
 					if (connection.IsSet())
@@ -1629,13 +1629,13 @@ namespace BralaNex
 			remove
 			{
 				EventConnection connection;
-				System.EventHandler<YahooVoiceNetworkEventArgs> obj;
+				System.EventHandler<YahooVoiceNetworkEventArgs> handler;
 				lock (this)
 				{
-					obj = (System.EventHandler<YahooVoiceNetworkEventArgs>)System.Delegate.Remove(this._CallDeclined, value);
-					this._CallDeclined = obj;
+					handler = (System.EventHandler<YahooVoiceNetworkEventArgs>)System.Delegate.Remove(this._CallDeclined, value);
+					this._CallDeclined = handler;
 				}
-				if (obj == null)
+				if (handler == null)
 				{
 					connection = this.m_CallDeclinedConnection;
 					if (connection.IsSet())
@@ -1676,13 +1676,13 @@ namespace BralaNex
 			remove
 			{
 				EventConnection connection;
-				System.EventHandler<YahooVoiceNetworkEventArgs> obj;
+				System.EventHandler<YahooVoiceNetworkEventArgs> handler;
 				lock (this)
 				{
-					obj = (System.EventHandler<YahooVoiceNetworkEventArgs>)System.Delegate.Remove(this._CallFinished, value);
-					this._CallFinished = obj;
+					handler = (System.EventHandler<YahooVoiceNetworkEventArgs>)System.Delegate.Remove(this._CallFinished, value);
+					this._CallFinished = handler;
 				}
-				if (obj == null)
+				if (handler == null)
 				{
 					connection = this.m_CallFinishedConnection;
 					if (connection.IsSet())
@@ -1724,13 +1724,13 @@ namespace BralaNex
 			remove
 			{
 				EventConnection connection;
-				System.EventHandler<YahooVoiceNetworkIncomingCallEventArgs> obj;
+				System.EventHandler<YahooVoiceNetworkIncomingCallEventArgs> handler;
 				lock (this)
 				{
-					obj = (System.EventHandler<YahooVoiceNetworkIncomingCallEventArgs>)System.Delegate.Remove(this._IncomingCall, value);
-					this._IncomingCall = obj;
+					handler = (System.EventHandler<YahooVoiceNetworkIncomingCallEventArgs>)System.Delegate.Remove(this._IncomingCall, value);
+					this._IncomingCall = handler;
 				}
-				if (obj == null)
+				if (handler == null)
 				{
 					connection = this.m_IncomingCallConnection;
 					if (connection.IsSet())
@@ -1773,13 +1773,13 @@ namespace BralaNex
 			remove
 			{
 				EventConnection connection;
-				System.EventHandler<YahooVoiceNetworkSpeakerEventArgs> obj;
+				System.EventHandler<YahooVoiceNetworkSpeakerEventArgs> handler;
 				lock (this)
 				{
-					obj = (System.EventHandler<YahooVoiceNetworkSpeakerEventArgs>)System.Delegate.Remove(this._MicrophoneMeter, value);
-					this._MicrophoneMeter = obj;
+					handler = (System.EventHandler<YahooVoiceNetworkSpeakerEventArgs>)System.Delegate.Remove(this._MicrophoneMeter, value);
+					this._MicrophoneMeter = handler;
 				}
-				if (obj == null)
+				if (handler == null)
 				{
 					connection = this.m_MicrophoneMeterConnection;
 					if (connection.IsSet())
@@ -1820,13 +1820,13 @@ namespace BralaNex
 			remove
 			{
 				EventConnection connection;
-				System.EventHandler<YahooVoiceNetworkSpeakerEventArgs> obj;
+				System.EventHandler<YahooVoiceNetworkSpeakerEventArgs> handler;
 				lock (this)
 				{
-					obj = (System.EventHandler<YahooVoiceNetworkSpeakerEventArgs>)System.Delegate.Remove(this._SpeakerMeter, value);
-					this._SpeakerMeter = obj;
+					handler = (System.EventHandler<YahooVoiceNetworkSpeakerEventArgs>)System.Delegate.Remove(this._SpeakerMeter, value);
+					this._SpeakerMeter = handler;
 				}
-				if (obj == null)
+				if (handler == null)
 				{
 					connection = this.m_SpeakerMeterConnection;
 					if (connection.IsSet())
@@ -1867,13 +1867,13 @@ namespace BralaNex
 			remove
 			{
 				EventConnection connection;
-				System.EventHandler<YahooVoiceNetworkSpeakerEventArgs> obj;
+				System.EventHandler<YahooVoiceNetworkSpeakerEventArgs> handler;
 				lock (this)
 				{
-					obj = (System.EventHandler<YahooVoiceNetworkSpeakerEventArgs>)System.Delegate.Remove(this._SpeakerVolume, value);
-					this._SpeakerVolume = obj;
+					handler = (System.EventHandler<YahooVoiceNetworkSpeakerEventArgs>)System.Delegate.Remove(this._SpeakerVolume, value);
+					this._SpeakerVolume = handler;
 				}
-				if (obj == null)
+				if (handler == null)
 				{
 					connection = this.m_SpeakerVolumeConnection;
 					if (connection.IsSet())
