@@ -83,11 +83,11 @@ namespace Yahoo.Messenger.Skins
                 //	already in the buddy_network but in a different group.
                 //	If we find the group that name reflects within the Session Manager but did not find it in the buddy_network buddygroups
                 //	then file it.
-                IBuddyGroup group = ((YahooBuddyNetwork)SessionManager.Current).getBuddyGroupObject(name);
+                IBuddyGroup group = SessionManager.Current.getBuddyGroupObject(name);
                 // A name listed in the session but whose group object is not among the network's
                 // current groups is treated as stale. It is removed from GroupNames as a side
                 // effect of validating, and the name is accepted.
-                if (null != group && !(((YahooBuddyNetwork)SessionManager.Current).getBuddyGroups()).Contains(group))
+                if (null != group && !(SessionManager.Current.getBuddyGroups()).Contains(group))
                 {
                     SessionManager.Current.GroupNames.Remove(name);
                     return new ValidationResult(true, null);

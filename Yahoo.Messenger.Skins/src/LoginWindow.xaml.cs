@@ -167,7 +167,7 @@ namespace Yahoo.Messenger.Skins
 			SessionManager.Current.PreviewLoggedOn += OnUserLoggedOn;
 			SessionManager.Current.PreviewLoggedOut += OnUserLoggedOut;
 			SessionManager.Current.ForcefullyLoggedOut += this.OnUserForcefullyLoggedOut;
-			((YahooBuddyNetwork)SessionManager.Current).LoginFailed += this.Current_LoginFailed;
+			SessionManager.Current.LoginFailed += this.Current_LoginFailed;
 
 			// wire up commands handlers
 			this.CommandBindings.Add(new CommandBinding(BaseWindowCommands.ShowMenu, AppCommands_ShowMenu_Execute));
@@ -192,7 +192,7 @@ namespace Yahoo.Messenger.Skins
 			SessionManager.Current.PreviewLoggedOn		-= OnUserLoggedOn;
 			SessionManager.Current.PreviewLoggedOut		-= OnUserLoggedOut;
 			SessionManager.Current.ForcefullyLoggedOut	-= OnUserForcefullyLoggedOut;
-			((YahooBuddyNetwork)SessionManager.Current).LoginFailed -= this.Current_LoginFailed;
+			SessionManager.Current.LoginFailed -= this.Current_LoginFailed;
 		}
 		#endregion
 
@@ -228,7 +228,7 @@ namespace Yahoo.Messenger.Skins
 				string username = StripAtYahoo(this.UserId);
 
                 // Stripping keeps the token lookup on the same id form that sign-in sends.
-                string token = ((YahooBuddyNetwork)SessionManager.Current).getTokenCredentials(username);
+                string token = SessionManager.Current.getTokenCredentials(username);
 				if (token != null)
 				{
 					PasswordBox.Password = PASSWORD_HIDE_STRING;
@@ -559,7 +559,7 @@ namespace Yahoo.Messenger.Skins
 
 		private void CancelLoginAttempt_Execute(object sender, ExecutedRoutedEventArgs e)
 		{
-			((YahooBuddyNetwork)SessionManager.Current).cancelLogin();
+			SessionManager.Current.cancelLogin();
 		}
 
 

@@ -672,7 +672,7 @@ namespace Yahoo.Messenger.Skins
 			if (e.Parameter is Yahoo.Messenger.YmCore.FlatCollectionViewGroup)
 			{
 				Yahoo.Messenger.YmCore.FlatCollectionViewGroup g = (Yahoo.Messenger.YmCore.FlatCollectionViewGroup)e.Parameter;
-				YahooBuddyGroup YBG = ((YahooBuddyNetwork)SessionManager.Current).getYahooBuddyGroupObject(g.Name);
+				YahooBuddyGroup YBG = SessionManager.Current.getYahooBuddyGroupObject(g.Name);
 
 				if (YBG != null)
 				{
@@ -788,11 +788,11 @@ namespace Yahoo.Messenger.Skins
 				// is already in is skipped with a warning.
 				if (SessionManager.Current.CurrentUser.Buddies.Contains(data.User))
 				{
-					IBuddyGroup oldgroup = ((BralaNex.YahooBuddyNetwork)
-						SessionManager.Current).getBuddyGroupObject(data.User.GroupName);
+					IBuddyGroup oldgroup =
+						SessionManager.Current.getBuddyGroupObject(data.User.GroupName);
 
-					IBuddyGroup newgroup = ((BralaNex.YahooBuddyNetwork)
-						SessionManager.Current).getBuddyGroupObject(data.NewGroupName);
+					IBuddyGroup newgroup =
+						SessionManager.Current.getBuddyGroupObject(data.NewGroupName);
 
 					IUser sourceBuddy = data.User.BaseUser;
 					if ((sourceBuddy as YahooUser).groups.Contains(newgroup))
@@ -1072,13 +1072,13 @@ namespace Yahoo.Messenger.Skins
 
 					fe.Opacity = 0;
 
-					IBuddyGroup group = ((BralaNex.YahooBuddyNetwork)SessionManager.Current).getBuddyGroupObject(rgd.GroupName);
+					IBuddyGroup group = SessionManager.Current.getBuddyGroupObject(rgd.GroupName);
 
 					if (group != null)
 					{
 						var buddies = group.getBuddiesInGroup();
 						var tg =
-							((BralaNex.YahooBuddyNetwork)SessionManager.Current).getBuddyGroupObject(rgd.TargetGroupName);
+							SessionManager.Current.getBuddyGroupObject(rgd.TargetGroupName);
 
 						foreach (BralaNex.IUser user in (UserCollection)buddies)
 						{
@@ -1412,7 +1412,7 @@ namespace Yahoo.Messenger.Skins
 					Console.WriteLine("New group name {0} from {1}", fcvg.Name, fcvg.EditedName);
 					string oldName = fcvg.Name;
 					IBuddyGroup groupToRename =
-						((BralaNex.YahooBuddyNetwork)SessionManager.Current).getBuddyGroupObject(fcvg.Name);
+						SessionManager.Current.getBuddyGroupObject(fcvg.Name);
 					if (groupToRename != null)
 					{
 						// hook up property changed event of buddy group and store old group names of changed buddies,
@@ -1474,7 +1474,7 @@ namespace Yahoo.Messenger.Skins
 							PropertyChanged += pch;
 
 						var err =
-							((BralaNex.YahooBuddyNetwork)SessionManager.Current).renameGroup(groupToRename, fcvg.EditedName);
+							SessionManager.Current.renameGroup(groupToRename, fcvg.EditedName);
 						if (err.Succeeded())
 						{
 							Trace.WriteLineIf(
@@ -3085,7 +3085,7 @@ namespace Yahoo.Messenger.Skins
 					MenuItem _appearOfflineMenuItem = _groupContextMenu.FindName("GroupAppearOfflineMenuItem") as MenuItem;
 					MenuItem _appearOnlineMenuItem = _groupContextMenu.FindName("GroupAppearOnlineMenuItem") as MenuItem;
 
-					if (((BralaNex.YahooBuddyNetwork)SessionManager.Current).getYahooMyself().defaultVisibility)
+					if (SessionManager.Current.getYahooMyself().defaultVisibility)
 					{
 						_appearOfflineMenuItem.Visibility = Visibility.Visible;
 						if (_appearOnlineMenuItem != null)

@@ -171,12 +171,12 @@ namespace Yahoo.Messenger.Skins
             {
                 if (radioButtonAllow.IsChecked.HasValue && radioButtonAllow.IsChecked.Value == true)
                 {
-                    ((YahooBuddyNetwork)SessionManager.Current).acceptBuddyRequest(Args.user);
+                    SessionManager.Current.acceptBuddyRequest(Args.user);
                     return;
                 }
                 if (radioButtonDisallow.IsChecked.HasValue && radioButtonDisallow.IsChecked.Value == true)
                 {
-                    ((YahooBuddyNetwork)SessionManager.Current).declineBuddyRequest(Args.user, textBoxDisallowReason.Text);
+                    SessionManager.Current.declineBuddyRequest(Args.user, textBoxDisallowReason.Text);
                 }
             }
         }
