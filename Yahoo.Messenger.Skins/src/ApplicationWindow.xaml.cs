@@ -492,7 +492,7 @@ namespace Yahoo.Messenger.Skins
 		{
 			// A failed sign-in takes the same path as a sign-out, so the login panel and offline
 			// icon come back. The args are passed as null.
-			SessionManager_PreviewLoggedOut(sender, (LoginEventArgs)null);
+			SessionManager_PreviewLoggedOut(sender, null);
 		}
 
         void SessionManager_PreviewLoggedOut(object sender, LoginEventArgs e)

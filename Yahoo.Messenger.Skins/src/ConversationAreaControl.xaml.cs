@@ -143,7 +143,7 @@ namespace Yahoo.Messenger.Skins
                         && window.CurrentConversationInfo.SourceConversation.OtherParty.IsCapableOf(Capabilities.FileTransfer))
                     {
                         // Passes no owner window for the transfer session.
-                        FileTransferSessionControl.BeginNewFileTransfer(window.CurrentConversationInfo.SourceConversation.OtherParty, (Window)null, filesSelected);
+                        FileTransferSessionControl.BeginNewFileTransfer(window.CurrentConversationInfo.SourceConversation.OtherParty, null, filesSelected);
                     }
                 }
             }

@@ -236,12 +236,12 @@ namespace Yahoo.Messenger.Skins
             if ((newValue != null) &&
                 (newValue.SourceConversation != null) &&
                 (newValue.SourceConversation.OtherParty != null) &&
-                (((DiabloBaseUser)newValue.SourceConversation.OtherParty).IsMobile))
+                (newValue.SourceConversation.OtherParty.IsMobile))
             {
                 // The count is recomputed after the new text is set, and it goes negative once the
                 // text exceeds MaxMessageLength. For example, a limit of 160 with 170 characters
                 // typed gives -10. For a non-mobile party the previous value is left unchanged.
-                this.MobileCharacterCountLeft = ((DiabloBaseUser)newValue.SourceConversation.OtherParty).MaxMessageLength - _textMessageTextBox.Text.Length;
+                this.MobileCharacterCountLeft = newValue.SourceConversation.OtherParty.MaxMessageLength - _textMessageTextBox.Text.Length;
             }
         }
 
@@ -360,9 +360,9 @@ namespace Yahoo.Messenger.Skins
 
             if ((info != null) && (info.SourceConversation != null) && (info.SourceConversation.OtherParty != null))
             {
-                if (((DiabloBaseUser)info.SourceConversation.OtherParty).IsMobile)
+                if (info.SourceConversation.OtherParty.IsMobile)
                 {
-                    this.MobileCharacterCountLeft = ((DiabloBaseUser)info.SourceConversation.OtherParty).MaxMessageLength - _textMessageTextBox.Text.Length;
+                    this.MobileCharacterCountLeft = info.SourceConversation.OtherParty.MaxMessageLength - _textMessageTextBox.Text.Length;
                 }
 
                 // Any text change with a known other party sends a typing notice and schedules a

@@ -1080,17 +1080,17 @@ namespace Yahoo.Messenger.Skins
 						var tg =
 							SessionManager.Current.getBuddyGroupObject(rgd.TargetGroupName);
 
-						foreach (BralaNex.IUser user in (UserCollection)buddies)
+						foreach (BralaNex.IUser user in buddies)
 						{
 							var du =
-								SessionManager.Current.FindBuddyInGroup((string)user.uniqueUserId, group.GroupName, false);
+								SessionManager.Current.FindBuddyInGroup(user.uniqueUserId, group.GroupName, false);
 							if (du != null)
 							{
 								// A user already in the target group is removed from this one
 								// instead of moved, because moving would place them in the same
 								// group twice.
 								if (rgd.RemoveContacts ||
-									((user as BralaNex.YahooUser).groups as ICollection<BralaNex.IBuddyGroup>).Contains(tg))
+									(user as BralaNex.YahooUser).groups.Contains(tg))
 								{
 									SessionManager.Current.AttemptBuddyRemove(du);
 								}
@@ -1464,13 +1464,13 @@ namespace Yahoo.Messenger.Skins
 								}
 							}
 							RefreshBuddyListCvs();
-							(groupToRename as INotifyPropertyChanged).PropertyChanged -= pch;
+							groupToRename.PropertyChanged -= pch;
 							if (Tb != null)
 							{
 								Tb.LostKeyboardFocus += new KeyboardFocusChangedEventHandler(OnGroupNameLostKeyboardFocus);
 							}
 						};
-						(groupToRename as INotifyPropertyChanged).
+						groupToRename.
 							PropertyChanged += pch;
 
 						var err =
@@ -2293,7 +2293,7 @@ namespace Yahoo.Messenger.Skins
 			else if (e.Message is YahooSystemMessage)
 			{
 				BralaNex.YahooIMSystemMessage systemMessage =
-					((YahooSystemMessage)(object)e.Message).OriginalPELRAREXSystemMessage;
+					((YahooSystemMessage)e.Message).OriginalPELRAREXSystemMessage;
 				Dispatcher.CurrentDispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Render,
 								(ZeroArgDelegate)delegate()
 									{
@@ -3066,7 +3066,7 @@ namespace Yahoo.Messenger.Skins
 					{
 						if (item.Data is DiabloUser)
 						{
-							DiabloUser user = (DiabloUser)(item.Data as DiabloUser);
+							DiabloUser user = item.Data as DiabloUser;
 							if (user.VisibleTo)
 							{
 								nOfOnlineUsers++;
