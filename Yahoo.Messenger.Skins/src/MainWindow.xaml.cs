@@ -2940,12 +2940,12 @@ namespace Yahoo.Messenger.Skins
 				// The offline path always activates the window.
 				if (!bUseOfflineWindow)
 				{
-					ConversationWindow cw = ConversationWindow.GetWindow(c, bMakeActive);
+					ConversationWindow.GetWindow(c, bMakeActive);
 				}
 				else
 				{
 					// This is an offline conversation in the offline window
-					ConversationWindow cw = ConversationWindow.GetWindow(c, true);
+					ConversationWindow.GetWindow(c, true);
 				}
 			}
 		}

@@ -77,8 +77,7 @@ namespace Yahoo.Messenger.Skins
             TextBlock tb = sender as TextBlock;
             if (tb != null)
             { 
-                string displayString = SkinManager.loadStringFromSkinResourceDictionary("BuddyAddRequestDeniedHeader", "Add to Yahoo! Messenger List Request Denied");
-                tb.Text = displayString;
+                tb.Text = SkinManager.loadStringFromSkinResourceDictionary("BuddyAddRequestDeniedHeader", "Add to Yahoo! Messenger List Request Denied");
             }
         }
 
