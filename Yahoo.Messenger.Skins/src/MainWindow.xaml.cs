@@ -1788,7 +1788,7 @@ namespace Yahoo.Messenger.Skins
 				{
 					// e.Delta / 120 is integer division. One standard notch (120) adds 0.1 and 240
 					// adds 0.2, while a delta smaller than 120 adds nothing.
-					this.BuddyListZoomLevel += (ZOOM_DELTA * (e.Delta/120));
+					this.BuddyListZoomLevel += (ZOOM_DELTA * (e.Delta/Mouse.MouseWheelDeltaForOneLine));
 					this.IsShowingZoomSlider = true;
 				}
 			}
