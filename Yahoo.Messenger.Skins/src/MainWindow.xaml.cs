@@ -207,12 +207,12 @@ namespace Yahoo.Messenger.Skins
 			Trace.WriteLineIf(OSUtils.TraceSwitch.TraceError, String.Format("BuddyAddError: user={0} group={1} errcode={2}",
 						  e.user, e.group, e.errorCode));
 
-			var YahooUser = e.user as YahooUser;
-			string SN = YahooUser.yahooUserId;
+			var yahooUser = e.user as YahooUser;
+			string SN = yahooUser.yahooUserId;
 
 			// A failed add for a user already in the list (matched by unique id) is only logged
 			// and not shown.
-			if (SessionManager.Current.CurrentUser.Buddies.ContainsUUID(YahooUser.uniqueUserId))
+			if (SessionManager.Current.CurrentUser.Buddies.ContainsUUID(yahooUser.uniqueUserId))
 			{
 				Trace.WriteLineIf(OSUtils.TraceSwitch.TraceError,
 					String.Format("BuddyAddError:  user={0} group={1} is already in buddylist, ignoring error", e.user, e.group));
@@ -353,11 +353,11 @@ namespace Yahoo.Messenger.Skins
 
 			// Set input target for app command infrastructure, if this is the main window
 
-			Window RootWindow = Window.GetWindow(this.RootWindow);
+			Window window = Window.GetWindow(this.RootWindow);
 
 			// Only the window that is the application's main window becomes the target for app
 			// commands.
-			if (RootWindow == Application.Current.MainWindow)
+			if (window == Application.Current.MainWindow)
 			{
 				YmAppService.CommandTarget = this;
 			}
@@ -1111,7 +1111,7 @@ namespace Yahoo.Messenger.Skins
 				// Fade out every visible buddy item of the group together with the group header
 
 				FrameworkElement currentItem = null;
-				int nn = 0;
+				int cloneIndex = 0;
 				List<Storyboard> listSbs = new List<Storyboard>();
 				var items = fcvg.Children;
 
@@ -1126,9 +1126,9 @@ namespace Yahoo.Messenger.Skins
 						// faded until the refresh. Containers that are not realized return null
 						// and are skipped.
 						listSbs.Add(sb.Clone());
-						listSbs[nn].FillBehavior = FillBehavior.HoldEnd;
-						listSbs[nn].Begin(currentItem);
-						nn++;
+						listSbs[cloneIndex].FillBehavior = FillBehavior.HoldEnd;
+						listSbs[cloneIndex].Begin(currentItem);
+						cloneIndex++;
 					}
 				}
 
@@ -1697,10 +1697,10 @@ namespace Yahoo.Messenger.Skins
 
 		public void DefaultAddContactButtonLoaded(object sender, EventArgs a)
 		{
-			YmDefaultBaseWindow ymDefaultBaseWindows = RootWindow as YmDefaultBaseWindow;
-			if (ymDefaultBaseWindows != null)
+			YmDefaultBaseWindow ymDefaultBaseWindow = RootWindow as YmDefaultBaseWindow;
+			if (ymDefaultBaseWindow != null)
 			{
-				ymDefaultBaseWindows.DefaultAddContactButton = sender as ToggleButton;
+				ymDefaultBaseWindow.DefaultAddContactButton = sender as ToggleButton;
 			}
 		}
 
@@ -2286,9 +2286,9 @@ namespace Yahoo.Messenger.Skins
 			{
 				// if message is voice/video chat, play incoming call audio and bring up callWindow which will handle incoming invite
 				var mimsg = e.Message as MediaInviteMessage;
-				var ringTone = new IncomingCallWindow();
-				ringTone.InviteMessageCollection.Add(mimsg.OriginalPELRAREXMediaMessage);
-				ringTone.Show();
+				var callWindow = new IncomingCallWindow();
+				callWindow.InviteMessageCollection.Add(mimsg.OriginalPELRAREXMediaMessage);
+				callWindow.Show();
 			}
 			else if (e.Message is YahooSystemMessage)
 			{
@@ -3082,29 +3082,29 @@ namespace Yahoo.Messenger.Skins
 				// show the menu item for toggling on/offline, change menu item text according to number of on/offline users
 				if (_groupContextMenu != null)
 				{
-					MenuItem _appearOfflineMenuItem = _groupContextMenu.FindName("GroupAppearOfflineMenuItem") as MenuItem;
-					MenuItem _appearOnlineMenuItem = _groupContextMenu.FindName("GroupAppearOnlineMenuItem") as MenuItem;
+					MenuItem appearOfflineMenuItem = _groupContextMenu.FindName("GroupAppearOfflineMenuItem") as MenuItem;
+					MenuItem appearOnlineMenuItem = _groupContextMenu.FindName("GroupAppearOnlineMenuItem") as MenuItem;
 
 					if (SessionManager.Current.getYahooMyself().defaultVisibility)
 					{
-						_appearOfflineMenuItem.Visibility = Visibility.Visible;
-						if (_appearOnlineMenuItem != null)
+						appearOfflineMenuItem.Visibility = Visibility.Visible;
+						if (appearOnlineMenuItem != null)
 						{
-							_appearOnlineMenuItem.Visibility = Visibility.Collapsed;
+							appearOnlineMenuItem.Visibility = Visibility.Collapsed;
 						}
 
 						// in the group is no online users, menu is set Checked,
 						// set current command object.stealthSetting - so when command is executed it will check checkbox
-						_appearOfflineMenuItem.IsChecked = nOfOnlineUsers == 0;
+						appearOfflineMenuItem.IsChecked = nOfOnlineUsers == 0;
 						_stealthSettingForGroup = nOfOnlineUsers == 0 ? BralaNex.StealthSetting.YVIS_NONE : BralaNex.StealthSetting.YVIS_HIDDEN;
 					}
 					else
 					{
-						_appearOfflineMenuItem.Visibility = Visibility.Collapsed;
-						if (_appearOnlineMenuItem != null)
+						appearOfflineMenuItem.Visibility = Visibility.Collapsed;
+						if (appearOnlineMenuItem != null)
 						{
-							_appearOnlineMenuItem.Visibility = Visibility.Visible;
-							_appearOnlineMenuItem.IsChecked = nOfOfflineUsers == 0;
+							appearOnlineMenuItem.Visibility = Visibility.Visible;
+							appearOnlineMenuItem.IsChecked = nOfOfflineUsers == 0;
 						}
 
 						// in the group is no offline users, menu is set Checked,
