@@ -47,45 +47,45 @@ namespace Yahoo.Messenger.Skins
         #region Loaded Events
         private void OnTextBlockMessageLoaded(object sender, EventArgs args)
         {
-            TextBlock _tbMessage = sender as TextBlock;
+            TextBlock tbMessage = sender as TextBlock;
             if (Args != null && Args.user != null)
             {
                 // For example, "First Last (someid)" is substituted for {0} in the message.
-                string UserAndId = string.Format("{0} {1} ({2})", Args.firstName, Args.lastName, Args.user.yahooUserId);
+                string userAndId = string.Format("{0} {1} ({2})", Args.firstName, Args.lastName, Args.user.yahooUserId);
                 string messageString = SkinManager.loadStringFromSkinResourceDictionary("BuddyAddRequested", "{0} would like to add you to his or her Messenger List.");
-                _tbMessage.Text = String.Format(messageString, UserAndId);
+                tbMessage.Text = String.Format(messageString, userAndId);
             }
 
         }
 
         private void OnTextBlockSaysLoaded(object sender, EventArgs args)
         {
-            TextBlock _tbSays = sender as TextBlock;
+            TextBlock tbSays = sender as TextBlock;
             // The sender's note is shown only when present and non-empty; otherwise its TextBlock
             // is collapsed.
             if (Args != null && Args.user != null && !String.IsNullOrEmpty(Args.message))
             {
                 // show the buddy's message
                 string sFormat = SkinManager.loadStringFromSkinResourceDictionary("BuddyAddReqeuestedSays", "{0} says: {1}");
-                _tbSays.Text = String.Format(sFormat, Args.user.yahooUserId, Args.message);
+                tbSays.Text = String.Format(sFormat, Args.user.yahooUserId, Args.message);
             }
             else
             {
-                _tbSays.Visibility = Visibility.Collapsed;
+                tbSays.Visibility = Visibility.Collapsed;
             }
         
         }
 
         private void OnTextBlockPromptLoaded(object sender, EventArgs args)
         {
-            TextBlock _tbPrompt = sender as TextBlock;
-            _tbPrompt.Text = SkinManager.loadStringFromSkinResourceDictionary("BuddyAddRequestedPrompt", "What do you want to do?");
+            TextBlock tbPrompt = sender as TextBlock;
+            tbPrompt.Text = SkinManager.loadStringFromSkinResourceDictionary("BuddyAddRequestedPrompt", "What do you want to do?");
         }
 
         private void OnTextBlockHeaderLoaded(object sender, EventArgs args)
         {
-            TextBlock _tbHeader = sender as TextBlock;
-            _tbHeader.Text =  SkinManager.loadStringFromSkinResourceDictionary("BuddyAddRequestedHeader", "Add to Messenger List Request");
+            TextBlock tbHeader = sender as TextBlock;
+            tbHeader.Text =  SkinManager.loadStringFromSkinResourceDictionary("BuddyAddRequestedHeader", "Add to Messenger List Request");
         }
 
         private void OnTextBoxDisallowReasonLoaded(object sender, EventArgs args)
@@ -131,30 +131,30 @@ namespace Yahoo.Messenger.Skins
 
         private void OnTextBlockDisallowReasonLabelLoaded(object sender, EventArgs args)
         {
-            TextBlock _tbLabel = sender as TextBlock;
-            _tbLabel.Text = SkinManager.loadStringFromSkinResourceDictionary("BuddyAddRequestedDenyReasonLabel", "Enter a message describing why you are declining the request, or to ask for more information (optional):");
+            TextBlock tbLabel = sender as TextBlock;
+            tbLabel.Text = SkinManager.loadStringFromSkinResourceDictionary("BuddyAddRequestedDenyReasonLabel", "Enter a message describing why you are declining the request, or to ask for more information (optional):");
         }
 
         private void OnButtonFinishLoaded(object sender, EventArgs args)
         {
-            Button _finishButton = sender as Button;
-            _finishButton.Content = SkinManager.loadStringFromSkinResourceDictionary("ButtonFinish", "Finish");
+            Button finishButton = sender as Button;
+            finishButton.Content = SkinManager.loadStringFromSkinResourceDictionary("ButtonFinish", "Finish");
         }
 
         private void OnRadioButtonAllowLoaded(object sender, EventArgs args)
         {
-            RadioButton _radioButtonAllow = sender as RadioButton;
-            _radioButtonAllow.Content = SkinManager.loadStringFromSkinResourceDictionary("BuddyAddRequestedAllow", "Allow");
+            RadioButton button = sender as RadioButton;
+            button.Content = SkinManager.loadStringFromSkinResourceDictionary("BuddyAddRequestedAllow", "Allow");
             // Cached at load; Finish reads IsChecked from this reference.
-            radioButtonAllow = _radioButtonAllow;
+            radioButtonAllow = button;
         }
 
         private void OnRadioButtonDisallowLoaded(object sender, EventArgs args)
         {
-            RadioButton _radioButtonDisallow = sender as RadioButton;
-            _radioButtonDisallow.Content = SkinManager.loadStringFromSkinResourceDictionary("BuddyAddRequestedDisallow", "Do not allow");
+            RadioButton button = sender as RadioButton;
+            button.Content = SkinManager.loadStringFromSkinResourceDictionary("BuddyAddRequestedDisallow", "Do not allow");
             // Cached at load; Finish reads IsChecked from this reference.
-            radioButtonDisallow = _radioButtonDisallow;
+            radioButtonDisallow = button;
         }
         #endregion
         #region Button and Command Events
