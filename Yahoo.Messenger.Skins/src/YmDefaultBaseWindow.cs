@@ -184,10 +184,10 @@ namespace Yahoo.Messenger.Skins
 
         private static void ShowPreferences_CanExecute(Object sender, CanExecuteRoutedEventArgs e)
         {
-            YmDefaultBaseWindow canvas = sender as YmDefaultBaseWindow;
+            YmDefaultBaseWindow window = sender as YmDefaultBaseWindow;
             // Disabled when the sender is not one of these windows or when a derived window
             // returns false from HasPrefsWindow.
-            e.CanExecute = (canvas != null && canvas.HasPrefsWindow);
+            e.CanExecute = (window != null && window.HasPrefsWindow);
         }
         #endregion
 

@@ -145,12 +145,12 @@ namespace Yahoo.Messenger.Skins
 				return;
 			}
 
-			Object bkey = ColorPick.GetUseBrush(dobj);
+			Object brush = ColorPick.GetUseBrush(dobj);
 			// UseBrush defaults to Black, so a swatch with no UseBrush set still previews Black.
 			// Only a value that is not a Brush is ignored.
-			if (bkey != DependencyProperty.UnsetValue && bkey is Brush)
+			if (brush != DependencyProperty.UnsetValue && brush is Brush)
 			{
-                this.CurrentBrush = bkey as Brush;
+                this.CurrentBrush = brush as Brush;
 			}
 		}
 

@@ -89,11 +89,11 @@ namespace Yahoo.Messenger.Skins
             base.OnInitialized(e);
         }
 
-        #region public static void SetBlockContextMenuView(DependencyObject dependencyObject, bool mv) { ... }
+        #region public static void SetBlockContextMenuView(DependencyObject dependencyObject, bool value) { ... }
 
-        public static void SetBlockContextMenuView(DependencyObject dependencyObject, bool mv)
+        public static void SetBlockContextMenuView(DependencyObject dependencyObject, bool value)
         {
-            dependencyObject.SetValue(BlockContextMenuViewProperty, mv);
+            dependencyObject.SetValue(BlockContextMenuViewProperty, value);
         }
 
         #endregion
